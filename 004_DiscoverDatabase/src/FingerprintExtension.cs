@@ -1,0 +1,66 @@
+using NLog;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Discover.Database
+{
+    /// <summary>
+    /// Fingerprint lookups that log errors and never throw.
+    /// </summary>
+    public static class FingerprintExtension
+    {
+        private static readonly Logger logger = LogManager.GetCurrentClassLogger();
+
+        /// <summary>
+        /// Gets the fingerprints by identity.
+        /// </summary>
+        public static List<Fingerprint> GetFingerprintsByIdentity(string identity)
+        {
+            List<Fingerprint> tmp = new List<Fingerprint>();
+
+            try
+            {
+                using (EfDbContext ctx = new EfDbContext())
+                {
+                    tmp = ctx.Fingerprints.Where(fp => fp.Identity == identity).ToList();
+                }
+
+                if (tmp.Count > 1)
+                {
+                    logger.Warn($"GetFingerprintsByIdentity - Multiple fingerprints: ({tmp.Count}) match given identity ({identity})");
+                }
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex, "GetFingerprintsByIdentity - an unhandled exception has occurred");
+            }
+
+            return tmp;
+        }
+
+        /// <summary>
+        /// Determines whether [is fingerprint registered] [the specified account identifier].
+        /// </summary>
+        /// <param name="accountId">The account identifier.</param>
+        public static bool IsFingerprintRegistered(string accountId)
+        {
+            try
+            {
+                if (!string.IsNullOrEmpty(accountId))
+                {
+                    using (EfDbContext ctx = new EfDbContext())
+                    {
+                        return ctx.Fingerprints.Where(x => x.AccountId == accountId).Any();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex, "GetFingerprintsByIdentity - an unhandled exception has occurred");
+            }
+
+            return false;
+        }
+    }
+}

@@ -1,0 +1,177 @@
+using Discover.Ui.Extensions;
+using MiddlewareService;
+using Newtonsoft.Json;
+using NLog;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Management;
+
+namespace Discover.Ui.Services
+{
+    internal class ImportContentService : iImportContentService, iService
+    {
+        private const string SERVICE_NAME = "Import Content Service";
+        private static readonly Logger logger = LogManager.GetCurrentClassLogger();
+
+        private string contentDrive;
+        private string contentFile;
+
+        public bool ContentAvailable { get; set; }
+
+        public event EventHandler ContentChangeEvent;
+
+        public ImportContentService()
+        {
+        }
+
+        public void Start()
+        {
+
+        }
+
+        public void Stop()
+        {
+        }
+
+        private void volumeArrival_VolumeArrival(object sender, EventArrivedEventArgs eventArrived)
+        {
+            try
+            {
+                var volumeChange = eventArrived.NewEvent;
+                var driveName = volumeChange.Properties["DriveName"].Value.ToString();
+                var directory = Directory.GetFiles(driveName, "USBPackage_*.zip");
+                string file = string.Empty;
+                if (directory.Count() > 1)
+                {
+                    logger.Info($"{SERVICE_NAME} - Multiple potential content sources detected on inserted drive - sorting by name");
+                    file = directory.OrderByDescending(x => x).FirstOrDefault();
+                }
+                else if (directory.Count() == 1)
+                {
+                    logger.Info($"{SERVICE_NAME} - Content source detected - validating");
+                    file = directory[0];
+                }
+                else
+                {
+                    logger.Warn($"{SERVICE_NAME} - Inserted drive does not contain content, ignoring");
+                }
+
+                if (!string.IsNullOrEmpty(file))
+                {
+                    logger.Info($"{SERVICE_NAME} - validating {file}");
+                    using (var readFile = ZipFile.OpenRead(file))
+                    {
+                        if (readFile.Entries.Where(x => x.FullName.EndsWith(".json", StringComparison.OrdinalIgnoreCase)).Any())
+                        {
+                            logger.Info($"{SERVICE_NAME} - valid json data detected marking content as available for import");
+                            this.ContentAvailable = true;
+                            this.ContentChangeEvent?.Invoke(this, null);
+                            this.contentDrive = driveName;
+                            this.contentFile = file;
+                            this.ImportContent();
+                        }
+                        else
+                        {
+                            logger.Error($"{SERVICE_NAME} - no valid json data detected in archive - cannot be marked for import");
+                        }
+                    }
+                }
+            }
+            catch(Exception ex)
+            {
+                logger.Error(ex, $"{SERVICE_NAME} An unhandled exception has occurred while receiving a volume change arrival event");
+            }
+        }
+
+        private void volumeRemoval_VolumeRemoval(object sender, EventArrivedEventArgs eventArrived)
+        {
+            try
+            {
+                if(this.ContentAvailable)
+                {
+                    var volumeChange = eventArrived.NewEvent;
+                    var driveName = volumeChange.Properties["DriveName"].Value.ToString();
+                    if (driveName == this.contentDrive)
+                    {
+                        logger.Info($"{SERVICE_NAME} - available content removed");
+                        this.ContentAvailable = false;
+                        this.ContentChangeEvent?.Invoke(this, null);
+                        this.contentDrive = this.contentFile = string.Empty;
+                    }
+                }
+                else
+                {
+                    logger.Warn($"{SERVICE_NAME} - removed device did not contain available content");
+                }   
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex, $"{SERVICE_NAME} An unhandled exception has occurred while receiving a volume change removal event");
+            }
+        }
+
+        /// <summary>
+        /// imports the content from the dvice
+        /// </summary>
+        private void ImportContent()
+        {
+            try
+            {
+                //prep
+                var extractPath = Path.GetTempPath() + "\\extract";
+                if (Directory.Exists(extractPath))
+                {
+                    Directory.Delete(extractPath, true);
+                }
+
+                if(File.Exists(contentFile))
+                {
+                    //extract archive
+                    ZipFile.ExtractToDirectory(contentFile, extractPath);
+                    var directory = Directory.GetFiles(extractPath);
+
+                    //products
+                    if (directory.Where(x => x.EndsWith("products.json")).Any())
+                    {
+                        var products = JsonConvert.DeserializeObject<List<ProductDTO>>(File.ReadAllText(extractPath + "\\products.json"));
+                        products.ImportProducts();
+                        //planogram
+                        if (directory.Where(x => x.EndsWith("planogram.json")).Any())
+                        {
+                            var planogram = JsonConvert.DeserializeObject<List<PlanogramSlotDTO>>(File.ReadAllText(extractPath + "\\planogram.json"));
+                            planogram.ImportPlanogram();
+                        }
+                        //product images
+                        if (directory.Where(x => x.EndsWith("productimages.json")).Any())
+                        {
+                            var productImages = JsonConvert.DeserializeObject<List<ProductImageDTO>>(File.ReadAllText(extractPath + "\\productimages.json"));
+                            productImages.ForEach(x => x.ProductCode = products.Where(y => y.Id == x.ProductId).Select(y => y.Code).FirstOrDefault());
+                            productImages.ImportProductImages(directory);
+                        }
+                        //promotions
+                        if (directory.Where(x => x.EndsWith("promotions.json")).Any())
+                        {
+                            var promos = JsonConvert.DeserializeObject<List<AdvertisementDTO>>(File.ReadAllText(extractPath + "\\advertisements.json"));
+                            promos.ImportPromotions();
+                            foreach (var missingPromoId in promos.PromosMissingDataFiles())
+                            {
+                                var dataFile = directory.Where(x => x.Contains(missingPromoId.ToString())).FirstOrDefault();
+                                if (!string.IsNullOrEmpty(dataFile))
+                                {
+                                    missingPromoId.ImportDataFile(File.ReadAllBytes(dataFile));
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex, $"{SERVICE_NAME} An uhandled exception has occurred while importing content archive from drive");
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Discover.Ui.Services
+{
+    /// <summary>
+    /// Lifecycle contract shared by background services.
+    /// </summary>
+    public interface iService
+    {
+        void Start();
+        void Stop();
+    }
+}

@@ -1,0 +1,73 @@
+using CreditHandler.Extensions.Swipe;
+using NLog;
+using System.Linq;
+using System.Text;
+
+namespace CreditHandler.Commands.Swipe
+{
+    public class GetSerialNumberCommand : DeviceService.Helpers.SerialCommand, DeviceService.Helpers.iSerialCommand
+    {
+        private static readonly Logger logger = LogManager.GetCurrentClassLogger();
+
+        public string SerialNumber { get; set; }
+
+        public string SwVersion { get; set; }
+
+        private bool responseMode;
+
+        public GetSerialNumberCommand()
+        {
+            timeout = 5000;
+
+            // Request Block Details - 47 Bytes
+            // Requests for Field 9C/USN (15 time, 4B) & Field 02 for software version
+            command = new byte[] { 0x02, 0x02, 0x03, 0x00, 0x00, 0x09, 0x01, 0x02, 0x00, 0x00, 0x00, 0x03, 0xdf, 0x02, 0x00, 0x03, 0xd6 };
+            SerialNumber = string.Empty;
+            SwVersion = string.Empty;
+        }
+
+        public override void SetResponse(byte[] response)
+        {
+            // A lone byte before the ACK has been seen is treated as the ACK or NAK, not as frame
+            // data.
+            if (!responseMode && response.Length == 1)
+            {
+                if (response[0] == 0x06)
+                {
+                    responseMode = true;
+                }
+                else
+                {
+                    logger.Error("Problem with GetSerialNumberCommand, transmission failed");
+                    Complete(false);
+                }
+                return;
+            }
+
+            if (this.response == null)
+            {
+                this.response = response;
+            }
+            else
+            {
+                this.response = this.response.Concat(response).ToArray();
+            }
+
+            // A 33-byte reply carries only the 16 ASCII bytes of the serial number, starting at
+            // offset 15.
+            if(this.response.Length == 33)
+            {
+                // Serial Number
+                SerialNumber = Encoding.ASCII.GetString(this.response.Skip(15).Take(16).ToArray());
+                Complete(true);
+            }
+            else if(this.response.Length > 33)
+            {
+                SerialNumber = Encoding.ASCII.GetString(this.response.Skip(15).Take(16).ToArray());
+                var swVersionLength = (int)this.response[33];
+                SwVersion = Encoding.ASCII.GetString(this.response.Skip(34).Take(swVersionLength).ToArray());
+                Complete(true);
+            }
+        }
+    }
+}

@@ -58,7 +58,7 @@ namespace AlertService
         {
             // Direct alerts pass String.Empty as the second argument, while event-driven alerts
             // below pass null, so stored rows from the two paths can differ in that column.
-            Kiosk.Database.MessageExtension.CreateNew(Kiosk.Database.MessageTypes.Alert, String.Empty, subject, body);
+            DatabaseService.MessageExtension.CreateNew(DatabaseService.MessageTypes.Alert, String.Empty, subject, body);
         }
         
         /// <summary>
@@ -116,22 +116,22 @@ namespace AlertService
         /// </summary>
         private void DeviceService_DeviceAlert(object sender, string e)
         {
-            Kiosk.Database.MessageExtension.CreateNew(Kiosk.Database.MessageTypes.Alert, null, "DeviceAlert", e);
+            DatabaseService.MessageExtension.CreateNew(DatabaseService.MessageTypes.Alert, null, "DeviceAlert", e);
         }
 
         private void CreditHandlerService_PendingOfflineTransactions(object sender, string e)
         {
-            Kiosk.Database.MessageExtension.CreateNew(Kiosk.Database.MessageTypes.Alert, null, "PendingOfflineTransactions", e);
+            DatabaseService.MessageExtension.CreateNew(DatabaseService.MessageTypes.Alert, null, "PendingOfflineTransactions", e);
         }
 
         private void CreditHandlerService_TransactionFailure(object sender, string e)
         {
-            Kiosk.Database.MessageExtension.CreateNew(Kiosk.Database.MessageTypes.Alert, null, "TransactionFailure", e);
+            DatabaseService.MessageExtension.CreateNew(DatabaseService.MessageTypes.Alert, null, "TransactionFailure", e);
         }
 
         private void CreditHandlerService_AuthorizationFailure(object sender, string e)
         {
-            Kiosk.Database.MessageExtension.CreateNew(Kiosk.Database.MessageTypes.Alert, null, "AuthorizationFailure", e);
+            DatabaseService.MessageExtension.CreateNew(DatabaseService.MessageTypes.Alert, null, "AuthorizationFailure", e);
         }
 
         /// <summary>
@@ -139,32 +139,32 @@ namespace AlertService
         /// </summary>
         private void SensorBoard_DoorOpened(object sender, EventArgs e)
         {
-            Kiosk.Database.MessageExtension.CreateNew(Kiosk.Database.MessageTypes.Alert, null, "DoorOpened", String.Empty);
+            DatabaseService.MessageExtension.CreateNew(DatabaseService.MessageTypes.Alert, null, "DoorOpened", String.Empty);
         }
 
         private void SensorBoard_DoorClosed(object sender, EventArgs e)
         {
-            Kiosk.Database.MessageExtension.CreateNew(Kiosk.Database.MessageTypes.Alert, null, "DoorClosed", String.Empty);
+            DatabaseService.MessageExtension.CreateNew(DatabaseService.MessageTypes.Alert, null, "DoorClosed", String.Empty);
         }
 
         private void BillValidator_Cheated(object sender, EventArgs e)
         {
-            Kiosk.Database.MessageExtension.CreateNew(Kiosk.Database.MessageTypes.Alert, null, "Cheated", String.Empty);
+            DatabaseService.MessageExtension.CreateNew(DatabaseService.MessageTypes.Alert, null, "Cheated", String.Empty);
         }
 
         private void BillValidator_CashBoxRemoved(object sender, EventArgs e)
         {
-            Kiosk.Database.MessageExtension.CreateNew(Kiosk.Database.MessageTypes.Alert, null, "CashBoxRemoved", String.Empty);
+            DatabaseService.MessageExtension.CreateNew(DatabaseService.MessageTypes.Alert, null, "CashBoxRemoved", String.Empty);
         }
 
         private void BillValidator_CashBoxAttached(object sender, EventArgs e)
         {
-            Kiosk.Database.MessageExtension.CreateNew(Kiosk.Database.MessageTypes.Alert, null, "CashBoxAttached", String.Empty);
+            DatabaseService.MessageExtension.CreateNew(DatabaseService.MessageTypes.Alert, null, "CashBoxAttached", String.Empty);
         }
 
         private void BillValidator_JammedBillDetected(object sender, EventArgs e)
         {
-            Kiosk.Database.MessageExtension.CreateNew(Kiosk.Database.MessageTypes.Alert, null, "JammedBillDetected", String.Empty);
+            DatabaseService.MessageExtension.CreateNew(DatabaseService.MessageTypes.Alert, null, "JammedBillDetected", String.Empty);
         }
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace AlertService
         /// </summary>
         private void TempMonService_TemperatureThresholdExceeded(object sender, string e)
         {
-            Kiosk.Database.MessageExtension.CreateNew(Kiosk.Database.MessageTypes.Alert, null, "TemperatureThreshold", e);
+            DatabaseService.MessageExtension.CreateNew(DatabaseService.MessageTypes.Alert, null, "TemperatureThreshold", e);
         }
 
         /// <summary>
@@ -181,7 +181,7 @@ namespace AlertService
         /// </summary>
         private void TempMonService_TemperatureLockoutTriggered(object sender, string e)
         {
-            Kiosk.Database.MessageExtension.CreateNew(Kiosk.Database.MessageTypes.Alert, null, "TemperatureLockout", e);
+            DatabaseService.MessageExtension.CreateNew(DatabaseService.MessageTypes.Alert, null, "TemperatureLockout", e);
         }
 
         /// <summary>
@@ -190,12 +190,12 @@ namespace AlertService
         /// </summary>
         private void SessionService_SessionActivityAlert(object sender, SessionService.ActivityAlert e)
         {
-            Kiosk.Database.MessageExtension.CreateNew(Kiosk.Database.MessageTypes.Alert, null, e.Subject, e.Body);
+            DatabaseService.MessageExtension.CreateNew(DatabaseService.MessageTypes.Alert, null, e.Subject, e.Body);
         }
 
         private void SessionService_SessionTimeout(object sender, EventArgs e)
         {
-            Kiosk.Database.MessageExtension.CreateNew(Kiosk.Database.MessageTypes.Alert, null, "SessionTimeout", String.Empty);
+            DatabaseService.MessageExtension.CreateNew(DatabaseService.MessageTypes.Alert, null, "SessionTimeout", String.Empty);
         }
     }
 }

@@ -1,4 +1,4 @@
-using Discover.Database;
+using DatabaseService;
 using System;
 using System.Collections.Generic;
 

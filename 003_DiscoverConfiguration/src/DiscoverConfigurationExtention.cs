@@ -1,4 +1,4 @@
-using Discover.Database;
+using DatabaseService;
 using Newtonsoft.Json;
 using NLog;
 using System;

@@ -1,4 +1,4 @@
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// Badge with a vend limit; the key is a generated identity.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// One accepted cash bill. CollectionDate and ProcessedDate stay null until those steps happen.

@@ -1,4 +1,4 @@
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// Binary payload keyed by a caller-supplied string id.

@@ -3,7 +3,7 @@ using System.Data.Entity;
 using System.IO;
 using System.Linq;
 
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// Re-implements InitializeDatabase through the interface, so calls made via

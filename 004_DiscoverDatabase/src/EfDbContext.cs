@@ -1,6 +1,6 @@
 using System.Data.Entity;
 
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// Entity Framework context for the kiosk's local database. Keys, identity columns and
@@ -89,8 +89,9 @@ namespace Discover.Database
                 .HasKey(x => x.Id)
                 .Property(x => x.Id).IsRequired().HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.Identity);
 
+            // One key holds a text in each language, so Key and Code together are the key.
             mb.Entity<Language>()
-                .HasKey(x => x.Key)
+                .HasKey(x => new { x.Key, x.Code })
                 .Property(x => x.Key).IsRequired();
 
             mb.Entity<Message>()

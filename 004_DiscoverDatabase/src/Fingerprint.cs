@@ -1,6 +1,6 @@
 using System;
 
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// Enrolled fingerprint, looked up by Identity or by AccountId.

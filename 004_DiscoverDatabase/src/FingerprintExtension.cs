@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// Fingerprint lookups that log errors and never throw.

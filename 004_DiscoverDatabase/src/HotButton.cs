@@ -1,4 +1,4 @@
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// Has no DbSet in EfDbContext, so it is not mapped to a table by that context.

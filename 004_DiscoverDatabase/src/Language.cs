@@ -1,7 +1,7 @@
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
-    /// Text entry keyed by Key, which must be unique.
+    /// Text entry keyed by Key and Code, one row per language.
     /// </summary>
     public class Language
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// Queued outgoing message. MessageType holds a MessageTypes value stored as an int.

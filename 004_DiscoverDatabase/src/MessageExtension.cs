@@ -2,7 +2,7 @@ using NLog;
 using System;
 using System.ComponentModel.DataAnnotations;
 
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// Queues outgoing messages after validating the recipient and subject.

@@ -2,7 +2,7 @@ using NLog;
 using System;
 using System.Linq;
 
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// Works out how many units a planogram slot needs since its last fill.
@@ -21,7 +21,7 @@ namespace Discover.Database
 
             try
             {
-                using (Discover.Database.EfDbContext db = new EfDbContext())
+                using (DatabaseService.EfDbContext db = new EfDbContext())
                 {
                     // A null slot returns the default status: not out of stock, fill value 0 or 1,
                     // and no product.

@@ -1,4 +1,4 @@
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// Result of CheckInventory for one planogram slot.

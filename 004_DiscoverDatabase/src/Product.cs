@@ -1,4 +1,4 @@
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// Product catalog row, matched to planogram slots by Code.

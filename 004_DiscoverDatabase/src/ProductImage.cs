@@ -1,6 +1,6 @@
 using System;
 
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// Image for a product. Its bytes live in the DataFile row that DataFileId names.

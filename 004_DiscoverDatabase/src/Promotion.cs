@@ -1,6 +1,6 @@
 using System;
 
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// Screen promotion whose media is in a required DataFile.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// Stored-value top-up. ProcessedDate stays null until it is handled.

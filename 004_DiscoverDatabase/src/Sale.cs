@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// Completed sale whose items are deleted along with it.

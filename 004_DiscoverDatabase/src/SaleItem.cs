@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using System.Xml.Serialization;
 
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// One sale line, carrying a copy of its product's price and taxes.

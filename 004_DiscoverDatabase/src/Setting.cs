@@ -1,6 +1,6 @@
 using System;
 
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// Named configuration value keyed by Name.

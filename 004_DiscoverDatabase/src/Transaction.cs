@@ -1,6 +1,6 @@
 using System;
 
-namespace Discover.Database
+namespace DatabaseService
 {
     /// <summary>
     /// Log of a payment or reload attempt, including retry count and offline state.

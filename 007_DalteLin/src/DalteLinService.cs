@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 using System.Net;
 using System.ServiceModel.Channels;
 using AlertService;
-using Kiosk.Database;
+using DatabaseService;
 
 namespace DalteLin
 {
@@ -91,7 +91,7 @@ namespace DalteLin
             // customer and sent in the confirmation.
             var registrationUrl = string.IsNullOrEmpty(ELBENEXConfig.CardRegistrationWebsite) ? "https://cards.example" : ELBENEXConfig.CardRegistrationWebsite;
             var offlineRegistrationMessage = "Thank you for registering." + System.Environment.NewLine + "Please login to " + registrationUrl + " to complete your new account.";
-            Kiosk.Database.MessageTypes kMessageType = Kiosk.Database.MessageTypes.None;
+            DatabaseService.MessageTypes kMessageType = DatabaseService.MessageTypes.None;
                 try
                 {
                     if (ELBENEXConfig != null)
@@ -105,13 +105,13 @@ namespace DalteLin
                             {
 
                                 message = "Card #: ***************" + cardLast4 + ", Email Address: " + reg.EmailAddress;
-                                kMessageType = Kiosk.Database.MessageTypes.Email;
+                                kMessageType = DatabaseService.MessageTypes.Email;
                                 communicationIdentification = reg.EmailAddress;
                             }
                             else if (!string.IsNullOrEmpty(reg.MobileNumber))
                             {
                                 message = "Card #: ***************" + cardLast4 + ", Mobile #: " + reg.MobileNumber;
-                                kMessageType = Kiosk.Database.MessageTypes.SMS;
+                                kMessageType = DatabaseService.MessageTypes.SMS;
                                 communicationIdentification = reg.MobileNumber;
                             }
                             else
@@ -152,7 +152,7 @@ namespace DalteLin
                                     RegistrationSubmitted?.Invoke(this, new CardRegistrationResult() { RegistrationResult = RegistrationResult.Success, Message = offlineRegistrationMessage });
                                     alertService.CreateNewAlert("NewCardRegistrationSuccess", message);
                                     //--send the message
-                                    Kiosk.Database.MessageExtension.CreateNew(kMessageType, communicationIdentification, "ELBENEX New Card Registration", offlineRegistrationMessage);
+                                    DatabaseService.MessageExtension.CreateNew(kMessageType, communicationIdentification, "ELBENEX New Card Registration", offlineRegistrationMessage);
                                 }
                                 else
                                 {

@@ -3,7 +3,7 @@ namespace SessionService
     using CreditHandler;
     using DeviceService;
     using DeviceService.Devices;
-    using Kiosk.Database;
+    using DatabaseService;
     using ShoppingCartService;
     using System;
     using System.Linq;

@@ -2,7 +2,7 @@ namespace SessionService
 {
     using DeviceService;
     using DeviceService.Devices;
-    using Kiosk.Database;
+    using DatabaseService;
     using NLog;
     using System;
     using System.Timers;

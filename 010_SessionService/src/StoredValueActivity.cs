@@ -3,7 +3,7 @@ using CreditHandler.Helpers;
 using DeviceService;
 using DeviceService.Devices;
 using FingerprintService;
-using Kiosk.Database;
+using DatabaseService;
 using NLog;
 using System;
 

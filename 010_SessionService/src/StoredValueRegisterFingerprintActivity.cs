@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using NLog;
-using Kiosk.Database;
+using DatabaseService;
 using CreditHandler;
 using DeviceService.Devices;
 

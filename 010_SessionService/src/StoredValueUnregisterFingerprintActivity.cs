@@ -3,7 +3,7 @@ using System.Linq;
 using CreditHandler;
 using DeviceService.Devices;
 using NLog;
-using Kiosk.Database;
+using DatabaseService;
 
 namespace SessionService
 {

@@ -1,4 +1,4 @@
-using Kiosk.Database;
+using DatabaseService;
 
 namespace SessionService
 {

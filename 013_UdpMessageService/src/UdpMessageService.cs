@@ -32,10 +32,10 @@ namespace UdpMessageService {
             // binding and sending.
             udpPort           = configurationService.GetValue(SettingNames.UDPMESSAGE_PORT, 5001);
 
-            // Setup our client bound to any local address on our port
+            // Setup our client bound to any local address on our port, shared with a listener on
+            // the same machine; the exception of a failed bind escapes Start.
             MessageClient = new UdpClient();
-            // Binding to the send port on all interfaces fails if another socket already holds it,
-            // and the exception escapes Start.
+            MessageClient.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             MessageClient.Client.Bind(new IPEndPoint(IPAddress.Any, udpPort));
         }
 

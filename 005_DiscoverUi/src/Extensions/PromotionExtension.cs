@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Discover.Database;
+using DatabaseService;
 using MiddlewareService;
 
 namespace Discover.Ui.Extensions {

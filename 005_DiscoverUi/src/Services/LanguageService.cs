@@ -1,10 +1,20 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
-using Discover.Database;
+using DatabaseService;
+using Discover.Ui.Services;
 
-namespace Discover.Ui.Services {
+namespace LanguageService {
+    /// <summary>
+    /// The languages the language switch steps through, in order; a name is the Code of its rows.
+    /// </summary>
+    public enum Iso639languages { en, fr, es }
+
     public interface iLanguageService : iService {
         string GetValue(string keyName);
+        string GetValueToUpper(string keyName);
+        void ChangeLanguage();
+        Iso639languages SelectedLanguage { get; }
     }
 
     /// <summary>
@@ -12,13 +22,15 @@ namespace Discover.Ui.Services {
     /// Start, and Stop empties the list.
     /// </summary>
     public class LanguageService : iLanguageService {
-        private List<Database.Language> properties;
+        private List<DatabaseService.Language> properties;
         private string selectedLanguage;
 
-        public LanguageService(string iso639lang = "en-us") {
+        public LanguageService(string iso639lang = "en") {
             selectedLanguage = iso639lang;
-            properties = new List<Database.Language>();
+            properties = new List<DatabaseService.Language>();
         }
+
+        public Iso639languages SelectedLanguage => Enum.TryParse(selectedLanguage, true, out Iso639languages language) ? language : Iso639languages.en;
 
         public void Start() {
             InitList();
@@ -35,6 +47,16 @@ namespace Discover.Ui.Services {
         }
 
         /// <summary>
+        /// Switches to the next language of Iso639languages, after the last back to the first,
+        /// and loads its texts.
+        /// </summary>
+        public void ChangeLanguage() {
+            var languages = (Iso639languages[])Enum.GetValues(typeof(Iso639languages));
+            selectedLanguage = languages[((int)SelectedLanguage + 1) % languages.Length].ToString();
+            InitList();
+        }
+
+        /// <summary>
         /// Returns the text upper-cased. Returns null for an empty key, an unknown key, or before
         /// Start. With duplicate keys, the first row wins.
         /// </summary>
@@ -47,6 +69,10 @@ namespace Discover.Ui.Services {
             }
 
             return null;
+        }
+
+        public string GetValueToUpper(string keyName) {
+            return GetValue(keyName);
         }
     }
 }

@@ -1,0 +1,38 @@
+using System.Windows;
+using ConfigurationService;
+using LanguageService;
+using UdpMessageService;
+
+namespace Discover.Ui
+{
+    /// <summary>
+    /// The kiosk's start: creates the services, starts them, and opens View/MainWindow.xaml. The
+    /// screens reach the services through these properties (ViewModelLocator.SubscribeServices).
+    /// </summary>
+    public partial class App : Application
+    {
+        public iConfigurationService ConfigurationService { get; private set; }
+        public iLanguageService LanguageService { get; private set; }
+        public iUdpMessageService UdpMessageService { get; private set; }
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            ConfigurationService = new ConfigurationService.ConfigurationService();
+
+            LanguageService = new LanguageService.LanguageService();
+            LanguageService.Start();
+
+            UdpMessageService = new UdpMessageService.UdpMessageService(ConfigurationService);
+            UdpMessageService.Start();
+
+            base.OnStartup(e);
+        }
+
+        protected override void OnExit(ExitEventArgs e)
+        {
+            UdpMessageService?.Stop();
+            LanguageService?.Stop();
+            base.OnExit(e);
+        }
+    }
+}

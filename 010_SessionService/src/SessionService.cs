@@ -69,7 +69,7 @@ namespace SessionService
         {
             // Read on every Start, so configuration changes take effect on restart. With defaults,
             // 120 seconds of session and 180 of idle time.
-            sessionTimeout = configurationService.GetValue(SettingNames.SESSIONTIMEOUT, 120);
+            sessionTimeout = configurationService.GetValue(ConfigurationService.SettingNames.SESSIONTIMEOUT, 120);
             sessionIdleTimeout = configurationService.GetValue("ScreenSaverTimeout", 180);
             logger.Info($"SessionService Start - Timeout: {sessionTimeout} IdleTimeout: {sessionIdleTimeout} - Starting clock");
 

@@ -23,6 +23,8 @@ namespace DeviceService.Devices
 
         const string deviceName = "WebCamera";
 
+        public event EventHandler<System.Drawing.Bitmap> FrameChanged;
+
         /// <summary>
         /// Instantiate a Webcamera 
         /// </summary>
@@ -55,6 +57,7 @@ namespace DeviceService.Devices
                        kioskCamera.VidFormat = VideoFormat.mp4;
                        kioskCamera.PictureFormat = ImageFormat.Jpeg;
                        kioskCamera.ImageDirectory = snapshotPath;
+                       kioskCamera.FrameChanged += (sender, frame) => FrameChanged?.Invoke(this, frame);
                    }
                    else
                    {

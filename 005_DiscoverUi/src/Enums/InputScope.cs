@@ -1,0 +1,10 @@
+namespace Discover.Ui.Enums
+{
+    /// <summary>
+    /// Keyboard layouts by name; KeyboardViewModel opens the letter layout for "Default".
+    /// </summary>
+    public enum InputScope
+    {
+        Default
+    }
+}

@@ -22,7 +22,7 @@ namespace SessionService
         /// T should be an interface an added activity implements; by default focus moves to it and
         /// timers reset.
         /// </summary>
-        T GetActivity<T>(bool switchFocus = true) where T : iSessionActivity;
+        T GetActivity<T>(bool showViewOnLoad = true) where T : iSessionActivity;
         void ResetActivities();
         void ResetSessionTimer();
         int CurrentSessionCounter { get; }

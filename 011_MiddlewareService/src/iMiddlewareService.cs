@@ -19,6 +19,11 @@ namespace MiddlewareService
 		/// </summary>
 		event EventHandler AdvertisementUpdate;
 
+		/// <summary>
+		/// Event to notify subscribers that the cart's price promotions were updated
+		/// </summary>
+		event EventHandler PromotionUpdate;
+
         /// <summary>
         /// Event to notify subscribers that the reboot command was issued by the middleware server
         /// </summary>

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
 using ConfigurationService;
 using NLog;
 using DatabaseService;
@@ -54,6 +57,24 @@ namespace ShoppingCartService
 
             // Null when copying failed, so callers must check before saving the sale item.
             return saleItem;
+        }
+
+        /// <summary>
+        /// Sale lines of a list of cart items, one per item; promotion lines are the cart
+        /// service's own (iShoppingCartService.ToSaleItems).
+        /// </summary>
+        public static List<SaleItem> ToSaleItems(this List<ShoppingCartItem> shoppingCartItems)
+        {
+            return shoppingCartItems.Select(x => x.ToSaleItem()).ToList();
+        }
+
+        /// <summary>
+        /// Totals of a list of cart items, computed as the cart service computes its own cart,
+        /// without promotions.
+        /// </summary>
+        public static ShoppingCartTotal GetShoppingCartTotal(this List<ShoppingCartItem> shoppingCartItems, iConfigurationService configurationService)
+        {
+            return new ShoppingCartService(configurationService, null, null) { ShoppingCart = new ObservableCollection<ShoppingCartItem>(shoppingCartItems) }.GetShoppingCartTotal();
         }
     }
 }

@@ -598,7 +598,7 @@ namespace ShoppingCartService
                             total.Total += total.TieredFee;
                         }
                     }
-                    else if (tieredPricingFee > 0 && tieredPricing == ConfigurationService.tieredPricingTypes.Credit && !creditHandlerService.Client.DeviceDriven())
+                    else if (tieredPricingFee > 0 && tieredPricing == ConfigurationService.tieredPricingTypes.Credit && creditHandlerService?.Client.DeviceDriven() != true)
                     {
                         if (tieredPricingType == ConfigurationService.tieredPricingFeeTypes.Flat)
                         {

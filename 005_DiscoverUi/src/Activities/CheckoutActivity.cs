@@ -383,7 +383,7 @@ namespace Discover.Ui.Activities
             sessionService.ActivityDetected(this, "Checkout");
 
             // Assemble the transaction
-            Transaction.Sale = new Sale { TransactionDate = DateTime.Now, SaleItems = shoppingCartService.GetShoppingCart().ToSaleItems(),
+            Transaction.Sale = new Sale { TransactionDate = DateTime.Now, SaleItems = shoppingCartService.ToSaleItems(),
                 PaymentTypeId = String.IsNullOrEmpty(Transaction.GetStoredValueCardNumber()) ? PaymentTypes.CREDIT : PaymentTypes.STOREDVALUE
             };
             // Tiered pricing is applied after the sale items are set, because it works on the

@@ -24,9 +24,10 @@ namespace Discover.Ui.Activities
         void BarcodeScanner_BarcodeScanned(object sender, string barcode);
 
         /// <summary>
-        /// The reload flag defaults to false, so plain calls do an ordinary lookup.
+        /// The goHome flag (a reload in the implementation) defaults to false, so plain calls do an
+        /// ordinary lookup.
         /// </summary>
-        void GetInfo(bool reload = false);
+        void GetInfo(bool goHome = false);
         void SetOffline();
     }
 }

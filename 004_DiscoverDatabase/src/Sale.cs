@@ -1,3 +1,5 @@
+// Callers name the enum PaymentTypes as well.
+global using PaymentTypes = DatabaseService.PaymentType;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -54,6 +56,9 @@ namespace DatabaseService
         STORED_VALUE = 1,
         CREDIT_CARD = 2,
         CASH = 3,
-        BADGE = 4
+        BADGE = 4,
+        // Spellings of the payment clients and the UI for the same types.
+        STOREDVALUE = STORED_VALUE, CREDIT = CREDIT_CARD, CREDITCARD = CREDIT_CARD, Credit_Card = CREDIT_CARD, Card = CREDIT_CARD,
+        Cash_Notes = CASH, BADGENUMBER = BADGE, GIFTBADGE = BADGE, OTHER = UNKNOWN
     }
 }

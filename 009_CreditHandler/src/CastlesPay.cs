@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using CreditHandler.Commands.CoreMobile;
 using NLog;
 using DatabaseService;
 using Newtonsoft.Json;

@@ -1,21 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DeviceService.Devices;
-using DeviceService.Devices.eSuds;
-using DeviceService.Devices.eSuds.Coinmach;
-using DeviceService.Devices.eSuds.ContinentalGirbau;
-using DeviceService.Devices.eSuds.Crane;
-using DeviceService.Devices.eSuds.InComm;
-using DeviceService.Devices.eSuds.ISSC;
-using DeviceService.Devices.eSuds.Laundromax;
-using DeviceService.Devices.eSuds.Malvern;
-using DeviceService.Devices.eSuds.Mars;
-using DeviceService.Devices.eSuds.Mosaic;
-using DeviceService.Devices.eSuds.Multidrop;
-using DeviceService.Devices.eSuds.Raita;
-using DeviceService.Devices.eSuds.Unitec;
-using DeviceService.Devices.eSuds.VendiPro;
-using DeviceService.Devices.eSuds.Xrs;
 // ReSharper disable InconsistentNaming
 // ReSharper disable IdentifierTypo
 
@@ -32,12 +17,34 @@ namespace CreditHandler
         OPENAUTH = 3,
         CLOSEBATCH = 4,
         SUCCESS = 5,
-        FAILURE = 6
+        FAILURE = 6,
+        // Spellings of the session and UI code for the same states.
+        APPROVED = SUCCESS, CONFIRM = SUCCESS, StatusSuccess = SUCCESS, OfflineBalanceSucceeded = SUCCESS,
+        RESPONSE_NEGATIVE = FAILURE, StatusError = FAILURE, OfflineBalanceFailed = FAILURE
+    }
+
+    /// <summary>
+    /// What a transaction asks of the client; stored by name in the Transactions table.
+    /// </summary>
+    public enum TransactionType
+    {
+        AUTH_PURCHASE,
+        BALANCE_INQUIRY,
+        RELOAD,
+        REVERSAL,
+        REDEEM_PROMO_CODE,
+        REGISTER_TOKEN,
+        UNREGISTER_TOKEN,
+        CLOSEBATCH,
+        // Spellings of the session and UI code for the same requests.
+        ENTRY_REQUEST = AUTH_PURCHASE, GetInfo = BALANCE_INQUIRY, STORED_VALUE_REPLENISHMENT = RELOAD, REVERSE = REVERSAL,
+        RegisterFingerprint = REGISTER_TOKEN, UnregisterFingerprint = UNREGISTER_TOKEN
     }
 
     public enum TranType
     {
         VEND_MONEY = 4,
+        SALE = VEND_MONEY,
         RELOAD = 7,
         INQUIRY = 12
     }
@@ -73,7 +80,15 @@ namespace CreditHandler
         RES_RESTRICTED_PAYMENT_METHOD,
         RES_CVV_MISMATCH,
         RES_AVS_MISMATCH,
-        RES_CVV_AND_AVS_MISMATCH
+        RES_CVV_AND_AVS_MISMATCH,
+        RES_FAILED_R8,
+        RES_SUCCESS = RES_OK,
+        RES_APPROVED_PERFORMED = RES_APPROVED
+    }
+
+    public enum ELBENEXActionCodeType
+    {
+        ACTION_1_TRUE = 1
     }
 
     public enum CardEntryType
@@ -105,7 +120,11 @@ namespace CreditHandler
         /// long.
         /// </summary>
         BARCODE = 4,         // server life cycle barcode OR device barcode with no type and 24-97 characters long
-        BADGE = 5
+        BADGE = 5,
+        // Spellings of the session and UI code for the same methods.
+        MAGSTRIPE_READER = CARD, Swipe = CARD, Manual = CARD,
+        Token = TOKEN, Biometrics = TOKEN,
+        Barcode = BARCODE, Barcode128 = BARCODE
     }
 
     public enum AccountType

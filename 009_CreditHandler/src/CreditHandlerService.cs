@@ -555,6 +555,8 @@ namespace CreditHandler
         /// </summary>
         public bool HasFingerprint() => Client.HasFingerprint();
 
+        public bool HasNFC() => Client.HasNFC();
+
         public void GetCardDataType(CardData cardData)
         {
             Client.GetCardDataType(cardData);

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using DatabaseService;
 using DeviceService.Devices;
 using NLog;
-using static CreditHandler.ELBENEXTransactionAttribute;
 using ConfigurationService;
 using System.Net;
 using System.Text;

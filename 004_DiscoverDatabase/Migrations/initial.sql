@@ -27,7 +27,26 @@ CREATE TABLE IF NOT EXISTS Bills (
 
 CREATE TABLE IF NOT EXISTS DataFiles (
     Id nvarchar PRIMARY KEY NOT NULL,
-    Data blob
+    Data blob,
+    Created datetime NOT NULL,
+    LastAccessed datetime NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS Displayograms (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    Days nvarchar,
+    "Default" bit NOT NULL DEFAULT 0,
+    StartTime datetime NOT NULL,
+    EndTime datetime NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS DisplayogramSelections (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    DisplayogramId INTEGER NOT NULL REFERENCES Displayograms (Id) ON DELETE CASCADE,
+    "Row" INTEGER NOT NULL DEFAULT 0,
+    Position INTEGER NOT NULL DEFAULT 0,
+    ProductCode nvarchar,
+    AlternateName nvarchar
 );
 
 CREATE TABLE IF NOT EXISTS Fingerprints (
@@ -52,9 +71,11 @@ CREATE TABLE IF NOT EXISTS Messages (
     Id INTEGER PRIMARY KEY AUTOINCREMENT,
     MessageTime datetime NOT NULL,
     MessageType INTEGER NOT NULL DEFAULT 0,
-    Receipient nvarchar,
+    Recipient nvarchar,
     Subject nvarchar,
     Body nvarchar,
+    Sale nvarchar,
+    Attachments nvarchar,
     ProcessedDate datetime
 );
 
@@ -99,9 +120,9 @@ CREATE TABLE IF NOT EXISTS ProductImages (
     LastUpdated datetime NOT NULL
 );
 
-CREATE TABLE IF NOT EXISTS Promotions (
+CREATE TABLE IF NOT EXISTS Advertisements (
     Id INTEGER PRIMARY KEY NOT NULL,
-    PromotionType INTEGER NOT NULL DEFAULT 0,
+    AdvertisementType INTEGER NOT NULL DEFAULT 0,
     Title nvarchar,
     Description nvarchar,
     StartDate datetime,
@@ -112,7 +133,7 @@ CREATE TABLE IF NOT EXISTS Promotions (
     ShowTitle bit NOT NULL DEFAULT 0,
     LastUpdatedUtc datetime NOT NULL,
     NumberOfViews INTEGER NOT NULL DEFAULT 0,
-    DataFileGuid nvarchar NOT NULL REFERENCES DataFiles (Id),
+    DataFileGuid nvarchar REFERENCES DataFiles (Id),
     ProductId INTEGER
 );
 

@@ -1,3 +1,5 @@
+using System;
+
 namespace DatabaseService
 {
     /// <summary>
@@ -6,10 +8,14 @@ namespace DatabaseService
     public class DataFile
     {
         /// <summary>
-        /// Referenced by ProductImage.DataFileId and Promotion.DataFileGuid.
+        /// Referenced by ProductImage.DataFileId and Advertisement.DataFileGuid.
         /// </summary>
         public string Id { get; set; }
 
         public byte[] Data { get; set; }
+
+        public DateTime Created { get; set; }
+
+        public DateTime LastAccessed { get; set; }
     }
 }

@@ -49,7 +49,11 @@ namespace DatabaseService
 
         public DbSet<ProductImage> ProductImages { get; set; }
 
-        public DbSet<Promotion> Promotions { get; set; }
+        public DbSet<Advertisement> Advertisements { get; set; }
+
+        public DbSet<Displayogram> Displayograms { get; set; }
+
+        public DbSet<DisplayogramSelection> DisplayogramSelections { get; set; }
 
         public DbSet<Reload> Reloads { get; set; }
 
@@ -62,7 +66,7 @@ namespace DatabaseService
         public DbSet<Transaction> Transactions { get; set; }
 
         /// <summary>
-        /// Most tables get a database-generated identity key. DataFile, Language, Promotion and
+        /// Most tables get a database-generated identity key. DataFile, Language, Advertisement and
         /// Setting do not, so callers must supply those keys before saving.
         /// </summary>
         protected override void OnModelCreating(DbModelBuilder mb)
@@ -117,18 +121,33 @@ namespace DatabaseService
                 .WithMany()
                 .HasForeignKey(f => f.DataFileId);
 
-            // The Promotion Id is required but not marked as an identity column, so callers assign
-            // it.
-            mb.Entity<Promotion>()
+            // The Advertisement Id is required but not marked as an identity column, so callers
+            // assign it.
+            mb.Entity<Advertisement>()
                 .HasKey(x => x.Id)
                 .Property(x => x.Id).IsRequired();
 
-            // The foreign key to DataFile is the string DataFileGuid. It must match a DataFile.Id
-            // for the promotion to save.
-            mb.Entity<Promotion>()
-                .HasRequired(x => x.DataFile)
+            // The foreign key to DataFile is the string DataFileGuid. The file may come later
+            // (the middleware saves the advert first), so the DataFile is optional.
+            mb.Entity<Advertisement>()
+                .HasOptional(x => x.DataFile)
                 .WithMany()
                 .HasForeignKey(f => f.DataFileGuid);
+
+            mb.Entity<Displayogram>()
+                .HasKey(x => x.Id)
+                .Property(x => x.Id).IsRequired().HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.Identity);
+
+            // Deleting a Displayogram also deletes its selections.
+            mb.Entity<Displayogram>()
+                .HasMany(x => x.Selections)
+                .WithRequired()
+                .HasForeignKey(x => x.DisplayogramId)
+                .WillCascadeOnDelete();
+
+            mb.Entity<DisplayogramSelection>()
+                .HasKey(x => x.Id)
+                .Property(x => x.Id).IsRequired().HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.Identity);
 
             mb.Entity<Reload>()
                 .HasKey(x => x.Id)

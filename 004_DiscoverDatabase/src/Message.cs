@@ -13,11 +13,21 @@ namespace DatabaseService
 
         public int MessageType { get; set; }
 
-        public string Receipient { get; set; }
+        public string Recipient { get; set; }
 
         public string Subject { get; set; }
 
         public string Body { get; set; }
+
+        /// <summary>
+        /// The sale as SaleDTO JSON, or null.
+        /// </summary>
+        public string Sale { get; set; }
+
+        /// <summary>
+        /// Comma-separated DataFile ids, or null.
+        /// </summary>
+        public string Attachments { get; set; }
 
         /// <summary>
         /// Null until the message has been handled.
@@ -42,6 +52,23 @@ namespace DatabaseService
 
         RECEIPTEMAIL = 6,
 
-        RECEIPTSMS = 7
+        RECEIPTSMS = 7,
+
+        None = 0,
+
+        Alert = ALERT,
+
+        Email = EMAIL,
+
+        // The middleware posts Email, Customer and Vend as messages: the operator's alerts and
+        // the customers' texts.
+        Vend = ALERT,
+
+        Customer = SMS,
+
+        // Posted as events, with their sale and attachments.
+        Event = 8,
+
+        SITESESSION_INFO = Event
     }
 }

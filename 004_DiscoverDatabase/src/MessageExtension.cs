@@ -69,7 +69,7 @@ namespace DatabaseService
                                         {
                                             MessageType = (int)messageType,
                                             MessageTime = DateTime.UtcNow,
-                                            Receipient = receipient,
+                                            Recipient = receipient,
                                             Subject = subject,
                                             Body = body
                                         });
@@ -107,7 +107,7 @@ namespace DatabaseService
                                         {
                                             MessageType = (int)messageType,
                                             MessageTime = DateTime.UtcNow,
-                                            Receipient = receipient,
+                                            Recipient = receipient,
                                             Subject = subject,
                                             Body = body
                                         });

@@ -34,6 +34,7 @@ namespace DatabaseService
         Thumbnail = 10,
         NutritionalPortrait = 3,
         NutritionalLandscape = 1,
-        ThreeDModelObjects = 13
+        ThreeDModelObjects = 13,
+        Unknown = -1
     }
 }

@@ -3,16 +3,16 @@ using System;
 namespace DatabaseService
 {
     /// <summary>
-    /// Screen promotion whose media is in a required DataFile.
+    /// Screen advertisement whose media is in a DataFile.
     /// </summary>
-    public class Promotion
+    public class Advertisement
     {
         public int Id { get; set; }
 
         /// <summary>
         /// Stored as its enum number.
         /// </summary>
-        public PromotionTypes PromotionType { get; set; }
+        public AdvertisementTypes AdvertisementType { get; set; }
 
         public string Title { get; set; }
 
@@ -48,9 +48,9 @@ namespace DatabaseService
     }
 
     /// <summary>
-    /// The numbers are persisted through Promotion.PromotionType.
+    /// The numbers are persisted through Advertisement.AdvertisementType.
     /// </summary>
-    public enum PromotionTypes
+    public enum AdvertisementTypes
     {
         MenuBarImage = 1,
 
@@ -66,6 +66,17 @@ namespace DatabaseService
 
         SplitScreenVideoSmall = 7,
 
-        SplitScreenVideoLarge = 8
+        SplitScreenVideoLarge = 8,
+
+        // The screens' names for the placements above.
+        Marquee = MarqueeImage,
+
+        Promotion = CarouselImage,
+
+        PROMOTION = CarouselImage,
+
+        VIDEO_PRODUCT = CarouselVideo,
+
+        RETAILER = Screensaver
     }
 }

@@ -11,6 +11,7 @@ using NLog;
 using ConfigurationService;
 using System.Net;
 using System.Text;
+using CreditHandler.Commands.GlobalConnectCastles;
 
 namespace CreditHandler
 {

@@ -18,6 +18,19 @@ namespace CreditHandler.Commands.GlobalConnectCastles
         ERROR = 9,
     }
 
+    /// <summary>
+    /// Frame bytes: STX and ETX around every frame; the command byte after STX is an ASCII code,
+    /// as '6' (serial number) and '7' (reset) are.
+    /// </summary>
+    public enum GCCastlesCommandByte : byte
+    {
+        STX = 0x02,
+        ETX = 0x03,
+        SALE = 0x31,
+        GET = 0x32,
+        SET = 0x33,
+    }
+
     public enum GCCastlesDeclineReason
     {
         INSUFFICIENT_FUNDS = 1,

@@ -439,7 +439,7 @@ namespace CreditHandler
                     transaction.TransactionId = purchaseResponse.id.ToString();
                     transaction.TransactionMethod = TransactionMethod.BADGE;
                     transaction.BadgeNum = purchaseResponse.accountToken;
-                    transaction.Sale.PaymentTypeId = DatabaseService.PaymentTypes.GIFTBADGE;
+                    transaction.Sale.PaymentTypeId = PaymentTypes.GIFTBADGE;
 
                     transaction.StoredValueInfo = new AccountInfo()
                     {

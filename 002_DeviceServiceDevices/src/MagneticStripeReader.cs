@@ -63,6 +63,9 @@ namespace DeviceService.Devices
                         ((IngenicoUC285)magneticStripeReader).CardSwipeText = String.Format(languageService.GetValue("INGENICO_SWIPE_STOREDVALUE"), text);
                         ((IngenicoUC285)magneticStripeReader).CheckoutText = languageService.GetValue("INGENICO_CHECKOUT");
                         break;
+                    case magneticStripeReaderTypes.SecureMoir:
+                        magneticStripeReader = new SecureMoir();
+                        break;
                     case magneticStripeReaderTypes.MOCK:
                         magneticStripeReader = new MockMagneticStripeReader();
                         break;

@@ -2,7 +2,7 @@ using System;
 
 namespace DeviceService.Devices
 {
-    public class MockMagneticStripeReader : DeviceAbstract, iMagneticStripeReader
+    public class MockMagneticStripeReader : MockCardReader, iMagneticStripeReader
     {
         public event EventHandler<CardData> CardRead;
         public event EventHandler<CardReadErrorTypes> CardReadError;

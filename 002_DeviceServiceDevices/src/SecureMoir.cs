@@ -9,13 +9,14 @@ namespace DeviceService.Devices
 {
     public class SecureMoir : iMagneticStripeReader, iDevice
     {
-        public event EventHandler<CardData> MagstripeScanned;
+        public event EventHandler<CardData> CardRead;
+        public event EventHandler<CardReadErrorTypes> CardReadError;
         /// <summary>
         /// With no subscribers, nothing is raised and the card data is dropped.
         /// </summary>
         protected virtual void OnMagstripeScanned(CardData cardData)
         {
-            MagstripeScanned?.Invoke(this, cardData);
+            CardRead?.Invoke(this, cardData);
         }
 
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
@@ -321,6 +322,7 @@ namespace DeviceService.Devices
                 else
                 {
                     logger.Error("An error occurred reading CardData from SecureMOIR");
+                    CardReadError?.Invoke(this, CardReadErrorTypes.CARD_READ_ERROR);
                 }
             }
             // Re-arms the asynchronous read. Every report that reaches this point, matching or
@@ -378,6 +380,11 @@ namespace DeviceService.Devices
         public string GetSerialNumber()
         {
             return string.Empty;
+        }
+
+        public string GetMfgSerialNumber()
+        {
+            return serialNumber;
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ namespace DeviceService.Devices
     /// <summary>
     /// Card results arrive only through the events; the getters identify the hardware.
     /// </summary>
-    public interface iMagneticStripeReader : iDevice
+    public interface iCardReader : iDevice
     {
         event EventHandler<CardData> CardRead;
         event EventHandler<CardReadErrorTypes> CardReadError;
@@ -13,5 +13,14 @@ namespace DeviceService.Devices
         string GetSerialNumber();
         string GetMfgSerialNumber();
         string GetManufacturer();
+    }
+
+    /// <summary>
+    /// The swipe reader under its older name, whose callers listen for MagstripeScanned: the same
+    /// event as CardRead.
+    /// </summary>
+    public interface iMagneticStripeReader : iCardReader
+    {
+        event EventHandler<CardData> MagstripeScanned { add { CardRead += value; } remove { CardRead -= value; } }
     }
 }

@@ -1,0 +1,77 @@
+// Stand-ins for devices that can't be had, built into Backend because they implement its device
+// interfaces: the Nayax card terminal, the AE281U5M bill validator (Devices.BillValidatorReader) and the
+// VE1015234 sensor board (Devices.SensorBoard).
+using System;
+using System.Collections.Generic;
+
+namespace DeviceService.Devices
+{
+    /// <summary>
+    /// A sale session waits for a card: PresentCard begins it and ends the sale, approved or not.
+    /// </summary>
+    public class NayaxTerminal : DeviceAbstract, iNayaxTerminal
+    {
+        public event EventHandler SessionBegin;
+        public event EventHandler<bool> SaleTransactionCompleted;
+        public decimal? SessionAmount { get; private set; }
+
+        public void SaleSession(decimal amount) { SessionAmount = amount; }
+
+        public void CancelSession() { SessionAmount = null; }
+
+        public void PresentCard(bool approved)
+        {
+            if (SessionAmount == null) return;
+            SessionBegin?.Invoke(this, EventArgs.Empty);
+            SessionAmount = null;
+            SaleTransactionCompleted?.Invoke(this, approved);
+        }
+    }
+
+    /// <summary>
+    /// Takes a bill only while acceptance is enabled; each one taken raises BillInserted.
+    /// </summary>
+    public class AE281U5M : DeviceAbstract, iBillValidator
+    {
+        public event EventHandler<BillValidatorEventArgs> BillInserted;
+        public event EventHandler CashBoxAttached;
+        public event EventHandler CashBoxRemoved;
+#pragma warning disable CS0067
+        public event EventHandler Cheated;
+        public event EventHandler JammedBillDetected;
+#pragma warning restore CS0067
+        private bool accepting;
+
+        public void EnableAcceptance() { accepting = true; }
+        public void DisableAcceptance() { accepting = false; }
+
+        /// <summary>
+        /// A bill is fed in; false when it is returned.
+        /// </summary>
+        public bool InsertBill(int denomination)
+        {
+            if (!accepting) return false;
+            BillInserted?.Invoke(this, new BillValidatorEventArgs { Denomination = denomination });
+            return true;
+        }
+
+        public void RemoveCashBox() { CashBoxRemoved?.Invoke(this, EventArgs.Empty); }
+        public void AttachCashBox() { CashBoxAttached?.Invoke(this, EventArgs.Empty); }
+    }
+
+    /// <summary>
+    /// The board's temperature probes by number; a probe that reads nothing holds null.
+    /// </summary>
+    public class VE1015234 : DeviceAbstract, iSensorBoard
+    {
+        public Dictionary<int, decimal?> Probes { get; } = new Dictionary<int, decimal?>();
+
+        public Dictionary<int, decimal?> GetTemperatures(Dictionary<int, decimal?> temperatures)
+        {
+            lock (Probes)
+                foreach (var probe in Probes)
+                    temperatures[probe.Key] = probe.Value;
+            return temperatures;
+        }
+    }
+}

@@ -20,7 +20,6 @@ using UdpMessageService;
 using ShoppingCartService;
 
 using Discover.Ui.Model;
-using Discover.Ui.Properties;
 using Discover.Ui.View;
 
 

@@ -12,7 +12,6 @@ using MiddlewareService;
 using SessionService;
 
 using Discover.Ui.Activities;
-using Discover.Ui.Properties;
 using Discover.Ui.View;
 
 namespace Discover.Ui.ViewModel

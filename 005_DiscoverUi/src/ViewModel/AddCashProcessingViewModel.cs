@@ -14,7 +14,6 @@ using SessionService;
 
 using Discover.Ui.Activities;
 using Discover.Ui.Model;
-using Discover.Ui.Properties;
 using Discover.Ui.View;
 
 namespace Discover.Ui.ViewModel

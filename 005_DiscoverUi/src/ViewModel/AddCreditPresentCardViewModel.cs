@@ -1,8 +1,6 @@
 using CreditHandler;
 using Discover.Ui.Activities;
-using Discover.Ui.Ioc;
 using Discover.Ui.Model;
-using Discover.Ui.Utilities;
 using Discover.Ui.View;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;

@@ -1,6 +1,5 @@
 using CreditHandler;
 using Discover.Ui.Activities;
-using Discover.Ui.Ioc;
 using Discover.Ui.Model;
 using Discover.Ui.View;
 using GalaSoft.MvvmLight;

@@ -15,9 +15,6 @@ using System.Windows;
 using SessionService;
 using DatabaseService;
 using ShoppingCartService;
-using Discover.Ui.CreditProcessing;
-using Discover.Ui.Utility;
-using Discover.Ui.Messages;
 using System.Windows.Threading;
 
 namespace Discover.Ui.ViewModel

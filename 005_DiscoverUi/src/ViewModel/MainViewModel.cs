@@ -1,5 +1,4 @@
 using CreditHandler;
-using CreditHandler.Services;
 using DeviceService;
 using DeviceService.Devices;
 using Discover.Ui.Model;
@@ -10,8 +9,6 @@ using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using NLog;
 using ShoppingCartService;
-using ShoppingCartService.Dto.Promotions;
-using ShoppingCartService.Services;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

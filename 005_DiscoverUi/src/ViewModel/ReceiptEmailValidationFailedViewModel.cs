@@ -1,5 +1,6 @@
 using CreditHandler;
 using Discover.Ui.Extensions;
+using Discover.Ui.Helpers;
 using Discover.Ui.Model;
 using Discover.Ui.View;
 using GalaSoft.MvvmLight;

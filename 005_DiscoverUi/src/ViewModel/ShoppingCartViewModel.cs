@@ -26,7 +26,6 @@ using System.Collections.Specialized;
 using System.IO;
 using UdpMessageService;
 using Vengo;
-using Discover.Ui.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Animation;
 using System.Windows.Media;

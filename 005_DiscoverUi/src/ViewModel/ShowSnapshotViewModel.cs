@@ -1,4 +1,3 @@
-using CreditHandler.Activities;
 using DeviceService.Devices;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Ioc;

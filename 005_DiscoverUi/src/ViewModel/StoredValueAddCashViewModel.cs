@@ -1,5 +1,4 @@
 using CreditHandler;
-using CreditHandler.Activities;
 using DeviceService.Devices;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Ioc;

@@ -5,7 +5,6 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using Discover.Ui.Model;
 using SessionService;
-using CreditHandler.Activities;
 using CreditHandler;
 using GalaSoft.MvvmLight.Ioc;
 using Discover.Ui.Activities;

@@ -11,7 +11,6 @@ using System.Collections.ObjectModel;
 using ShoppingCartService;
 using SessionService;
 using System.Linq;
-using Discover.Ui.CreditProcessing;
 namespace Discover.Ui.ViewModel
 {
     /// <summary>

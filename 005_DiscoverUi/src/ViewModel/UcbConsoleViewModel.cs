@@ -1,4 +1,3 @@
-using Discover.Ui.Messenger;
 using Discover.Ui.Model;
 using Discover.Ui.View;
 using GalaSoft.MvvmLight;

@@ -177,6 +177,9 @@ namespace Discover.Ui.ViewModel
             SimpleIoc.Default.Register<ReceiptDisplayViewModel>(
                  () => new ReceiptDisplayViewModel(LanguageService, ConfigurationService));
 
+            SimpleIoc.Default.Register<ReceiptEmailSentSuccessfullyViewModel>(
+                 () => new ReceiptEmailSentSuccessfullyViewModel(LanguageService));
+
             SimpleIoc.Default.Register<ReceiptEmailValidationFailedViewModel>(
                  () => new ReceiptEmailValidationFailedViewModel(LanguageService));
 

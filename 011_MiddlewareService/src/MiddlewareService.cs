@@ -63,6 +63,11 @@ namespace MiddlewareService
         public event EventHandler AdvertisementUpdate;
 
         /// <summary>
+        /// For the cart's price promotions; the server sends none, so nothing raises it yet
+        /// </summary>
+        public event EventHandler PromotionUpdate;
+
+        /// <summary>
         /// Triggered by a Heartbeat reboot command
         /// This will cause the Windows OS to restart the machine
         /// </summary>

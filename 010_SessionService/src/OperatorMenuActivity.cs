@@ -7,6 +7,7 @@ namespace SessionService
     using System;
     using System.Timers;
     using CreditHandler;
+    using Discover.Ui.Activities;
 
     /// <summary>
     /// Operator menu step: it attaches no devices and only tracks focus and completion state.

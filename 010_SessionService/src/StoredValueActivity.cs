@@ -4,6 +4,7 @@ using DeviceService;
 using DeviceService.Devices;
 using FingerprintService;
 using DatabaseService;
+using Discover.Ui.Activities;
 using NLog;
 using System;
 
@@ -60,7 +61,7 @@ namespace SessionService
             barcodeScanner.BarcodeScanned += BarcodeScanner_BarcodeScanned;
 
             magneticStripeReader = deviceService?.GetDevice<iMagneticStripeReader>();
-            magneticStripeReader.MagstripeScanned += MagneticStripeReader_MagstripeScanned;
+            magneticStripeReader.CardRead += MagneticStripeReader_MagstripeScanned;
 
             fingerPrintScanner = deviceService?.GetDevice<iFingerprintScanner>();
             fingerPrintScanner.FingerprintScanned += FingerPrintScanner_FingerPrintScanned;
@@ -72,7 +73,7 @@ namespace SessionService
             logger.Info("StoredValueActivity Unfocus - Detaching BCS/MSR/FP from Stored Value Activity");
 
             barcodeScanner.BarcodeScanned -= BarcodeScanner_BarcodeScanned;         
-            magneticStripeReader.MagstripeScanned -= MagneticStripeReader_MagstripeScanned;
+            magneticStripeReader.CardRead -= MagneticStripeReader_MagstripeScanned;
             fingerPrintScanner.FingerprintScanned -= FingerPrintScanner_FingerPrintScanned;
         }
 

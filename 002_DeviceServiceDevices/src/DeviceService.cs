@@ -37,7 +37,7 @@ namespace DeviceService
             devices.Add(Setting("Devices.BillValidatorReader") == "AE281U5M" ? new AE281U5M() : (object)new MockBillValidator());
             devices.Add(Setting("Devices.SensorBoard") == "VE1015234" ? new VE1015234() : (object)new MockSensorBoard());
             devices.Add(new AValueGPIO(0, 0));
-            devices.Add(new MockRfidReader());
+            devices.Add(Setting("Devices.RfidReader") == "PcProxPlus" ? new PcProxPlus() : (object)new MockRfidReader());
             devices.Add(new MockCamera());
             devices.Add(new MockUCB());
             devices.Add(new NayaxTerminal());

@@ -1,5 +1,7 @@
 using System.Windows;
 using ConfigurationService;
+using DeviceService;
+using FingerprintService;
 using LanguageService;
 using UdpMessageService;
 
@@ -14,6 +16,8 @@ namespace Discover.Ui
         public iConfigurationService ConfigurationService { get; private set; }
         public iLanguageService LanguageService { get; private set; }
         public iUdpMessageService UdpMessageService { get; private set; }
+        public iDeviceService DeviceService { get; private set; }
+        public iFingerprintService FingerprintService { get; private set; }
 
         protected override void OnStartup(StartupEventArgs e)
         {
@@ -25,11 +29,19 @@ namespace Discover.Ui
             UdpMessageService = new UdpMessageService.UdpMessageService(ConfigurationService);
             UdpMessageService.Start();
 
+            DeviceService = new DeviceService.DeviceService(ConfigurationService, LanguageService);
+            DeviceService.Start();
+
+            FingerprintService = new FingerprintService.FingerprintService(ConfigurationService);
+            FingerprintService.Start();
+
             base.OnStartup(e);
         }
 
         protected override void OnExit(ExitEventArgs e)
         {
+            FingerprintService?.Stop();
+            DeviceService?.Stop();
             UdpMessageService?.Stop();
             LanguageService?.Stop();
             base.OnExit(e);

@@ -1,6 +1,6 @@
 // Stand-ins for devices that can't be had, built into Backend because they implement its device
 // interfaces: the Nayax card terminal, the AE281U5M bill validator (Devices.BillValidatorReader) and the
-// VE1015234 sensor board (Devices.SensorBoard).
+// VE1015234 sensor board (Devices.SensorBoard) and the PcProxPlus badge reader (Devices.RfidReader).
 using System;
 using System.Collections.Generic;
 
@@ -72,6 +72,19 @@ namespace DeviceService.Devices
                 foreach (var probe in Probes)
                     temperatures[probe.Key] = probe.Value;
             return temperatures;
+        }
+    }
+
+    /// <summary>
+    /// A badge held to the reader raises BadgeScanned with its number.
+    /// </summary>
+    public class PcProxPlus : DeviceAbstract, iRfidReader
+    {
+        public event EventHandler<string> BadgeScanned;
+
+        public void ScanBadge(string badgeNumber)
+        {
+            BadgeScanned?.Invoke(this, badgeNumber);
         }
     }
 }

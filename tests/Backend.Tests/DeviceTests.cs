@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using DeviceService;
+using DeviceService.Devices;
+using DeviceService.Helpers;
+using HidLibrary;
+using Xunit;
+
+public class DeviceTests : IDisposable
+{
+    private readonly ConfigurationService.ConfigurationService settings = new ConfigurationService.ConfigurationService();
+    private readonly Dictionary<string, string> saved = new Dictionary<string, string>();
+    private DeviceService.DeviceService deviceService;
+    private readonly List<string> alerts = new List<string>();
+
+    /// <summary>
+    /// Starts the devices as App does, with the given Devices.* settings (put back afterwards).
+    /// </summary>
+    private iDeviceService StartDevices(params string[] nameValues)
+    {
+        for (int i = 0; i < nameValues.Length; i += 2)
+        {
+            saved.TryAdd(nameValues[i], settings.GetValue(nameValues[i]));
+            settings.SaveToDB(nameValues[i], nameValues[i + 1]);
+        }
+        var languageService = new LanguageService.LanguageService();
+        languageService.Start();
+        deviceService = new DeviceService.DeviceService(settings, languageService);
+        deviceService.DeviceAlert += (s, alert) => alerts.Add(alert);
+        deviceService.Start();
+        return deviceService;
+    }
+
+    public void Dispose()
+    {
+        deviceService?.Stop();
+        foreach (var setting in saved)
+            settings.SaveToDB(setting.Key, setting.Value);
+    }
+
+    [Fact]
+    public void DevicesComeFromSettingsAndAnUnknownReaderIsReported()
+    {
+        var devices = StartDevices("Devices.MagneticStripeReader", "None", "Devices.CastlesTerminal", "UPT1000", "Devices.BillValidatorReader", "None");
+        Assert.IsType<MockMagneticStripeReader>(devices.GetDevice<iCardReader>());
+        Assert.Same(devices.GetDevice<iCardReader>(), devices.GetDevice<iMagneticStripeReader>());
+        Assert.Contains(alerts, a => a.Contains("MagneticStripeReader ConfigFailure"));
+        Assert.IsType<MockBillValidator>(devices.GetDevice<iBillValidator>());
+        Assert.IsType<UPT1000>(devices.GetDevice<iCastlesTerminal>());
+        Assert.IsType<AValueGPIO>(devices.GetDevice<iDoorSwitch>());
+        Assert.All(new object[] { devices.GetDevice<iBarcodeScanner>(), devices.GetDevice<iFingerprintScanner>(), devices.GetDevice<iSensorBoard>(),
+            devices.GetDevice<iCamera>(), devices.GetDevice<iUCB>(), devices.GetDevice<iRfidReader>(), devices.GetDevice<iNayaxTerminal>() }, Assert.NotNull);
+    }
+
+    [Fact]
+    public void SwipeOnTheConfiguredReaderRaisesCardReadOrCardReadError()
+    {
+        var devices = StartDevices();
+        var reader = Assert.IsType<IngenicoUC285>(devices.GetDevice<iCardReader>());
+        Assert.Equal("Ingenico", reader.GetManufacturer());
+        Assert.False(string.IsNullOrEmpty(reader.CardSwipeText));
+        CardData read = null, scanned = null;
+        var errors = new List<CardReadErrorTypes>();
+        reader.CardRead += (s, card) => read = card;
+        devices.GetDevice<iMagneticStripeReader>().MagstripeScanned += (s, card) => scanned = card;
+        reader.CardReadError += (s, error) => errors.Add(error);
+
+        reader.Swipe("%B4055011111111111^TEST/CARD^1812101?;4055011111111111=18121010000000?");
+        Assert.Same(read, scanned);
+        Assert.Equal(";405501******1111=18121010000000?", read.Track2Masked);
+        Assert.Equal("4055011111111111=18121010000000", read.Track2);
+        reader.Swipe(";40550111=?");
+        Assert.Equal(new[] { CardReadErrorTypes.CARD_READ_ERROR }, errors);
+    }
+
+    [Fact]
+    public void SecureMoirParsesTheHidReport()
+    {
+        var usb = new HidDevice(0xACD, 0x2510);
+        HidDevices.Plug(usb);
+        var reader = Assert.IsType<SecureMoir>(StartDevices("Devices.MagneticStripeReader", "SecureMoir").GetDevice<iCardReader>());
+        CardData read = null;
+        var errors = 0;
+        reader.CardRead += (s, card) => read = card;
+        reader.CardReadError += (s, e) => errors++;
+
+        var masked = Encoding.ASCII.GetBytes(";405501******1111=1812?");
+        var report = new byte[] { 0x60, 0, 0, 0x80, 0, 0, (byte)masked.Length, 0, 0x02, 0x82 }
+            .Concat(masked).Concat(Enumerable.Repeat((byte)0xAB, 24)).Concat(Enumerable.Range(1, 10).Select(i => (byte)i)).ToArray();
+        usb.Receive(report);
+        Assert.Equal(";405501******1111=1812?", read.Track2Masked);
+        Assert.Equal(string.Concat(Enumerable.Repeat("AB", 24)), read.Track2);
+        Assert.Equal("0102030405060708090A", read.KeySerialNumber);
+        usb.Receive(new byte[] { 0x60, 0, 0, 0x80, 0, 0, 0, 0, 0, 0 });
+        Assert.Equal(1, errors);
+        usb.Unplug();
+    }
+
+    [Fact]
+    public void ScanBarcodeRaisesBarcodeScanned()
+    {
+        var scanner = StartDevices().GetDevice<iBarcodeScanner>();
+        string scanned = null;
+        scanner.BarcodeScanned += (s, barcode) => scanned = barcode;
+        scanner.ScanBarcode("012345678905");
+        Assert.Equal("012345678905", scanned);
+    }
+
+    [Fact]
+    public void BillDoorBadgeTemperaturesAndFingerprintReachTheirListeners()
+    {
+        var devices = StartDevices("Devices.BillValidatorReader", "AE281U5M", "Devices.SensorBoard", "VE1015234", "Devices.RfidReader", "PcProxPlus");
+        var bills = new List<int>();
+        var validator = (AE281U5M)devices.GetDevice<iBillValidator>();
+        validator.BillInserted += (s, e) => bills.Add(e.Denomination);
+        Assert.False(validator.InsertBill(5));
+        validator.EnableAcceptance();
+        Assert.True(validator.InsertBill(20));
+        Assert.Equal(new[] { 20 }, bills);
+
+        var board = (VE1015234)devices.GetDevice<iSensorBoard>();
+        board.Probes[1] = 38.5m;
+        board.Probes[2] = null;
+        var temperatures = board.GetTemperatures(new Dictionary<int, decimal?>());
+        Assert.Equal(38.5m, temperatures[1]);
+        Assert.Null(temperatures[2]);
+
+        string badge = null;
+        devices.GetDevice<iRfidReader>().BadgeScanned += (s, b) => badge = b;
+        ((PcProxPlus)devices.GetDevice<iRfidReader>()).ScanBadge("B-1001");
+        Assert.Equal("B-1001", badge);
+
+        FingerprintData print = null;
+        var scanner = (MockFingerprintScanner)devices.GetDevice<iFingerprintScanner>();
+        scanner.FingerprintScanned += (s, p) => print = p;
+        scanner.CaptureFingerprint();
+        scanner.OnFingerprintScanned(new DPUruNet.Fmd(new byte[] { 1, 2, 3 }));
+        Assert.True(print.IsValidScan);
+        Assert.Equal(new byte[] { 1, 2, 3 }, print.FmdData.ToFmd().Bytes);
+
+        // The door button opens the operator door once the debounce after start has passed; the next press closes it.
+        var door = new List<string>();
+        var doorSwitch = devices.GetDevice<iDoorSwitch>();
+        doorSwitch.DoorOpened += (s, e) => door.Add("opened");
+        doorSwitch.DoorClosed += (s, e) => door.Add("closed");
+        Thread.Sleep(2200);
+        GPIOWrapper.PressButton();
+        Assert.True(SpinWait.SpinUntil(() => door.Count == 1, 2000));
+        Assert.True(((iToggleSwitch)doorSwitch).IsDoorOpen);
+        GPIOWrapper.PressButton();
+        Assert.True(SpinWait.SpinUntil(() => door.Count == 2, 2000));
+        Assert.Equal(new[] { "opened", "closed" }, door);
+    }
+
+    /// <summary>
+    /// A frame STX, data, ETX, LRC (XOR of all before it), answered after the terminal's ACK.
+    /// </summary>
+    private class FrameCommand : SerialCommand, iSerialCommand
+    {
+        public FrameCommand(byte[] frame, int timeout)
+        {
+            command = frame;
+            acknowledgment = new[] { ACK };
+            this.timeout = timeout;
+        }
+
+        public override void SetResponse(byte[] chunk)
+        {
+            if (response == null && chunk.Length == 1 && chunk[0] == ACK)
+                return;
+            response = response == null ? chunk : response.Concat(chunk).ToArray();
+            if (response.Length >= 3 && response[response.Length - 2] == 0x03)
+                Complete(CalculateLRC(response.Take(response.Length - 1).ToArray()) == response.Last());
+        }
+    }
+
+    private static byte[] Frame(string data)
+    {
+        var frame = new byte[] { 0x02 }.Concat(Encoding.ASCII.GetBytes(data)).Concat(new byte[] { 0x03 }).ToArray();
+        return frame.Concat(new[] { SerialCommand.CalculateLRC(frame) }).ToArray();
+    }
+
+    [Fact]
+    public void SerialCommandsCompleteOnTheirFramesOrTimeOutAndRunnerCommandsRepeat()
+    {
+        var terminal = (UPT1000)StartDevices("Devices.CastlesTerminal", "UPT1000").GetDevice<iCastlesTerminal>();
+        var results = new List<bool>();
+        var command = new FrameCommand(Frame("6"), 2000);
+        command.CommandComplete += (s, ok) => results.Add(ok);
+        var answer = new Thread(() =>
+        {
+            Assert.Equal(Frame("6"), terminal.Line.ReadChunk(1000));
+            terminal.Line.Write(new byte[] { SerialCommand.ACK }, 0, 1);
+            var reply = Frame("1SN0042");
+            terminal.Line.Write(reply, 0, 4);
+            terminal.Line.Write(reply, 4, reply.Length - 4);
+            Assert.Equal(new[] { SerialCommand.ACK }, terminal.Line.ReadChunk(1000));
+            terminal.Line.ReadChunk(1000);
+            var bad = Frame("1SN0042");
+            bad[bad.Length - 1] ^= 0xFF;
+            terminal.Line.Write(bad, 0, bad.Length);
+        });
+        answer.Start();
+        terminal.SubmitCommand(command);
+        Assert.Equal(Frame("1SN0042"), command.GetResponse());
+        terminal.SubmitCommand(command);
+        answer.Join();
+        var silent = new FrameCommand(Frame("7"), 200);
+        silent.CommandComplete += (s, ok) => results.Add(ok);
+        terminal.SubmitCommand(silent);
+        Assert.Equal(new[] { true, false, false }, results);
+
+        var heard = new List<string>();
+        var listener = new FrameCommand(null, 300);
+        listener.CommandComplete += (s, ok) => { if (ok) heard.Add(Encoding.ASCII.GetString(listener.GetResponse(), 1, 2)); };
+        terminal.AddRunnerCommand("SessionListener", new RunnerCommand { SerialCommand = listener, Interval = TimeSpan.Zero, LastRun = DateTime.Now });
+        terminal.Line.Write(Frame("5A"), 0, 3);
+        terminal.Line.Write(Frame("5A"), 3, 2);
+        Assert.True(SpinWait.SpinUntil(() => heard.Count == 1, 2000));
+        Thread.Sleep(400);
+        terminal.Line.Write(Frame("5B"), 0, 5);
+        Assert.True(SpinWait.SpinUntil(() => heard.Count == 2, 2000));
+        Assert.Equal(new[] { "5A", "5B" }, heard);
+    }
+}

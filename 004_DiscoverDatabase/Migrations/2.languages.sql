@@ -143,6 +143,9 @@ INSERT OR REPLACE INTO Languages ("Key", Value, Code) VALUES ('FILL_ROW_TO_PAR',
 INSERT OR REPLACE INTO Languages ("Key", Value, Code) VALUES ('GO_BACK', 'Go back', 'en');
 INSERT OR REPLACE INTO Languages ("Key", Value, Code) VALUES ('GO_BACK', 'Retour', 'fr');
 INSERT OR REPLACE INTO Languages ("Key", Value, Code) VALUES ('GO_BACK', 'Regresar', 'es');
+INSERT OR REPLACE INTO Languages ("Key", Value, Code) VALUES ('CARD_READ_ERROR', 'The card could not be read, please swipe again', 'en');
+INSERT OR REPLACE INTO Languages ("Key", Value, Code) VALUES ('CARD_READ_ERROR', 'La carte n''a pas pu être lue, veuillez la glisser de nouveau', 'fr');
+INSERT OR REPLACE INTO Languages ("Key", Value, Code) VALUES ('CARD_READ_ERROR', 'No se pudo leer la tarjeta, deslícela de nuevo', 'es');
 INSERT OR REPLACE INTO Languages ("Key", Value, Code) VALUES ('INGENICO_CHECKOUT', 'Swipe card to pay', 'en');
 INSERT OR REPLACE INTO Languages ("Key", Value, Code) VALUES ('INGENICO_CHECKOUT', 'Glissez la carte pour payer', 'fr');
 INSERT OR REPLACE INTO Languages ("Key", Value, Code) VALUES ('INGENICO_CHECKOUT', 'Deslice la tarjeta para pagar', 'es');

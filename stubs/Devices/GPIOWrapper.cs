@@ -1,6 +1,6 @@
 // Stand-in for the door switch's GPIO chip library (DoorSwitch/TCA955.dll) behind GPIOWrapper, replacing
 // 002's GPIOWrapper.cs in the build. The chip's registers are kept in memory; register 0 holds the inputs,
-// which read 0xFE while the door button is held down.
+// which read 0xFE once for each press of the door button (the chip latches the input change until read).
 namespace DeviceService.Devices
 {
     public class GPIOWrapper
@@ -8,6 +8,7 @@ namespace DeviceService.Devices
         private static readonly byte[] registers = { 0xFF, 0xFF, 0, 0, 0, 0, 0, 0 };
         private static int presses;
         private bool open;
+        private int seen;
 
         /// <summary>
         /// Sets the chip up as 002's GPIOWrapper does; false when it can't be opened.
@@ -15,6 +16,7 @@ namespace DeviceService.Devices
         public bool Init()
         {
             open = true;
+            seen = presses;
             registers[0x06] = 0xFF;
             registers[0x07] = 0x00;
             registers[0x04] = 0x00;
@@ -29,7 +31,7 @@ namespace DeviceService.Devices
         }
 
         /// <summary>
-        /// The door button is pressed and released: the next read of the inputs sees it down.
+        /// The door button is pressed and released: each open chip's next read of the inputs sees it down.
         /// </summary>
         public static void PressButton()
         {
@@ -41,8 +43,8 @@ namespace DeviceService.Devices
             lock (registers)
             {
                 if (!open) return 0;
-                if (presses == 0) return registers[0];
-                presses--;
+                if (seen == presses) return registers[0];
+                seen = presses;
                 return (byte)(registers[0] & 0xFE);
             }
         }

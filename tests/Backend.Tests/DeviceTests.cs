@@ -146,7 +146,7 @@ public class DeviceTests : IDisposable
         var doorSwitch = devices.GetDevice<iDoorSwitch>();
         doorSwitch.DoorOpened += (s, e) => door.Add("opened");
         doorSwitch.DoorClosed += (s, e) => door.Add("closed");
-        Thread.Sleep(2200);
+        Thread.Sleep(2600);
         GPIOWrapper.PressButton();
         Assert.True(SpinWait.SpinUntil(() => door.Count == 1, 2000));
         Assert.True(((iToggleSwitch)doorSwitch).IsDoorOpen);

@@ -81,5 +81,37 @@ namespace Discover.Ui.Extensions
             }
             return ReturnValue;
         }
+
+        /// <summary>
+        /// Adds or updates the Advertisement row of each DTO, by Id.
+        /// </summary>
+        public static void ImportPromotions(this List<AdvertisementDTO> advertisements)
+        {
+            using (var db = new EfDbContext())
+            {
+                foreach (var dto in advertisements)
+                {
+                    var ad = db.Advertisements.FirstOrDefault(x => x.Id == dto.Id);
+                    if (ad == null)
+                    {
+                        ad = new Advertisement { Id = dto.Id };
+                        db.Advertisements.Add(ad);
+                    }
+                    ad.AdvertisementType = (AdvertisementTypes)dto.PlacementType;
+                    ad.Title = dto.Title;
+                    ad.Description = dto.Description;
+                    ad.StartDate = dto.StartDate;
+                    ad.EndDate = dto.EndDate;
+                    ad.ScreenSaver = dto.ScreenSaver;
+                    ad.HomeScreen = dto.HomeScreen;
+                    ad.FullScreen = dto.FullScreen;
+                    ad.ShowTitle = dto.ShowTitle;
+                    ad.ProductId = dto.ProductId;
+                    ad.LastUpdatedUtc = dto.LastUpdated;
+                    ad.DataFileGuid = dto.DataFileGuid.ToString();
+                }
+                db.SaveChanges();
+            }
+        }
     }
 }

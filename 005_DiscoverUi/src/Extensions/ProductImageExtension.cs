@@ -16,7 +16,7 @@ namespace Discover.Ui.Extensions
         /// Returns the first image matching type and code. Otherwise it returns an unsaved
         /// placeholder built from the embedded NoImage.png. Null only after a logged exception.
         /// </summary>
-        public static ProductImage GetProductImage(string productCode, string imageType)
+        public static ProductImage GetProductImage(this string productCode, string imageType)
         {
             ProductImage productImage = null;
             try
@@ -139,6 +139,21 @@ namespace Discover.Ui.Extensions
                 logger.Error(ex, $"An exception was thrown while attempting to import product image for product code {productCode}");
             }
             return IsSuccess;
+        }
+
+        /// <summary>
+        /// Imports each image whose data file (named by its DataFileGuid) is among files.
+        /// </summary>
+        public static void ImportProductImages(this System.Collections.Generic.List<ProductImageDTO> productImages, string[] files)
+        {
+            foreach (var image in productImages)
+            {
+                var file = files.FirstOrDefault(x => x.Contains(image.DataFileGuid));
+                if (file != null)
+                {
+                    ImportProductImage(image.DataFileGuid, File.ReadAllBytes(file), image.MimeType, image.ProductCode, image.ImageType);
+                }
+            }
         }
     }
 }

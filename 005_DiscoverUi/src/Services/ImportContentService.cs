@@ -27,13 +27,30 @@ namespace Discover.Ui.Services
         {
         }
 
+        private ManagementEventWatcher volumeArrival;
+        private ManagementEventWatcher volumeRemoval;
+
+        /// <summary>
+        /// Watches USB volumes coming (EventType 2) and going (EventType 3).
+        /// </summary>
         public void Start()
         {
-
+            volumeArrival = new ManagementEventWatcher(new WqlEventQuery("SELECT * FROM Win32_VolumeChangeEvent WHERE EventType = 2"));
+            volumeArrival.EventArrived += volumeArrival_VolumeArrival;
+            volumeArrival.Start();
+            volumeRemoval = new ManagementEventWatcher(new WqlEventQuery("SELECT * FROM Win32_VolumeChangeEvent WHERE EventType = 3"));
+            volumeRemoval.EventArrived += volumeRemoval_VolumeRemoval;
+            volumeRemoval.Start();
         }
 
         public void Stop()
         {
+            volumeArrival.EventArrived -= volumeArrival_VolumeArrival;
+            volumeArrival.Stop();
+            volumeArrival.Dispose();
+            volumeRemoval.EventArrived -= volumeRemoval_VolumeRemoval;
+            volumeRemoval.Stop();
+            volumeRemoval.Dispose();
         }
 
         private void volumeArrival_VolumeArrival(object sender, EventArrivedEventArgs eventArrived)
@@ -137,12 +154,12 @@ namespace Discover.Ui.Services
                     if (directory.Where(x => x.EndsWith("products.json")).Any())
                     {
                         var products = JsonConvert.DeserializeObject<List<ProductDTO>>(File.ReadAllText(extractPath + "\\products.json"));
-                        products.ImportProducts();
+                        ProductExtension.ImportProducts(products);
                         //planogram
                         if (directory.Where(x => x.EndsWith("planogram.json")).Any())
                         {
                             var planogram = JsonConvert.DeserializeObject<List<PlanogramSlotDTO>>(File.ReadAllText(extractPath + "\\planogram.json"));
-                            planogram.ImportPlanogram();
+                            PlanogramExtension.ImportPlanogram(planogram);
                         }
                         //product images
                         if (directory.Where(x => x.EndsWith("productimages.json")).Any())
@@ -156,12 +173,12 @@ namespace Discover.Ui.Services
                         {
                             var promos = JsonConvert.DeserializeObject<List<AdvertisementDTO>>(File.ReadAllText(extractPath + "\\advertisements.json"));
                             promos.ImportPromotions();
-                            foreach (var missingPromoId in promos.PromosMissingDataFiles())
+                            foreach (var missingPromoId in AdvertisementExtension.PromosMissingDataFiles(promos))
                             {
                                 var dataFile = directory.Where(x => x.Contains(missingPromoId.ToString())).FirstOrDefault();
                                 if (!string.IsNullOrEmpty(dataFile))
                                 {
-                                    missingPromoId.ImportDataFile(File.ReadAllBytes(dataFile));
+                                    AdvertisementExtension.ImportDataFile(missingPromoId, File.ReadAllBytes(dataFile));
                                 }
                             }
                         }

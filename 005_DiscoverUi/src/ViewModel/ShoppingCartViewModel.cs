@@ -12,6 +12,7 @@ using LanguageService;
 using MiddlewareService;
 using NLog;
 using SessionService;
+using ShoppingCartService;
 using ConfigurationService;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using System.Windows.Controls;
-using Discover.Ui.Resources;
 
 namespace Discover.Ui.View
 {

@@ -70,7 +70,18 @@ namespace DeviceService.Devices
         event EventHandler<System.Drawing.Bitmap> FrameChanged;
     }
 
-    public interface iUCB : iDevice { }
+    /// <summary>
+    /// The vending board: its display text, its keypad, vending a slot, the operator door.
+    /// </summary>
+    public interface iUCB : iDevice
+    {
+        event EventHandler<string> DisplayChanged;
+        event EventHandler DoorOpened;
+        event EventHandler DoorClosed;
+        string Display { get; }
+        void SendKey(string key);
+        void Vend(int slotNum, decimal price);
+    }
 
     public interface iRfidReader : iDevice
     {

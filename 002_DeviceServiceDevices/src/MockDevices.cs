@@ -71,7 +71,49 @@ namespace DeviceService.Devices
         }
     }
 
-    public class MockUCB : DeviceAbstract, iUCB { }
+    /// <summary>
+    /// No vending board wired: the board's display and keypad are kept here. Keys are entered
+    /// after the prompt, "~" toggles the menu, a vend is recorded in Vends and shown, and
+    /// OpenDoor/CloseDoor raise the door events.
+    /// </summary>
+    public class MockUCB : DeviceAbstract, iUCB
+    {
+        public event EventHandler<string> DisplayChanged;
+        public event EventHandler DoorOpened;
+        public event EventHandler DoorClosed;
+        public string Display { get; private set; } = "SELECT";
+        public List<int> Vends { get; } = new List<int>();
+        private bool menu;
+
+        public void SendKey(string key)
+        {
+            if (key == "~")
+            {
+                menu = !menu;
+                SetDisplay(menu ? "MENU" : "SELECT");
+            }
+            else
+            {
+                SetDisplay(Display + " " + key);
+            }
+        }
+
+        public void Vend(int slotNum, decimal price)
+        {
+            Vends.Add(slotNum);
+            SetDisplay("VEND " + slotNum + " " + price.ToString("0.00"));
+            SetDisplay("SELECT");
+        }
+
+        public void OpenDoor() { DoorOpened?.Invoke(this, EventArgs.Empty); }
+        public void CloseDoor() { DoorClosed?.Invoke(this, EventArgs.Empty); }
+
+        private void SetDisplay(string text)
+        {
+            Display = text;
+            DisplayChanged?.Invoke(this, text);
+        }
+    }
 
     /// <summary>
     /// No badge reader fitted.

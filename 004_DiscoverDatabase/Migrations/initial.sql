@@ -137,6 +137,25 @@ CREATE TABLE IF NOT EXISTS Advertisements (
     ProductId INTEGER
 );
 
+CREATE TABLE IF NOT EXISTS Promotions (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    PromotionCode nvarchar,
+    PromotionTypeId INTEGER NOT NULL DEFAULT 0,
+    Adjustment decimal,
+    StartDate datetime,
+    EndDate datetime,
+    StartTime nvarchar,
+    EndTime nvarchar,
+    Days nvarchar
+);
+
+CREATE TABLE IF NOT EXISTS PromotionProducts (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    PromotionId INTEGER NOT NULL REFERENCES Promotions (Id) ON DELETE CASCADE,
+    ProductCode nvarchar,
+    Adjust bit NOT NULL DEFAULT 0
+);
+
 CREATE TABLE IF NOT EXISTS Reloads (
     Id INTEGER PRIMARY KEY AUTOINCREMENT,
     TransactionId nvarchar,
@@ -177,7 +196,8 @@ CREATE TABLE IF NOT EXISTS SaleItems (
     Fee decimal NOT NULL DEFAULT 0,
     Deposit decimal NOT NULL DEFAULT 0,
     Discount decimal NOT NULL DEFAULT 0,
-    ScannedBarcode nvarchar
+    ScannedBarcode nvarchar,
+    PromotionId nvarchar
 );
 CREATE INDEX IF NOT EXISTS IX_SaleItems_SaleId ON SaleItems (SaleId);
 

@@ -55,6 +55,10 @@ namespace DatabaseService
 
         public DbSet<DisplayogramSelection> DisplayogramSelections { get; set; }
 
+        public DbSet<Promotion> Promotions { get; set; }
+
+        public DbSet<PromotionProduct> PromotionProducts { get; set; }
+
         public DbSet<Reload> Reloads { get; set; }
 
         public DbSet<Sale> Sales { get; set; }

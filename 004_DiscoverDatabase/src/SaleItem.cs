@@ -62,5 +62,10 @@ namespace DatabaseService
         /// CheckInventory matches this against slot numbers.
         /// </summary>
         public string ScannedBarcode { get; set; }
+
+        /// <summary>
+        /// The PromotionCode of the promotion that discounted this line.
+        /// </summary>
+        public string PromotionId { get; set; }
     }
 }

@@ -59,6 +59,10 @@ namespace DeviceService.Devices
         public string CardSwipeText { get; set; }
         public string CheckoutText { get; set; }
         public int Reboots { get; private set; }
+        /// <summary>
+        /// Set by the device-tests screen while it has focus.
+        /// </summary>
+        public bool MsrFallbackEnabled { get; set; }
 
         public IngenicoUC285() : base("Ingenico") { }
 

@@ -65,6 +65,9 @@ namespace Discover.Ui.Activities
             billValidator.EnableAcceptance();
             
             sensorBoard = deviceService.GetDevice<iSensorBoard>();
+            doorSwitch = deviceService.GetDevice<iDoorSwitch>();
+            doorSwitch.DoorOpened += SensorBoard_DoorOpened;
+            doorSwitch.DoorClosed += SensorBoard_DoorClosed;
 
             fingerprintScanner = deviceService?.GetDevice<iFingerprintScanner>();
             fingerprintScanner.FingerprintScanned += FingerprintScanner_FingerprintScanned;
@@ -85,6 +88,9 @@ namespace Discover.Ui.Activities
 
             billValidator.BillInserted -= BillValidator_BillInserted;
             billValidator.DisableAcceptance();
+
+            doorSwitch.DoorOpened -= SensorBoard_DoorOpened;
+            doorSwitch.DoorClosed -= SensorBoard_DoorClosed;
 
             fingerprintScanner.FingerprintScanned -= FingerprintScanner_FingerprintScanned;
             

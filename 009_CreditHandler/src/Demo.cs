@@ -128,7 +128,7 @@ namespace CreditHandler
       var DefaultVECashCardPrefix = configurationService.GetValue(SettingNames.CREDITHANDLER_CASHCARD_PREFIX);
       // The optional second argument is 0, so an unset length reads as 0 and the purchase branch
       // below then accepts a prefix match of any length.
-      var DefaultVECashCardLength = configurationService.GetValue(SettingNames.CREDITHANDLER_CASHCARD_PREFIX, 0);
+      var DefaultVECashCardLength = configurationService.GetValue(SettingNames.CREDITHANDLER_CASHCARD_LENGTH, 0);
 
       switch (transaction.TransactionType)
       {

@@ -61,7 +61,7 @@ namespace SessionService
             barcodeScanner.BarcodeScanned += BarcodeScanner_BarcodeScanned;
 
             magneticStripeReader = deviceService?.GetDevice<iMagneticStripeReader>();
-            magneticStripeReader.CardRead += MagneticStripeReader_MagstripeScanned;
+            magneticStripeReader.MagstripeScanned += MagneticStripeReader_MagstripeScanned;
 
             fingerPrintScanner = deviceService?.GetDevice<iFingerprintScanner>();
             fingerPrintScanner.FingerprintScanned += FingerPrintScanner_FingerPrintScanned;
@@ -73,7 +73,7 @@ namespace SessionService
             logger.Info("StoredValueActivity Unfocus - Detaching BCS/MSR/FP from Stored Value Activity");
 
             barcodeScanner.BarcodeScanned -= BarcodeScanner_BarcodeScanned;         
-            magneticStripeReader.CardRead -= MagneticStripeReader_MagstripeScanned;
+            magneticStripeReader.MagstripeScanned -= MagneticStripeReader_MagstripeScanned;
             fingerPrintScanner.FingerprintScanned -= FingerPrintScanner_FingerPrintScanned;
         }
 

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using CreditHandler;
+using DatabaseService;
+using DeviceService.Devices;
+using Discover.Ui.Activities;
+using Xunit;
+
+public class CartTests
+{
+    [Fact]
+    public void CartLimitsPromotionsByDayTotalsWithTaxesDepositTieredFeeAndSaleItems()
+    {
+        Product a, b, c;
+        var code = SessionKiosk.Unique("PR");
+        using (var db = new EfDbContext())
+        {
+            a = new Product { Code = SessionKiosk.Unique("A"), Name = "A", Price = 2m, Deposit = 0.10m, TaxRate1 = 0.04m, TaxRate2 = 0.03m, TaxRate3 = 0.02m, TaxRate4 = 0.01m };
+            b = new Product { Code = SessionKiosk.Unique("B"), Name = "B", Price = 8m };
+            c = new Product { Code = SessionKiosk.Unique("C"), Name = "C", Price = 0.5m };
+            db.Products.AddRange(new[] { a, b, c });
+            Promotion Promo(PromotionTypes type, string days, string promotionCode = null) => new Promotion { PromotionCode = promotionCode, PromotionTypeId = type, Adjustment = 50,
+                StartTime = "00:00", EndTime = "23:59:59", Days = days, PromotionProducts = new List<PromotionProduct> { new PromotionProduct { ProductCode = a.Code } } };
+            db.Promotions.Add(Promo(PromotionTypes.Free, DateTime.Now.AddDays(1).DayOfWeek.ToString()));
+            db.Promotions.Add(Promo(PromotionTypes.Percentage, "Sunday,Monday,Tuesday,Wednesday,Thursday,Friday,Saturday", code));
+            db.SaveChanges();
+        }
+        using (var kiosk = new SessionKiosk(("ShoppingCart.MaxAmount", "10"), ("ShoppingCart.MaxQuantity", "3"),
+            ("TieredPricing.TieredPricingFee", "0.25"), ("TieredPricing.TieredPricingFeeType", "Flat"), ("TieredPricing.TieredPricingType", "Fee")))
+        {
+            var events = new List<string>();
+            kiosk.Cart.ShoppingCartMaxAmountExceeded += (s, m) => events.Add("amount");
+            kiosk.Cart.ShoppingCartMaxQuantityExceeded += (s, m) => events.Add("quantity");
+            kiosk.Cart.ConfirmRemoval += (s, item) => events.Add("confirm " + item.Product.Name);
+            var shopping = kiosk.Session.GetActivity<iShoppingActivity>();
+            shopping.AddItem(a, null, 0);
+            shopping.AddItem(a, null, 0);
+
+            // 2 x (2.00 + 0.10 deposit) less 50% of one unit; taxes 10% of 4.00 less 10% of 1.05, plus 10% of the 0.50 fee.
+            var total = kiosk.Cart.GetShoppingCartTotal();
+            Assert.Equal((3.15m, 1.05m, 0.20m, 0.50m, 0.35m, 4.00m), (total.TotalProducts, total.TotalDiscounts, total.TotalDeposits, total.TotalFees, total.TotalTaxes, total.Total));
+            var saleItems = kiosk.Cart.ToSaleItems();
+            Assert.Equal((1, 1.05m), saleItems.Where(x => x.PromotionId == code).Select(x => (x.Quantity, x.Discount)).Single());
+            Assert.Equal(1, saleItems.Single(x => x.PromotionId == null).Quantity);
+
+            shopping.AddItem(b, null, 0);
+            kiosk.Cart.RemoveItem(b, false);
+            shopping.AddItem(c, null, 0);
+            shopping.AddItem(c, null, 0);
+            Assert.Equal(new[] { "confirm B", "amount", "quantity" }, events);
+            Assert.Equal(new[] { (a.Code, 2), (c.Code, 1) }, kiosk.Cart.GetShoppingCart().Select(x => (x.Product.Code, x.Quantity)));
+
+            kiosk.Cart.EmptyCart();
+            Assert.Empty(kiosk.Cart.GetShoppingCart());
+            Assert.Empty(kiosk.Cart.ShoppingCartPromotions);
+        }
+    }
+
+    [Fact]
+    public void CardCheckoutVendsAlertsSavesAndBroadcastsTheSaleAndADeclinedCardFails()
+    {
+        var slot = Random.Shared.Next(100000, 999999);
+        var product = SessionKiosk.AddProduct(1.25m, slot: slot);
+        using (var listener = new UdpClient())
+        using (var kiosk = new SessionKiosk(("UdpMessage.SubnetAddress", "127.0.0.1"), ("UdpMessage.Port", "5079")))
+        {
+            listener.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            listener.Client.Bind(new IPEndPoint(IPAddress.Loopback, 5079));
+            listener.Client.ReceiveTimeout = 5000;
+            var since = DateTime.UtcNow;
+            TransactionDto approved = null, declined = null;
+            var checkout = kiosk.Session.GetActivity<iCheckoutActivity>(false);
+            // As the processing screens do, the result is listened for once checkout has started.
+            kiosk.Session.SessionActivityDetected += (s, message) => { if (message == "Checkout") checkout.CheckoutSuccess += (x, t) => approved = t; };
+            checkout.CheckoutFailed += (s, t) => declined = t;
+            var shopping = kiosk.Session.GetActivity<iShoppingActivity>();
+            shopping.AddItem(product, product.Barcodes, slot);
+
+            ((IngenicoUC285)kiosk.Devices.GetDevice<iCardReader>()).Swipe("%B4111111111111111^TEST/CARD^2512101?;4111111111111111=25121010000000?");
+            SessionKiosk.WaitFor(() => approved != null && kiosk.Session.IdleActivity.IsFocused);
+            Assert.Equal(new[] { slot }, ((MockUCB)kiosk.Devices.GetDevice<iUCB>()).Vends);
+            Assert.Contains(SessionKiosk.AlertsSince(since), x => x.Subject == "OutOfStock" && x.Body.Contains(slot.ToString()));
+            using (var db = new EfDbContext())
+                Assert.Equal(product.Code, db.Sales.Include("SaleItems").Single(x => x.Id == approved.Sale.Id).SaleItems.Single().ProductCode);
+            IPEndPoint from = null;
+            Assert.Contains("\"Name\":\"Test\"", Encoding.UTF8.GetString(listener.Receive(ref from)));
+            Assert.Empty(kiosk.Cart.GetShoppingCart());
+
+            kiosk.Session.GetActivity<iShoppingActivity>().AddItem(product, null, 0);
+            kiosk.Devices.GetDevice<iBarcodeScanner>().ScanBarcode("212000" + Random.Shared.Next(10000000, 99999999));
+            SessionKiosk.WaitFor(() => declined != null && shopping.IsFocused);
+            Assert.Equal(CreditHandlerTransactionStatus.FAILURE, declined.Status);
+            Assert.Single(kiosk.Cart.GetShoppingCart());
+        }
+    }
+}

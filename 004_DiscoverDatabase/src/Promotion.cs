@@ -1,71 +1,70 @@
 using System;
+using System.Collections.Generic;
 
 namespace DatabaseService
 {
     /// <summary>
-    /// Screen promotion whose media is in a required DataFile.
+    /// A price promotion of the shopping cart: the products it takes, when it runs and what it
+    /// takes off. It is active between StartDate and EndDate (either may be null), on the listed
+    /// Days, between StartTime and EndTime.
     /// </summary>
     public class Promotion
     {
         public int Id { get; set; }
 
         /// <summary>
-        /// Stored as its enum number.
+        /// Written to SaleItem.PromotionId on the sale lines it discounts.
         /// </summary>
-        public PromotionTypes PromotionType { get; set; }
+        public string PromotionCode { get; set; }
 
-        public string Title { get; set; }
-
-        public string Description { get; set; }
+        public PromotionTypes PromotionTypeId { get; set; }
 
         /// <summary>
-        /// Either date may be null.
+        /// A percentage for Percentage, the bundle price for PromotionalProducts.
         /// </summary>
+        public decimal? Adjustment { get; set; }
+
         public DateTime? StartDate { get; set; }
 
         public DateTime? EndDate { get; set; }
 
-        public bool ScreenSaver { get; set; }
+        /// <summary>
+        /// Times of day, such as "08:00" and "17:30".
+        /// </summary>
+        public string StartTime { get; set; }
 
-        public bool HomeScreen { get; set; }
-
-        public bool FullScreen { get; set; }
-
-        public bool ShowTitle { get; set; }
-
-        public DateTime LastUpdatedUtc { get; set; }
-
-        public int NumberOfViews { get; set; }
-
-        public string DataFileGuid { get; set; }
-
-        public DataFile DataFile { get; set; }
+        public string EndTime { get; set; }
 
         /// <summary>
-        /// Optional link to a product.
+        /// English day names, such as "Monday,Friday".
         /// </summary>
-        public int? ProductId { get; set; }
+        public string Days { get; set; }
+
+        public List<PromotionProduct> PromotionProducts { get; set; }
+    }
+
+    public class PromotionProduct
+    {
+        public int Id { get; set; }
+
+        public int PromotionId { get; set; }
+
+        public string ProductCode { get; set; }
+
+        /// <summary>
+        /// For PromotionalProducts: the product that the bundle's discount is booked against.
+        /// </summary>
+        public bool Adjust { get; set; }
     }
 
     /// <summary>
-    /// The numbers are persisted through Promotion.PromotionType.
+    /// Stored as its number in Promotion.PromotionTypeId.
     /// </summary>
     public enum PromotionTypes
     {
-        MenuBarImage = 1,
-
-        CarouselImage = 2,
-
-        MarqueeImage = 3,
-
-        CarouselVideo = 4,
-
-        Screensaver = 5,
-
-        MarqueeImageSmall = 6,
-
-        SplitScreenVideoSmall = 7,
-
-        SplitScreenVideoLarge = 8
+        Free = 1,
+        EveryOtherFree = 2,
+        Percentage = 3,
+        PromotionalProducts = 4
     }
 }

@@ -4,6 +4,7 @@ using DeviceService;
 using DeviceService.Devices;
 using FingerprintService;
 using DatabaseService;
+using Discover.Ui.Activities;
 using NLog;
 using System;
 

@@ -27,6 +27,7 @@ namespace CreditHandler
         string GetStoredValueName();
         bool CanRunOffline(TransactionDto transaction);
         Balance GetOfflineBalance(string credential);
+        bool ReloadOffline(TransactionDto transaction);
         void GetCardDataType(CardData cardData);
         bool IsBarcodePayment(string barcode);
         bool HasBarcodePayment();

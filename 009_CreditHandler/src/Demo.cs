@@ -181,6 +181,10 @@ namespace CreditHandler
           RegisterToken(transaction);
           break;
 
+        case TransactionType.UNREGISTER_TOKEN:
+          UnregisterToken(transaction);
+          break;
+
         case TransactionType.REVERSAL:
           logger.Error($"Demo - TransactionType: {transaction.TransactionType} is unsupported");
           transaction.Status = CreditHandlerTransactionStatus.FAILURE;

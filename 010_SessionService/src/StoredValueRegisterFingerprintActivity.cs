@@ -30,16 +30,20 @@ namespace SessionService
         public event EventHandler<TransactionDto> RegisterFingerprintFailure;
         public event EventHandler<TransactionDto> RegisterFingerprintSuccess;
         public event EventHandler RegisterFingerprintDuplicateIdentity;
+        public event EventHandler Completed;
         public bool IsCompleted { get; set; }
         public bool IsFocused { get; set; }
+        public bool HasTimer { get { return true; } }
+        FingerprintService.iFingerprintService fingerprintService = null;
 
-        public StoredValueRegisterFingerprintActivity(DeviceService.iDeviceService deviceService, CreditHandler.iCreditHandlerService creditHandler)
+        public StoredValueRegisterFingerprintActivity(DeviceService.iDeviceService deviceService, CreditHandler.iCreditHandlerService creditHandler, FingerprintService.iFingerprintService fingerprintService)
         {
             logger.Info("Launching new StoredValueRegisterToken, registering devices to monitor for activity");
             this.deviceService = deviceService;
             this.creditHandler = creditHandler;
+            this.fingerprintService = fingerprintService;
 
-            IsCompleted = false;
+            IsCompleted = true;
             // The scanner may be null when no device service is given; Focus and Unfocus check for
             // that, but RegisterFingerprint calls it without checking.
             fingerprintScanner = deviceService?.GetDevice<iFingerprintScanner>();
@@ -63,6 +67,8 @@ namespace SessionService
                     context.Fingerprints.Add(fp);
                     context.SaveChanges();
                 }
+                // The identifying service reloads its prints, so the change counts from the next scan.
+                fingerprintService.Start();
 
                 RegisterFingerprintSuccess?.Invoke(this, (TransactionDto)sender);  // Success - We Registered the fingerprint
                 this.IsCompleted = true;
@@ -141,6 +147,8 @@ namespace SessionService
                             logger.Info("StoredValueRegisterToken - Attempting to attach fingerprint to IdentityID# " + identity);
                             this.identity = identity; // Store identity for usage later
                             transaction.StoredValueInfo = infoTransaction.StoredValueInfo; // This sets the value we track for the StoredValue
+                            // Accounts whose client gives no attributes get them here.
+                            transaction.StoredValueInfo.Attributes = transaction.StoredValueInfo.Attributes ?? new System.Collections.Generic.Dictionary<string, string>();
                             // This writes into the StoredValueInfo shared with infoTransaction, so
                             // the caller's object also gets the postal code.
                             transaction.StoredValueInfo.Attributes["billingPostalCode"] = billingPostalCode; // Set billing Postal code
@@ -186,6 +194,11 @@ namespace SessionService
                     return;
                 }
             }
+        }
+
+        public void Complete()
+        {
+            IsCompleted = true;
         }
 
         public void SetInfoTransaction(TransactionDto infoTransaction)

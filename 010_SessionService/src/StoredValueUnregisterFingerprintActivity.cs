@@ -25,16 +25,20 @@ namespace SessionService
         public event EventHandler<TransactionDto> UnregisterFingerprintFailure;
         public event EventHandler<TransactionDto> UnregisterFingerprintSuccess;
         public event EventHandler RegisterFingerprintDuplicateIdentity;
+        public event EventHandler Completed;
         public bool IsCompleted { get; set; }
         public bool IsFocused { get; set; }
+        public bool HasTimer { get { return true; } }
+        FingerprintService.iFingerprintService fingerprintService = null;
 
-        public StoredValueUnregisterFingerprintActivity(DeviceService.iDeviceService deviceService, CreditHandler.iCreditHandlerService creditHandler)
+        public StoredValueUnregisterFingerprintActivity(DeviceService.iDeviceService deviceService, CreditHandler.iCreditHandlerService creditHandler, FingerprintService.iFingerprintService fingerprintService)
         {
             logger.Info("Launching new StoredValueRegisterToken, registering devices to monitor for activity");
             this.deviceService = deviceService;
             this.creditHandler = creditHandler;
+            this.fingerprintService = fingerprintService;
 
-            IsCompleted = false;
+            IsCompleted = true;
             // This object is the one submitted to the handler, so its Status changes are what
             // drive this activity to success or failure.
             transaction = new TransactionDto();  // New transaction, we are setting information and choices our user made using our own transactionDto
@@ -62,6 +66,8 @@ namespace SessionService
                     context.Fingerprints.RemoveRange(fingerprints);
                     context.SaveChanges();
                 }
+                // The identifying service reloads its prints, so the change counts from the next scan.
+                fingerprintService.Start();
 
                 // The event argument is the sender cast back to TransactionDto, which is the
                 // transaction this activity subscribed to.
@@ -113,12 +119,12 @@ namespace SessionService
                                 transaction.Token = infoTransaction.Token;
                                 transaction.TokenIdentity = infoTransaction.TokenIdentity;
                                 break;
-                            // On a method other than Token the failure event is raised, but
-                            // execution still falls through to the submit below.
+                            // On a method other than Token the failure event is raised and
+                            // nothing is submitted.
                             default:
                                 logger.Error($"{ACTIVITY_NAME} - Invalid TransactionMethod {infoTransaction.TransactionMethod}");
                                 UnregisterFingerprintFailure?.Invoke(this, null);
-                                break;
+                                return;
                         }
 
                         creditHandler.SubmitTransaction(transaction);  // Submit transaction to the handler
@@ -139,6 +145,11 @@ namespace SessionService
                     UnregisterFingerprintFailure?.Invoke(this, null);  // Invoke failure for pages to process alerts
                 }
             }
+        }
+
+        public void Complete()
+        {
+            IsCompleted = true;
         }
 
         public void SetInfoTransaction(TransactionDto infoTransaction)

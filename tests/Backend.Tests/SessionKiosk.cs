@@ -56,6 +56,11 @@ sealed class SessionKiosk : IDisposable
         Session.AddActivity(new ShoppingActivity(Session, Devices, CreditHandler, Cart));
         Session.AddActivity(new CheckoutActivity(Session, Devices, CreditHandler, Board, Cart, udp, Settings));
         Session.AddActivity(new StoredValueActivity(Session, Devices, CreditHandler, fingerprints));
+        Session.AddActivity(new StoredValueCashReloadActivity(Session, Devices, CreditHandler));
+        Session.AddActivity(new StoredValueCreditReloadActivity(Session, Devices, CreditHandler));
+        Session.AddActivity(new StoredValueRedeemPromoActivity(Session, Devices, CreditHandler));
+        Session.AddActivity(new StoredValueRegisterFingerprintActivity(Devices, CreditHandler, fingerprints));
+        Session.AddActivity(new StoredValueUnregisterFingerprintActivity(Devices, CreditHandler, fingerprints));
         Session.AddActivity(new SVCRegistrationActivity(Session, Devices, CreditHandler));
         Session.AddActivity(new OperatorMenuActivity());
         Session.AddActivity(new DeviceTestsActivity(Session, Devices));

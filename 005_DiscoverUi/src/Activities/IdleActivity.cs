@@ -21,6 +21,7 @@ namespace Discover.Ui.Activities
         private iCreditHandlerService creditHandler;
         private iBarcodeScanner barcodeScanner;
         private iCardReader magneticStripeReader;
+        private iFingerprintScanner fingerprintScanner;
         private ShoppingCartService.iShoppingCartService shoppingCartService;
 
         public event EventHandler Completed;
@@ -52,6 +53,9 @@ namespace Discover.Ui.Activities
             magneticStripeReader = deviceService.GetDevice<iCardReader>();
             magneticStripeReader.CardRead += MagneticStripeReader_MagstripeScanned;
 
+            fingerprintScanner = deviceService.GetDevice<iFingerprintScanner>();
+            fingerprintScanner.FingerprintScanned += FingerprintScanner_FingerprintScanned;
+
             if (creditHandler.Client is iCreditHandlerSwipe)
             {
                 (creditHandler.Client as iCreditHandlerSwipe).CardSwiped += MagneticStripeReader_MagstripeScanned;
@@ -67,6 +71,7 @@ namespace Discover.Ui.Activities
             barcodeScanner.BarcodeScanned -= BarcodeScanner_BarcodeScanned;
 
             magneticStripeReader.CardRead -= MagneticStripeReader_MagstripeScanned;
+            fingerprintScanner.FingerprintScanned -= FingerprintScanner_FingerprintScanned;
 
             if (creditHandler.Client is iCreditHandlerSwipe)
             {
@@ -115,6 +120,14 @@ namespace Discover.Ui.Activities
                 (creditHandler.Client as iCreditHandlerSwipe).ClearCardSwipe();
             }
 
+            Completed?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void FingerprintScanner_FingerprintScanned(object sender, FingerprintData fingerprintData)
+        {
+            logger.Info("IdleActivity FingerprintScanned - Fingerprint Scan Detected");
+            // Every fingerprint goes to the stored-value step, whether or not it matches a user.
+            sessionService.GetActivity<iStoredValueActivity>(true).FingerPrintScanner_FingerPrintScanned(this, fingerprintData);
             Completed?.Invoke(this, EventArgs.Empty);
         }
 

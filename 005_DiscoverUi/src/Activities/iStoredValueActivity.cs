@@ -22,6 +22,7 @@ namespace Discover.Ui.Activities
 
         void MagneticStripeReader_MagstripeScanned(object sender, CardData cardData);
         void BarcodeScanner_BarcodeScanned(object sender, string barcode);
+        void FingerPrintScanner_FingerPrintScanned(object sender, FingerprintData fingerprintData);
 
         /// <summary>
         /// The goHome flag (a reload in the implementation) defaults to false, so plain calls do an

@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading.Tasks;
+using CreditHandler;
+using DatabaseService;
+using DeviceService.Devices;
+using Discover.Ui.Activities;
+using DPUruNet;
+using SessionService;
+using Xunit;
+
+public class StoredValueTests
+{
+    static string NewCard() => "627722" + new Random().Next(100000000, 999999999) + "1";
+
+    /// <summary>
+    /// The account number the clients read from a swipe of the card: its masked track 2.
+    /// </summary>
+    static string Account(string card) => card.Substring(0, 6) + "******" + card.Substring(12);
+
+    static void Swipe(SessionKiosk kiosk, string track) => ((IngenicoUC285)kiosk.Devices.GetDevice<iCardReader>()).Swipe(track);
+
+    /// <summary>
+    /// The stored-value lookup that the given scan starts, as GetInfoSuccess hands it on.
+    /// </summary>
+    static TransactionDto LookUp(SessionKiosk kiosk, Action scan)
+    {
+        var storedValue = kiosk.Session.GetActivity<iStoredValueActivity>(false);
+        var info = new TaskCompletionSource<TransactionDto>();
+        EventHandler<TransactionDto> found = (s, t) => info.TrySetResult(t);
+        storedValue.GetInfoSuccess += found;
+        scan();
+        Assert.True(info.Task.Wait(5000));
+        storedValue.GetInfoSuccess -= found;
+        return info.Task.Result;
+    }
+
+    static TransactionDto LookUp(SessionKiosk kiosk, string card) => LookUp(kiosk, () => Swipe(kiosk, ";" + card + "=2512101?"));
+
+    [Fact]
+    public void SwipeAtIdleLooksUpTheBalanceAndOfflineTheStoredBalanceAnswers()
+    {
+        var card = NewCard();
+        using (var kiosk = new SessionKiosk(("CreditHandler.OfflineSales", "True")))
+        {
+            Assert.Equal(0m, LookUp(kiosk, card).StoredValueInfo.Balance);
+            var storedValue = kiosk.Session.GetActivity<iStoredValueActivity>(false);
+            Assert.True(storedValue.IsFocused);
+
+            var hash = string.Concat(SHA256.HashData(Encoding.UTF8.GetBytes(Account(card))).Select(b => b.ToString("x2")));
+            using (var db = new EfDbContext())
+            {
+                db.Balances.Add(new Balance { Hash = hash, AccountId = "", Amount = 7.25m, Created = DateTime.Now, LastUpdated = DateTime.Now });
+                db.SaveChanges();
+            }
+            storedValue.SetOffline();
+            Assert.Equal(7.25m, storedValue.Transaction.StoredValueInfo.Balance);
+        }
+    }
+
+    [Fact]
+    public void CashReloadTotalsTheBillsTakenAndSubmitsOneCashReload()
+    {
+        var card = NewCard();
+        using (var kiosk = new SessionKiosk(("Devices.BillValidatorReader", "AE281U5M")))
+        {
+            var info = LookUp(kiosk, card);
+            var reload = kiosk.Session.GetActivity<iStoredValueCashReloadActivity>();
+            var validator = (AE281U5M)kiosk.Devices.GetDevice<iBillValidator>();
+            var result = new TaskCompletionSource<TransactionDto>();
+            reload.CashReloadSuccess += (s, t) => result.TrySetResult(t);
+            reload.SetInfoTransaction(info);
+
+            Assert.False(validator.InsertBill(5));
+            reload.Reload();
+            Assert.True(validator.InsertBill(5) && validator.InsertBill(10));
+            Assert.Equal(15m, reload.GetTotalReloadAmount());
+            reload.EndReload();
+            Assert.False(validator.InsertBill(1));
+
+            Assert.True(result.Task.Wait(5000));
+            Assert.Equal((TransactionType.RELOAD, TransactionMethod.CASH, 15m, Account(card)),
+                (result.Task.Result.TransactionType, result.Task.Result.TransactionMethod, result.Task.Result.ReloadAmount, result.Task.Result.GetStoredValueCardNumber()));
+        }
+    }
+
+    [Fact]
+    public void CardReloadPaidBySwipeRaisesTheBalanceAndAnUnreadableSwipeIsReported()
+    {
+        var card = NewCard();
+        using (var kiosk = new SessionKiosk())
+        {
+            var info = LookUp(kiosk, card);
+            var reload = kiosk.Session.GetActivity<iStoredValueCreditReloadActivity>();
+            int errors = 0, swipes = 0;
+            var result = new TaskCompletionSource<TransactionDto>();
+            reload.CardReadError += (s, e) => errors++;
+            reload.ValidMsrSwipe += (s, e) => swipes++;
+            reload.CreditReloadSuccess += (s, t) => result.TrySetResult(t);
+            reload.SetInfoTransaction(info);
+            reload.SetReloadAmount(20m);
+
+            Swipe(kiosk, "unreadable");
+            Swipe(kiosk, "%B4055011111111111^TEST/CARD^1812101?;4055011111111111=18121010000000?");
+            Assert.Equal((1, 1), (errors, swipes));
+            reload.Reload();
+
+            Assert.True(result.Task.Wait(5000));
+            Assert.Equal(20m, LookUp(kiosk, () => kiosk.Session.GetActivity<iStoredValueActivity>().GetInfo(true)).StoredValueInfo.Balance);
+        }
+    }
+
+    [Fact]
+    public void ScannedPromoCodeIsRedeemedOnTheAccountAndAnUnknownCodeFails()
+    {
+        var card = NewCard();
+        using (var kiosk = new SessionKiosk())
+        {
+            var info = LookUp(kiosk, card);
+            var promo = kiosk.Session.GetActivity<iStoredValueRedeemPromoActivity>();
+            var results = new BlockingCollection<(bool Success, TransactionDto Transaction)>();
+            promo.SetInfoTransaction(info);
+            promo.BarcodeScanned += (s, code) => promo.Redeem(code);
+            promo.RedeemPromoSuccess += (s, t) => results.Add((true, t));
+            promo.RedeemPromoFailure += (s, t) => results.Add((false, t));
+
+            kiosk.Devices.GetDevice<iBarcodeScanner>().ScanBarcode("vekiosk");
+            Assert.True(results.TryTake(out var redeemed, 5000) && redeemed.Success);
+            Assert.Equal(("0.87", 0.87m), (redeemed.Transaction.StoredValueInfo.Attributes["Redeemed_Credit"], redeemed.Transaction.StoredValueInfo.Balance));
+            promo.Redeem("UNKNOWN");
+            Assert.True(results.TryTake(out var refused, 5000) && !refused.Success);
+        }
+    }
+
+    [Fact]
+    public void RegisteredFingerprintFindsTheAccountAtIdleUntilUnregistered()
+    {
+        var card = NewCard();
+        var identity = SessionKiosk.Unique("identity");
+        var finger = new Fmd(Guid.NewGuid().ToByteArray());
+        using (var kiosk = new SessionKiosk())
+        {
+            var info = LookUp(kiosk, card);
+            var scanner = (MockFingerprintScanner)kiosk.Devices.GetDevice<iFingerprintScanner>();
+            var register = kiosk.Session.GetActivity<iStoredValueRegisterFingerprintActivity>();
+            var registered = new TaskCompletionSource<TransactionDto>();
+            register.RegisterFingerprintSuccess += (s, t) => registered.TrySetResult(t);
+            register.SetInfoTransaction(info);
+            register.RegisterFingerprint(identity, "12345");
+            scanner.OnFingerprintScanned(finger);
+            Assert.True(registered.Task.Wait(5000));
+            kiosk.Session.Complete(register);
+            Assert.True(kiosk.Session.IdleActivity.IsFocused);
+
+            var byFinger = LookUp(kiosk, () => scanner.OnFingerprintScanned(finger));
+            Assert.Equal(Account(card), byFinger.Token);
+
+            var unregister = kiosk.Session.GetActivity<iStoredValueUnregisterFingerprintActivity>();
+            var unregistered = new TaskCompletionSource<TransactionDto>();
+            unregister.UnregisterFingerprintSuccess += (s, t) => unregistered.TrySetResult(t);
+            // The screen hands over the account found by the finger with the token's identity.
+            byFinger.TokenIdentity = identity;
+            unregister.SetInfoTransaction(byFinger);
+            unregister.UnregisterFingerprint();
+            Assert.True(unregistered.Task.Wait(5000));
+            using (var db = new EfDbContext())
+                Assert.False(db.Fingerprints.Any(x => x.Identity == identity));
+        }
+    }
+}

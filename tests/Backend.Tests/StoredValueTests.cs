@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading.Tasks;
 using CreditHandler;
 using DatabaseService;
 using DeviceService.Devices;
@@ -29,13 +28,13 @@ public class StoredValueTests
     static TransactionDto LookUp(SessionKiosk kiosk, Action scan)
     {
         var storedValue = kiosk.Session.GetActivity<iStoredValueActivity>(false);
-        var info = new TaskCompletionSource<TransactionDto>();
-        EventHandler<TransactionDto> found = (s, t) => info.TrySetResult(t);
+        TransactionDto info = null;
+        EventHandler<TransactionDto> found = (s, t) => info = t;
         storedValue.GetInfoSuccess += found;
         scan();
-        Assert.True(info.Task.Wait(5000));
+        SessionKiosk.WaitFor(() => info != null, 5);
         storedValue.GetInfoSuccess -= found;
-        return info.Task.Result;
+        return info;
     }
 
     static TransactionDto LookUp(SessionKiosk kiosk, string card) => LookUp(kiosk, () => Swipe(kiosk, ";" + card + "=2512101?"));
@@ -70,8 +69,8 @@ public class StoredValueTests
             var info = LookUp(kiosk, card);
             var reload = kiosk.Session.GetActivity<iStoredValueCashReloadActivity>();
             var validator = (AE281U5M)kiosk.Devices.GetDevice<iBillValidator>();
-            var result = new TaskCompletionSource<TransactionDto>();
-            reload.CashReloadSuccess += (s, t) => result.TrySetResult(t);
+            TransactionDto result = null;
+            reload.CashReloadSuccess += (s, t) => result = t;
             reload.SetInfoTransaction(info);
 
             Assert.False(validator.InsertBill(5));
@@ -81,9 +80,9 @@ public class StoredValueTests
             reload.EndReload();
             Assert.False(validator.InsertBill(1));
 
-            Assert.True(result.Task.Wait(5000));
+            SessionKiosk.WaitFor(() => result != null, 5);
             Assert.Equal((TransactionType.RELOAD, TransactionMethod.CASH, 15m, Account(card)),
-                (result.Task.Result.TransactionType, result.Task.Result.TransactionMethod, result.Task.Result.ReloadAmount, result.Task.Result.GetStoredValueCardNumber()));
+                (result.TransactionType, result.TransactionMethod, result.ReloadAmount, result.GetStoredValueCardNumber()));
         }
     }
 
@@ -96,10 +95,10 @@ public class StoredValueTests
             var info = LookUp(kiosk, card);
             var reload = kiosk.Session.GetActivity<iStoredValueCreditReloadActivity>();
             int errors = 0, swipes = 0;
-            var result = new TaskCompletionSource<TransactionDto>();
+            TransactionDto result = null;
             reload.CardReadError += (s, e) => errors++;
             reload.ValidMsrSwipe += (s, e) => swipes++;
-            reload.CreditReloadSuccess += (s, t) => result.TrySetResult(t);
+            reload.CreditReloadSuccess += (s, t) => result = t;
             reload.SetInfoTransaction(info);
             reload.SetReloadAmount(20m);
 
@@ -108,7 +107,7 @@ public class StoredValueTests
             Assert.Equal((1, 1), (errors, swipes));
             reload.Reload();
 
-            Assert.True(result.Task.Wait(5000));
+            SessionKiosk.WaitFor(() => result != null, 5);
             Assert.Equal(20m, LookUp(kiosk, () => kiosk.Session.GetActivity<iStoredValueActivity>().GetInfo(true)).StoredValueInfo.Balance);
         }
     }
@@ -146,12 +145,12 @@ public class StoredValueTests
             var info = LookUp(kiosk, card);
             var scanner = (MockFingerprintScanner)kiosk.Devices.GetDevice<iFingerprintScanner>();
             var register = kiosk.Session.GetActivity<iStoredValueRegisterFingerprintActivity>();
-            var registered = new TaskCompletionSource<TransactionDto>();
-            register.RegisterFingerprintSuccess += (s, t) => registered.TrySetResult(t);
+            TransactionDto registered = null;
+            register.RegisterFingerprintSuccess += (s, t) => registered = t;
             register.SetInfoTransaction(info);
             register.RegisterFingerprint(identity, "12345");
             scanner.OnFingerprintScanned(finger);
-            Assert.True(registered.Task.Wait(5000));
+            SessionKiosk.WaitFor(() => registered != null, 5);
             kiosk.Session.Complete(register);
             Assert.True(kiosk.Session.IdleActivity.IsFocused);
 
@@ -159,13 +158,13 @@ public class StoredValueTests
             Assert.Equal(Account(card), byFinger.Token);
 
             var unregister = kiosk.Session.GetActivity<iStoredValueUnregisterFingerprintActivity>();
-            var unregistered = new TaskCompletionSource<TransactionDto>();
-            unregister.UnregisterFingerprintSuccess += (s, t) => unregistered.TrySetResult(t);
+            TransactionDto unregistered = null;
+            unregister.UnregisterFingerprintSuccess += (s, t) => unregistered = t;
             // The screen hands over the account found by the finger with the token's identity.
             byFinger.TokenIdentity = identity;
             unregister.SetInfoTransaction(byFinger);
             unregister.UnregisterFingerprint();
-            Assert.True(unregistered.Task.Wait(5000));
+            SessionKiosk.WaitFor(() => unregistered != null, 5);
             using (var db = new EfDbContext())
                 Assert.False(db.Fingerprints.Any(x => x.Identity == identity));
         }

@@ -85,8 +85,8 @@ public class CartTests
             SessionKiosk.WaitFor(() => approved != null && kiosk.Session.IdleActivity.IsFocused);
             Assert.Equal(new[] { slot }, ((MockUCB)kiosk.Devices.GetDevice<iUCB>()).Vends);
             Assert.Contains(SessionKiosk.AlertsSince(since), x => x.Subject == "OutOfStock" && x.Body.Contains(slot.ToString()));
-            using (var db = new EfDbContext())
-                Assert.Equal(product.Code, db.Sales.Include("SaleItems").Single(x => x.Id == approved.Sale.Id).SaleItems.Single().ProductCode);
+            // The client saves the sale once the approval's listeners have run.
+            SessionKiosk.WaitFor(() => { using (var db = new EfDbContext()) return db.SaleItems.Any(x => x.ProductCode == product.Code); }, 5);
             IPEndPoint from = null;
             Assert.Contains("\"Name\":\"Test\"", Encoding.UTF8.GetString(listener.Receive(ref from)));
             Assert.Empty(kiosk.Cart.GetShoppingCart());

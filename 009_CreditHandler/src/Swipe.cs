@@ -206,12 +206,10 @@ namespace CreditHandler
                 else if (cmd.Result == SwipeTransactionResult.HEARTBEAT)
                 {
                     logger.Info("Swipe - Heartbeat ACI Connected:" + (cmd.IsAciConnected ? "Y" : "N") + " Max Vends:" + cmd.MaxVends + " Max Amount:" + cmd.MaxAmount);
-                    // Offline is set from IsAciConnected as it stands, so a heartbeat reporting
-                    // connected sets Offline to true.
-                    if (castlesTerminal.Offline != cmd.IsAciConnected)
+                    if (castlesTerminal.Offline == cmd.IsAciConnected)
                     {
-                        logger.Info("Swipe - ACI Connected changed to " + (cmd.IsAciConnected ? "Offline" : "Online") + " was " + (castlesTerminal.Offline ? "Offline" : "Online") );
-                        castlesTerminal.Offline = cmd.IsAciConnected;
+                        logger.Info("Swipe - ACI Connected changed to " + (cmd.IsAciConnected ? "Online" : "Offline") + " was " + (castlesTerminal.Offline ? "Offline" : "Online") );
+                        castlesTerminal.Offline = !cmd.IsAciConnected;
                     }
 
                     //Write to database as needed

@@ -67,10 +67,7 @@ namespace CreditHandler.Commands.Swipe
                     }
                     else if (command == SwipeTransactionCommand.HEARTBEAT)
                     {
-                        if (this.response[15] == 0x00)
-                        {
-                            IsAciConnected = true;
-                        }
+                        IsAciConnected = this.response[15] == 0x00;
                         // The byte is read as BCD, so its hex text is parsed as decimal. For
                         // example, 0x12 gives "12", which is 12 vends.
                         MaxVends = int.Parse(BitConverter.ToString(new byte[] { this.response[19] }));

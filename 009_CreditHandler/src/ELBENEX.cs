@@ -8,10 +8,10 @@ using System.Threading.Tasks;
 using DatabaseService;
 using DeviceService.Devices;
 using NLog;
-using static CreditHandler.ELBENEXTransactionAttribute;
 using ConfigurationService;
 using System.Net;
 using System.Text;
+using CreditHandler.Commands.GlobalConnectCastles;
 
 namespace CreditHandler
 {

@@ -21,6 +21,7 @@ namespace DeviceService.Devices
         public string PortName { get; }
         /// <summary>The terminal's end of the serial line.</summary>
         public SerialLine Line { get; }
+        public UPT1000Terminal Terminal { get; }
         private readonly SerialCommandRunner runner;
 
         public UPT1000(string portName)
@@ -28,6 +29,7 @@ namespace DeviceService.Devices
             PortName = portName;
             var kiosk = new SerialLine();
             Line = new SerialLine(kiosk);
+            Terminal = new UPT1000Terminal(Line);
             runner = new SerialCommandRunner(kiosk);
         }
 

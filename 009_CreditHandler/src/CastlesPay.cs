@@ -106,7 +106,6 @@ namespace CreditHandler
                         castlesTerminal.IpAddress = string.Empty;
                         castlesTerminal.CellularReception = 0;
                     }
-                    LastHeartbeat = DateTime.Now;
                 }
                 catch (Exception ex)
                 {
@@ -245,6 +244,7 @@ namespace CreditHandler
                 }
                 else if (getSessionCommand.Result == GCCastlesTransactionResult.HEARTBEAT)   //MobilDataStatus heartbeat
                 {
+                    LastHeartbeat = DateTime.Now;
                     logger.Info($"CastlesPay - Heartbeat Offline:{(getSessionCommand.Offline ? "Y" : "N")} Pending:{getSessionCommand.PendingTransactions} IpAddress:{getSessionCommand.IpAddress} Reception:{getSessionCommand.CellularReception}");
                     if (castlesTerminal.Offline != getSessionCommand.Offline)
                     {

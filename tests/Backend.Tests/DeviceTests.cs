@@ -186,43 +186,48 @@ public class DeviceTests : IDisposable
     [Fact]
     public void SerialCommandsCompleteOnTheirFramesOrTimeOutAndRunnerCommandsRepeat()
     {
-        var terminal = (UPT1000)StartDevices("Devices.CastlesTerminal", "UPT1000").GetDevice<iCastlesTerminal>();
+        // A bare line: the UPT1000's own line has the stand-in terminal answering on it.
+        var kiosk = new SerialLine();
+        var line = new SerialLine(kiosk);
+        var runner = new SerialCommandRunner(kiosk);
+        runner.Start();
         var results = new List<bool>();
         var command = new FrameCommand(Frame("6"), 2000);
         command.CommandComplete += (s, ok) => results.Add(ok);
         var answer = new Thread(() =>
         {
-            Assert.Equal(Frame("6"), terminal.Line.ReadChunk(1000));
-            terminal.Line.Write(new byte[] { SerialCommand.ACK }, 0, 1);
+            Assert.Equal(Frame("6"), line.ReadChunk(1000));
+            line.Write(new byte[] { SerialCommand.ACK }, 0, 1);
             var reply = Frame("1SN0042");
-            terminal.Line.Write(reply, 0, 4);
-            terminal.Line.Write(reply, 4, reply.Length - 4);
-            Assert.Equal(new[] { SerialCommand.ACK }, terminal.Line.ReadChunk(1000));
-            terminal.Line.ReadChunk(1000);
+            line.Write(reply, 0, 4);
+            line.Write(reply, 4, reply.Length - 4);
+            Assert.Equal(new[] { SerialCommand.ACK }, line.ReadChunk(1000));
+            line.ReadChunk(1000);
             var bad = Frame("1SN0042");
             bad[bad.Length - 1] ^= 0xFF;
-            terminal.Line.Write(bad, 0, bad.Length);
+            line.Write(bad, 0, bad.Length);
         });
         answer.Start();
-        terminal.SubmitCommand(command);
+        runner.SubmitCommand(command);
         Assert.Equal(Frame("1SN0042"), command.GetResponse());
-        terminal.SubmitCommand(command);
+        runner.SubmitCommand(command);
         answer.Join();
         var silent = new FrameCommand(Frame("7"), 200);
         silent.CommandComplete += (s, ok) => results.Add(ok);
-        terminal.SubmitCommand(silent);
+        runner.SubmitCommand(silent);
         Assert.Equal(new[] { true, false, false }, results);
 
         var heard = new List<string>();
         var listener = new FrameCommand(null, 300);
         listener.CommandComplete += (s, ok) => { if (ok) heard.Add(Encoding.ASCII.GetString(listener.GetResponse(), 1, 2)); };
-        terminal.AddRunnerCommand("SessionListener", new RunnerCommand { SerialCommand = listener, Interval = TimeSpan.Zero, LastRun = DateTime.Now });
-        terminal.Line.Write(Frame("5A"), 0, 3);
-        terminal.Line.Write(Frame("5A"), 3, 2);
+        runner.AddRunnerCommand("SessionListener", new RunnerCommand { SerialCommand = listener, Interval = TimeSpan.Zero, LastRun = DateTime.Now });
+        line.Write(Frame("5A"), 0, 3);
+        line.Write(Frame("5A"), 3, 2);
         Assert.True(SpinWait.SpinUntil(() => heard.Count == 1, 2000));
         Thread.Sleep(400);
-        terminal.Line.Write(Frame("5B"), 0, 5);
+        line.Write(Frame("5B"), 0, 5);
         Assert.True(SpinWait.SpinUntil(() => heard.Count == 2, 2000));
         Assert.Equal(new[] { "5A", "5B" }, heard);
+        runner.Stop();
     }
 }

@@ -45,6 +45,8 @@ public class CreditHandlerTests
     {
         creditHandler.SubmitTransaction(transaction);
         WaitFor(() => endStatuses.Contains(transaction.Status));
+        // The client sets the status before it writes its rows.
+        WaitFor(() => { using (var db = new EfDbContext()) return db.Transactions.Single(x => x.Id == transaction.Id).Status == transaction.Status.ToString(); });
         return transaction;
     }
 
@@ -192,7 +194,7 @@ public class CreditHandlerTests
             }
             Assert.Equal(new[] { 1, 2, 3 }, attempts.Select(x => x.Attempts).Where(x => x > 0));
             Assert.True((attempts.Last().At - attempts[attempts.Count - 2].At).TotalSeconds > 0.8);
-        }, (SettingNames.CREDITHANDLER_CLIENT, "Heartland"), (SettingNames.CREDITHANDLER_HEARTLAND_TALVENOURI, "http://127.0.0.1:1/"),
+        }, (SettingNames.CREDITHANDLER_CLIENT, "Heartland"), (SettingNames.CREDITHANDLER_HEARTLAND_TALVENOURI, "http://127.0.0.1:1/"), (SettingNames.CREDITHANDLER_HEARTLAND_TALVENOTOKEN, "token"),
            (SettingNames.CREDITHANDLER_OFFLINESALES, "True"), (SettingNames.CREDITHANDLER_OFFLINESALESDEFAULTBALANCE, "7.5"),
            (SettingNames.CREDITHANDLER_RETRYINTERVALSECONDS, "1"), (SettingNames.CREDITHANDLER_MAXNUMBEROFATTEMPTS, "2"),
            (SettingNames.CREDITHANDLER_MAXLIFETIME, "2"));
@@ -231,12 +233,13 @@ public class CreditHandlerTests
         {
             var failures = new ConcurrentQueue<string>();
             var creditHandler = StartCreditHandler(settings, (s, message) => failures.Enqueue(message));
-            var purchase = Submit(creditHandler, Purchase(Item(1m, 1)), CreditHandlerTransactionStatus.SUCCESS);
+            var purchase = Purchase(Item(1m, 1));
+            creditHandler.SubmitTransaction(purchase);
+            WaitFor(() => purchase.Status == CreditHandlerTransactionStatus.SUCCESS);
             creditHandler.Stop();
 
             Assert.IsType<MockCreditHandlerClient>(creditHandler.Client);
             Assert.Contains("Configuration unrecognized 42", failures.Single());
-            Assert.Equal(CreditHandlerTransactionStatus.SUCCESS, purchase.Status);
         }, (SettingNames.CREDITHANDLER_CLIENT, "42"));
     }
 }

@@ -1,5 +1,6 @@
 using System.Windows;
 using ConfigurationService;
+using CreditHandler;
 using DeviceService;
 using FingerprintService;
 using LanguageService;
@@ -18,6 +19,7 @@ namespace Discover.Ui
         public iUdpMessageService UdpMessageService { get; private set; }
         public iDeviceService DeviceService { get; private set; }
         public iFingerprintService FingerprintService { get; private set; }
+        public iCreditHandlerService CreditHandlerService { get; private set; }
 
         protected override void OnStartup(StartupEventArgs e)
         {
@@ -35,11 +37,16 @@ namespace Discover.Ui
             FingerprintService = new FingerprintService.FingerprintService(ConfigurationService);
             FingerprintService.Start();
 
+            CreditHandlerService = new CreditHandlerService(DeviceService, ConfigurationService);
+            CreditHandlerService.SetCreditHandlerClient(CreditHandlerClient.Factory(DeviceService, CreditHandlerService, ConfigurationService));
+            CreditHandlerService.Start();
+
             base.OnStartup(e);
         }
 
         protected override void OnExit(ExitEventArgs e)
         {
+            CreditHandlerService?.Stop();
             FingerprintService?.Stop();
             DeviceService?.Stop();
             UdpMessageService?.Stop();

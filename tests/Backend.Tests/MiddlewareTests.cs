@@ -38,6 +38,7 @@ public class MiddlewareTests : IClassFixture<MiddlewareServer>
 {
     private readonly MiddlewareServer server;
     private readonly ConfigurationService.ConfigurationService settings = new ConfigurationService.ConfigurationService();
+    private DeviceService.DeviceService devices;
 
     public MiddlewareTests(MiddlewareServer server) => this.server = server;
 
@@ -50,7 +51,8 @@ public class MiddlewareTests : IClassFixture<MiddlewareServer>
         settings.SaveToDB(SettingNames.MIDDLEWARE_MIDDLEWARESENDHEARTBEAT, heartbeat.ToString(), true);
         settings.SaveToDB(SettingNames.MIDDLEWARE_MIDDLEWAREUPDATEPRODUCTS, products.ToString(), true);
         var language = new LanguageService.LanguageService();
-        var devices = new DeviceService.DeviceService(settings, language);
+        language.Start();
+        devices = new DeviceService.DeviceService(settings, language);
         devices.Start();
         var creditHandler = new CreditHandler.CreditHandlerService(devices, settings);
         TemperatureMonitorService.iTemperatureMonitorService temperatures = null;
@@ -160,6 +162,7 @@ public class MiddlewareTests : IClassFixture<MiddlewareServer>
         WaitFor(() => products);
         middleware.Stop();
         Assert.True(soft && hard);
+        Assert.Equal(1, ((DeviceService.Devices.IngenicoUC285)devices.GetDevice<DeviceService.Devices.iCardReader>()).Reboots);
         Assert.Equal(4, JArray.Parse(File.ReadAllText(Path.Combine(server.Folder, "received", "heartbeats", "heartbeats.json"))).Count(h => h["Command"].Type == JTokenType.String));
     }
 

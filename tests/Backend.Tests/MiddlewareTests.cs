@@ -55,7 +55,7 @@ public class MiddlewareTests : IClassFixture<MiddlewareServer>
         devices = new DeviceService.DeviceService(settings, language);
         devices.Start();
         var creditHandler = new CreditHandler.CreditHandlerService(devices, settings);
-        TemperatureMonitorService.iTemperatureMonitorService temperatures = null;
+        var temperatures = new TemperatureMonitorService.TemperatureMonitorService(devices, settings);
         return new MiddlewareService.MiddlewareService(devices, temperatures, creditHandler, settings, (int)EquipmentTypes.OMNIA);
     }
 

@@ -1,9 +1,16 @@
 using System.Windows;
 using ConfigurationService;
 using CreditHandler;
+using DatabaseService;
+using Discover.Ui.Activities;
 using DeviceService;
 using FingerprintService;
 using LanguageService;
+using MiddlewareService;
+using SessionService;
+using ShoppingCartService;
+using TemperatureMonitorService;
+using UCBMonitorService;
 using UdpMessageService;
 
 namespace Discover.Ui
@@ -20,6 +27,12 @@ namespace Discover.Ui
         public iDeviceService DeviceService { get; private set; }
         public iFingerprintService FingerprintService { get; private set; }
         public iCreditHandlerService CreditHandlerService { get; private set; }
+        public iTemperatureMonitorService TempMonitorService { get; private set; }
+        public iMiddlewareService MiddlewareService { get; private set; }
+        public iShoppingCartService ShoppingCartService { get; private set; }
+        public iUCBMonitorService UCBMonitorService { get; private set; }
+        public iSessionService SessionService { get; private set; }
+        public AlertService.iAlertService AlertService { get; private set; }
 
         protected override void OnStartup(StartupEventArgs e)
         {
@@ -41,11 +54,45 @@ namespace Discover.Ui
             CreditHandlerService.SetCreditHandlerClient(CreditHandlerClient.Factory(DeviceService, CreditHandlerService, ConfigurationService));
             CreditHandlerService.Start();
 
+            TempMonitorService = new TemperatureMonitorService.TemperatureMonitorService(DeviceService, ConfigurationService);
+
+            MiddlewareService = new MiddlewareService.MiddlewareService(DeviceService, TempMonitorService, CreditHandlerService, ConfigurationService, (int)EquipmentTypes.OMNIA);
+            MiddlewareService.Start();
+
+            ShoppingCartService = new ShoppingCartService.ShoppingCartService(ConfigurationService, MiddlewareService, CreditHandlerService);
+            ShoppingCartService.Start();
+
+            UCBMonitorService = new UCBMonitorService.UCBMonitorService(DeviceService);
+            UCBMonitorService.Start();
+
+            // Every activity is added, the idle one too, so that its Completed moves the focus on.
+            SessionService = new SessionService.SessionService(ConfigurationService);
+            var idleActivity = new IdleActivity(SessionService, DeviceService, CreditHandlerService, ShoppingCartService);
+            SessionService.AddActivity(idleActivity);
+            SessionService.AddActivity(new ShoppingActivity(SessionService, DeviceService, CreditHandlerService, ShoppingCartService));
+            SessionService.AddActivity(new CheckoutActivity(SessionService, DeviceService, CreditHandlerService, UCBMonitorService, ShoppingCartService, UdpMessageService, ConfigurationService));
+            SessionService.AddActivity(new StoredValueActivity(SessionService, DeviceService, CreditHandlerService, FingerprintService));
+            SessionService.AddActivity(new SVCRegistrationActivity(SessionService, DeviceService, CreditHandlerService));
+            SessionService.AddActivity(new OperatorMenuActivity());
+            SessionService.AddActivity(new DeviceTestsActivity(SessionService, DeviceService));
+            SessionService.IdleActivity = idleActivity;
+            SessionService.Start();
+
+            AlertService = new AlertService.AlertService(DeviceService, TempMonitorService, SessionService, CreditHandlerService);
+            AlertService.Start();
+            TempMonitorService.Start();
+
             base.OnStartup(e);
         }
 
         protected override void OnExit(ExitEventArgs e)
         {
+            TempMonitorService?.Stop();
+            AlertService?.Stop();
+            SessionService?.Stop();
+            UCBMonitorService?.Stop();
+            ShoppingCartService?.Stop();
+            MiddlewareService?.Stop();
             CreditHandlerService?.Stop();
             FingerprintService?.Stop();
             DeviceService?.Stop();

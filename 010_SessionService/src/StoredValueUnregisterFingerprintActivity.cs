@@ -27,6 +27,13 @@ namespace SessionService
         public event EventHandler RegisterFingerprintDuplicateIdentity;
         public bool IsCompleted { get; set; }
         public bool IsFocused { get; set; }
+        public bool HasTimer { get { return true; } }
+        public event EventHandler Completed;
+
+        public void Complete()
+        {
+            IsCompleted = true;
+        }
 
         public StoredValueUnregisterFingerprintActivity(DeviceService.iDeviceService deviceService, CreditHandler.iCreditHandlerService creditHandler)
         {

@@ -19,6 +19,7 @@ namespace SessionService
         TransactionDto transaction;
         DeviceService.iDeviceService deviceService = null;
         CreditHandler.iCreditHandlerService creditHandler = null;
+        FingerprintService.iFingerprintService fingerprintService = null;
         iFingerprintScanner fingerprintScanner = null;
         Fingerprint fingerprint = null;
         string identity = null;
@@ -30,11 +31,15 @@ namespace SessionService
         public event EventHandler<TransactionDto> RegisterFingerprintFailure;
         public event EventHandler<TransactionDto> RegisterFingerprintSuccess;
         public event EventHandler RegisterFingerprintDuplicateIdentity;
-        public event EventHandler Completed;
         public bool IsCompleted { get; set; }
         public bool IsFocused { get; set; }
         public bool HasTimer { get { return true; } }
-        FingerprintService.iFingerprintService fingerprintService = null;
+        public event EventHandler Completed;
+
+        public void Complete()
+        {
+            IsCompleted = true;
+        }
 
         public StoredValueRegisterFingerprintActivity(DeviceService.iDeviceService deviceService, CreditHandler.iCreditHandlerService creditHandler, FingerprintService.iFingerprintService fingerprintService)
         {
@@ -194,11 +199,6 @@ namespace SessionService
                     return;
                 }
             }
-        }
-
-        public void Complete()
-        {
-            IsCompleted = true;
         }
 
         public void SetInfoTransaction(TransactionDto infoTransaction)

@@ -18,6 +18,7 @@ namespace SessionService
         TransactionDto transaction;
         DeviceService.iDeviceService deviceService = null;
         CreditHandler.iCreditHandlerService creditHandler = null;
+        FingerprintService.iFingerprintService fingerprintService = null;
         private static readonly NLog.Logger logger = LogManager.GetCurrentClassLogger();
         public event EventHandler<string> ActivityDetected;
         public event EventHandler<iSessionActivity> AddActivity;
@@ -25,11 +26,15 @@ namespace SessionService
         public event EventHandler<TransactionDto> UnregisterFingerprintFailure;
         public event EventHandler<TransactionDto> UnregisterFingerprintSuccess;
         public event EventHandler RegisterFingerprintDuplicateIdentity;
-        public event EventHandler Completed;
         public bool IsCompleted { get; set; }
         public bool IsFocused { get; set; }
         public bool HasTimer { get { return true; } }
-        FingerprintService.iFingerprintService fingerprintService = null;
+        public event EventHandler Completed;
+
+        public void Complete()
+        {
+            IsCompleted = true;
+        }
 
         public StoredValueUnregisterFingerprintActivity(DeviceService.iDeviceService deviceService, CreditHandler.iCreditHandlerService creditHandler, FingerprintService.iFingerprintService fingerprintService)
         {
@@ -145,11 +150,6 @@ namespace SessionService
                     UnregisterFingerprintFailure?.Invoke(this, null);  // Invoke failure for pages to process alerts
                 }
             }
-        }
-
-        public void Complete()
-        {
-            IsCompleted = true;
         }
 
         public void SetInfoTransaction(TransactionDto infoTransaction)

@@ -1,4 +1,4 @@
-// Stand-in for the outside servers the kiosk reaches over HTTP (today the middleware server).
+// Stand-in for the outside servers the kiosk reaches over HTTP: the middleware server and the payment services.
 // One console program on 127.0.0.1: `dotnet run --project stubs/StandInServer -- [port] [dataFolder] [httpsPort]`.
 using System;
 using System.IO;

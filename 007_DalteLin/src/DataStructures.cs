@@ -1,6 +1,5 @@
 using NLog.Layouts;
 using System.ServiceModel;
-using DalteLin.Logger;
 using AlertService;
 using System.Collections.Concurrent;
 
@@ -13,13 +12,32 @@ namespace DalteLin
  {
   TIMEOUT,
   SUCCESS,
-  ERROR
+  ERROR,
+  Timeout = TIMEOUT,
+  Success = SUCCESS,
+  Failure = ERROR
  }
 
  public class CardRegistrationResult
  {
   public RegistrationResult RegistrationResult { get; set; }
   public string Message { get; set; }
+ }
+
+ /// <summary>
+ /// How the new account holder is reached; sent to the service as preferredCommType.
+ /// </summary>
+ public enum CardRegistrationCommunicationType
+ {
+  Email = 1,
+  Mobile = 2
+ }
+
+ public interface iDalteLinService
+ {
+  event System.EventHandler<CardRegistrationResult> RegistrationSubmitted;
+
+  void RegisterNewCard(CardRegistration reg);
  }
 
 }

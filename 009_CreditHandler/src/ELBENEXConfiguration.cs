@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
 
 namespace CreditHandler
 {
@@ -21,6 +23,31 @@ namespace CreditHandler
         public ELBENEXConfiguration()
         {
             ELBENEXCredentials = new List<ELBENEXCredential>();
+        }
+
+        /// <summary>
+        /// Reads ELBENEXConfiguration.json (JSON of this class) from the working directory; without
+        /// that file, the defaults. Null when the file can't be read.
+        /// </summary>
+        public ELBENEXConfiguration LoadFromFile()
+        {
+            try
+            {
+                if (!File.Exists("ELBENEXConfiguration.json"))
+                {
+                    LoadDefaults();
+                    return this;
+                }
+                return JsonConvert.DeserializeObject<ELBENEXConfiguration>(File.ReadAllText("ELBENEXConfiguration.json"));
+            }
+            catch (IOException)
+            {
+                return null;
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
         }
 
         /// <summary>

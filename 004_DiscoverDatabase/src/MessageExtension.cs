@@ -53,6 +53,7 @@ namespace DatabaseService
                         }
                         break;
 
+                    case MessageTypes.EMAIL:
                     case MessageTypes.RECEIPTEMAIL:
                         {
                             EmailAddressAttribute emailValidator = new EmailAddressAttribute();
@@ -90,6 +91,7 @@ namespace DatabaseService
                         }
                         break;
 
+                    case MessageTypes.SMS:
                     case MessageTypes.RECEIPTSMS:
                         {
                             PhoneAttribute phoneValidator = new PhoneAttribute();

@@ -7,22 +7,32 @@ using System.Collections.Generic;
 namespace DeviceService.Devices
 {
     /// <summary>
-    /// A sale session waits for a card: PresentCard begins it and ends the sale, approved or not.
+    /// A sale session waits for a card: PresentCard begins it, and the terminal answers the sale,
+    /// approving it when the card is one it knows (Cards: number and available funds) whose funds
+    /// cover the amount, which it takes off. Without a card the session runs until cancelled.
     /// </summary>
     public class NayaxTerminal : DeviceAbstract, iNayaxTerminal
     {
         public event EventHandler SessionBegin;
         public event EventHandler<bool> SaleTransactionCompleted;
         public decimal? SessionAmount { get; private set; }
+        public Dictionary<string, decimal> Cards { get; } = new Dictionary<string, decimal>();
 
         public void SaleSession(decimal amount) { SessionAmount = amount; }
 
         public void CancelSession() { SessionAmount = null; }
 
-        public void PresentCard(bool approved)
+        public void PresentCard(string cardNumber)
         {
-            if (SessionAmount == null) return;
+            decimal? amount = SessionAmount;
+            if (amount == null) return;
             SessionBegin?.Invoke(this, EventArgs.Empty);
+            bool approved;
+            lock (Cards)
+            {
+                approved = Cards.TryGetValue(cardNumber, out decimal funds) && funds >= amount;
+                if (approved) Cards[cardNumber] = funds - amount.Value;
+            }
             SessionAmount = null;
             SaleTransactionCompleted?.Invoke(this, approved);
         }

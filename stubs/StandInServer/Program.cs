@@ -34,6 +34,9 @@ namespace StandInServer
             Payments.StoredValue.Map(app, dataFolder);
             Payments.CashCard.Map(app, dataFolder);
             Payments.OneCardService.Map(app, dataFolder);
+            Payments.EPort.Map(app, dataFolder);
+            Payments.Lynx.Map(app, dataFolder);
+            Payments.CardManagement.Map(app, dataFolder);
             return app;
         }
     }

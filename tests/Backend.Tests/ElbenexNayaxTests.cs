@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading;
+using ConfigurationService;
+using CreditHandler;
+using DatabaseService;
+using DeviceService.Devices;
+using Microsoft.AspNetCore.Builder;
+using Xunit;
+
+/// <summary>The ePort, card-management and Lynx stand-ins on 127.0.0.1 at free ports, with their own books and
+/// their certificate trusted.</summary>
+public class ElbenexServers : IDisposable
+{
+    public int Port { get; } = FreePort();
+    public int HttpsPort { get; } = FreePort();
+    public X509Certificate2 Certificate { get; }
+    private readonly WebApplication server;
+
+    public ElbenexServers()
+    {
+        string folder = Directory.CreateTempSubdirectory("elbenex").FullName;
+        File.WriteAllText(Path.Combine(folder, "elbenex.json"), """
+            { "Terminals": [ { "SerialNumber": "SWIPE01", "Username": "kiosk", "Password": "old", "PasswordChanged": "2020-01-01T00:00:00" },
+                             { "SerialNumber": "ECOM01", "Username": "kiosk", "Password": "ecom" } ],
+              "Cards": [ { "CardNumber": "6396210000000011", "CardId": 11, "ConsumerId": 501, "SecurityCode": "11", "Balance": 2500 },
+                         { "CardNumber": "6396210000000012", "CardId": 12, "SecurityCode": "12" },
+                         { "CardNumber": "6396210000000013", "CardId": 13, "SecurityCode": "13" } ],
+              "Consumers": [ { "ConsumerId": 501, "Username": "pat@example.com", "Password": "pat-secret" } ] }
+            """);
+        File.WriteAllText(Path.Combine(folder, "lynx.json"), """{ "Operators": { "kiosk": "lynx" }, "Accounts": { "5400000000000021": { "Balance": 12.50 } } }""");
+        server = StandInServer.Program.Create(Port, folder, HttpsPort);
+        server.StartAsync().Wait();
+        Certificate = StandInServer.Payments.CardGateway.Certificate(folder);
+        using var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
+        store.Open(OpenFlags.ReadWrite);
+        store.Add(Certificate);
+    }
+
+    public void Dispose()
+    {
+        using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
+        {
+            store.Open(OpenFlags.ReadWrite);
+            store.Remove(Certificate);
+        }
+        server.StopAsync().Wait();
+    }
+
+    private static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+}
+
+public class ElbenexNayaxTests : IClassFixture<ElbenexServers>, IDisposable
+{
+    private readonly ConfigurationService.ConfigurationService settings = new ConfigurationService.ConfigurationService();
+    private readonly Dictionary<string, string> saved = new Dictionary<string, string>();
+    private readonly ElbenexServers servers;
+    private DeviceService.DeviceService deviceService;
+    private CreditHandlerService creditHandler;
+
+    public ElbenexNayaxTests(ElbenexServers servers) => this.servers = servers;
+
+    /// <summary>Points the kiosk at the stand-ins and starts the credit handler with the given client as App joins it.</summary>
+    private void Start(string client, params string[] nameValues)
+    {
+        var all = new[] { SettingNames.CREDITHANDLER_CLIENT, client }.Concat(nameValues).ToArray();
+        for (int i = 0; i < all.Length; i += 2)
+        {
+            saved.TryAdd(all[i], settings.GetValue(all[i]));
+            settings.SaveToDB(all[i], all[i + 1]);
+        }
+        var languageService = new LanguageService.LanguageService();
+        languageService.Start();
+        deviceService = new DeviceService.DeviceService(settings, languageService);
+        deviceService.Start();
+        creditHandler = new CreditHandlerService(deviceService, settings);
+        creditHandler.SetCreditHandlerClient(CreditHandlerClient.Factory(deviceService, creditHandler, settings));
+        creditHandler.Start();
+    }
+
+    public void Dispose()
+    {
+        creditHandler?.Stop();
+        foreach (var setting in saved)
+            settings.SaveToDB(setting.Key, setting.Value);
+    }
+
+    private static void WaitFor(Func<bool> done, int seconds = 20)
+    {
+        var until = DateTime.Now.AddSeconds(seconds);
+        while (!done() && DateTime.Now < until)
+            Thread.Sleep(50);
+    }
+
+    private TransactionDto Send(TransactionDto transaction)
+    {
+        creditHandler.SubmitTransaction(transaction);
+        WaitFor(() => transaction.Status == CreditHandlerTransactionStatus.SUCCESS || transaction.Status == CreditHandlerTransactionStatus.FAILURE);
+        return transaction;
+    }
+
+    private TransactionDto Request(TransactionType type, TransactionMethod method, CardData card = null, AccountInfo account = null, string token = null, decimal price = 0, decimal reload = 0) => new TransactionDto
+    {
+        TransactionType = type, TransactionMethod = method, StoredValueInfo = account, Token = token, ReloadAmount = reload,
+        CardSwipes = card == null ? new List<CardData>() : new List<CardData> { card },
+        Sale = price == 0 ? null : new Sale { TransactionDate = DateTime.Now, GrandTotal = price, SaleItems = new List<SaleItem> { new SaleItem { ProductCode = "P1", ProductName = "Item", Price = price, Quantity = 1 } } }
+    };
+
+    private CardData Card(string track2)
+    {
+        var card = new CardData { Track2 = track2, Track2Masked = ";" + track2 + "?" };
+        creditHandler.GetCardDataType(card);
+        return card;
+    }
+
+    [Fact]
+    public void ElbenexBalanceTokenSaleBatchReloadsAndPasswordUpdate()
+    {
+        string uri = $"https://127.0.0.1:{servers.HttpsPort}/elbenex/ec2", pem = servers.Certificate.ExportCertificatePem();
+        Start("ELBENEX", SettingNames.DEVICES_MAGNETICSTRIPEREADER, "MOCK",
+            SettingNames.CREDITHANDLER_ELBENEX_CARDSWIPE_PROXIMITY_URI, uri, SettingNames.CREDITHANDLER_ELBENEX_CARDSWIPE_PROXIMITY_USERNAME, "kiosk",
+            SettingNames.CREDITHANDLER_ELBENEX_CARDSWIPE_PROXIMITY_PASSWORD, "old", SettingNames.CREDITHANDLER_ELBENEX_CARDSWIPE_PROXIMITY_SERIALNUMBER, "SWIPE01",
+            SettingNames.CREDITHANDLER_ELBENEX_CARDSWIPE_PROXIMITY_TOKEN, pem, SettingNames.CREDITHANDLER_ELBENEX_ECOMMERCE_URI, uri,
+            SettingNames.CREDITHANDLER_ELBENEX_ECOMMERCE_USERNAME, "kiosk", SettingNames.CREDITHANDLER_ELBENEX_ECOMMERCE_PASSWORD, "ecom",
+            SettingNames.CREDITHANDLER_ELBENEX_ECOMMERCE_SERIALNUMBER, "ECOM01", SettingNames.CREDITHANDLER_ELBENEX_ECOMMERCE_TOKEN, pem);
+        // processUpdates replaces the swipe terminal's expired password.
+        WaitFor(() => settings.GetValue(SettingNames.CREDITHANDLER_ELBENEX_CARDSWIPE_PROXIMITY_PASSWORD) != "old");
+        Assert.NotEqual("old", settings.GetValue(SettingNames.CREDITHANDLER_ELBENEX_CARDSWIPE_PROXIMITY_PASSWORD));
+
+        var moreCard = Card("6396210000000011=4912");
+        Assert.Equal(CardType.STORED_VALUE, moreCard.CardType);
+        var balance = Send(Request(TransactionType.BALANCE_INQUIRY, TransactionMethod.CARD, moreCard));
+        Assert.Equal(25m, balance.StoredValueInfo.Balance);
+        Assert.Equal("501", balance.StoredValueInfo.Attributes["consumerId"]);
+
+        balance.StoredValueInfo.Attributes["billingPostalCode"] = "43004";
+        string token = Send(Request(TransactionType.REGISTER_TOKEN, TransactionMethod.CARD, moreCard, balance.StoredValueInfo)).Token;
+        Assert.Equal("11", token.ToELBENEXCardToken().CardId);
+        var sale = Send(Request(TransactionType.AUTH_PURCHASE, TransactionMethod.TOKEN, token: token, price: 4m));
+        Assert.Equal(21m, sale.StoredValueInfo.Balance);
+        Assert.True(Send(Request(TransactionType.AUTH_PURCHASE, TransactionMethod.TOKEN, token: token, price: 40m)).InsufficientFunds);
+        var cardSale = Send(Request(TransactionType.AUTH_PURCHASE, TransactionMethod.CARD, moreCard, price: 1m));
+        Assert.Equal(20m, cardSale.StoredValueInfo.Balance);
+        creditHandler.Client.BatchTransactions(new List<TransactionDto> { cardSale });
+        Assert.Equal(CreditHandlerTransactionStatus.SUCCESS, cardSale.Status);
+
+        var byCard = Send(Request(TransactionType.RELOAD, TransactionMethod.CARD, Card("4111111111111111=3012"), balance.StoredValueInfo, reload: 10m));
+        Assert.Equal(30m, byCard.StoredValueInfo.Balance);
+        Assert.Equal(35m, Send(Request(TransactionType.RELOAD, TransactionMethod.CASH, account: balance.StoredValueInfo, reload: 5m)).StoredValueInfo.Balance);
+
+        Assert.Equal(CreditHandlerTransactionStatus.SUCCESS, Send(Request(TransactionType.UNREGISTER_TOKEN, TransactionMethod.TOKEN, account: balance.StoredValueInfo, token: token)).Status);
+        Assert.Equal(CreditHandlerTransactionStatus.FAILURE, Send(Request(TransactionType.BALANCE_INQUIRY, TransactionMethod.TOKEN, token: token)).Status);
+    }
+
+    [Fact]
+    public void NayaxTerminalAnswersSalesAndLynxKeepsBalances()
+    {
+        Start("Nayax", SettingNames.CREDITHANDLER_NAYAXLYNX_URL, $"http://127.0.0.1:{servers.Port}/lynx/",
+            SettingNames.CREDITHANDLER_NAYAXLYNX_USERNAME, "kiosk", SettingNames.CREDITHANDLER_NAYAXLYNX_PASSWORD, "lynx");
+        var terminal = (NayaxTerminal)deviceService.GetDevice<iNayaxTerminal>();
+        terminal.Cards["4111111111111111"] = 10m;
+        TransactionDto Sale(decimal price)
+        {
+            var sale = Request(TransactionType.AUTH_PURCHASE, TransactionMethod.CARD, price: price);
+            creditHandler.SubmitTransaction(sale);
+            WaitFor(() => terminal.SessionAmount != null);
+            terminal.PresentCard("4111111111111111");
+            WaitFor(() => sale.Status == CreditHandlerTransactionStatus.SUCCESS || sale.Status == CreditHandlerTransactionStatus.FAILURE);
+            return sale;
+        }
+        Assert.Equal(CreditHandlerTransactionStatus.SUCCESS, Sale(6m).Status);
+        Assert.Equal(4m, terminal.Cards["4111111111111111"]);
+        Assert.Equal("FAILURE", Sale(5m).TransactionResult);
+
+        var balance = new TransactionDto { TransactionType = TransactionType.BALANCE_INQUIRY, Barcode = "5400000000000021" };
+        Assert.Equal(12.5m, Send(balance).StoredValueInfo.Balance);
+        var reload = new TransactionDto { TransactionType = TransactionType.RELOAD, Barcode = "5400000000000021", ReloadAmount = 7.5m };
+        Assert.Equal(20m, Send(reload).StoredValueInfo.Balance);
+    }
+}

@@ -65,7 +65,7 @@ namespace DalteLin
             try
             {
                 cts.CancelAfter(5000); //--cancel the registration if we don't get finished within 5 seconds
-                await DoRegistration(reg, cts);
+                await DoRegistration(reg, cts).WaitAsync(cts.Token);
             }
             catch (OperationCanceledException ex)
             {

@@ -441,19 +441,15 @@ namespace CreditHandler
 
         private void NayaxTerminal_SessionBegin(object sender, EventArgs e)
         {
-            // Set runs before the flag is cleared, so the waiting thread can read sessionTimedOut
-            // while it is still true and then skip the result wait.
-            this.session.Set();
             this.sessionTimedOut = false;
+            this.session.Set();
         }
 
         private void NayaxTerminal_SaleTransactionCompleted(object sender, bool transactionResult)
         {
             this.transactionResult = transactionResult;
-            // Set likewise runs before timedOut is cleared, so a decline can still be reported as
-            // "TIMED OUT".
-            this.terminal.Set();
             this.timedOut = false;
+            this.terminal.Set();
         }
 
         public bool HasPromotionCodes()

@@ -57,6 +57,10 @@ namespace Discover.Ui
             TempMonitorService = new TemperatureMonitorService.TemperatureMonitorService(DeviceService, ConfigurationService);
 
             MiddlewareService = new MiddlewareService.MiddlewareService(DeviceService, TempMonitorService, CreditHandlerService, ConfigurationService, (int)EquipmentTypes.OMNIA);
+            // The server's SoftReboot (and a finished provisioning) restarts the program, so the
+            // services start again on the saved settings; HardReboot restarts the machine.
+            MiddlewareService.SoftReboot += (s, a) => Dispatcher.Invoke(() => { System.Diagnostics.Process.Start(System.Environment.ProcessPath); Shutdown(); });
+            MiddlewareService.Reboot += (s, a) => System.Diagnostics.Process.Start("shutdown", "/r /t 0");
             MiddlewareService.Start();
 
             ShoppingCartService = new ShoppingCartService.ShoppingCartService(ConfigurationService, MiddlewareService, CreditHandlerService);

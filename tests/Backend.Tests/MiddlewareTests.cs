@@ -43,7 +43,7 @@ public class MiddlewareTests : IClassFixture<MiddlewareServer>
     public MiddlewareTests(MiddlewareServer server) => this.server = server;
 
     /// <summary>The kiosk's MiddlewareService created as App creates it, pointed at the stand-in.</summary>
-    private MiddlewareService.MiddlewareService Kiosk(string apiKey, string name, int heartbeat = 150, int products = 3600)
+    private MiddlewareService.MiddlewareService Kiosk(string apiKey, string name, int heartbeat = 150, int products = 0)
     {
         settings.SaveToDB(SettingNames.MIDDLEWARE_MIDDLEWAREURI, server.Uri, true);
         settings.SaveToDB(SettingNames.MIDDLEWARE_MIDDLEWAREAPIKEY, apiKey, true);
@@ -55,6 +55,7 @@ public class MiddlewareTests : IClassFixture<MiddlewareServer>
         devices = new DeviceService.DeviceService(settings, language);
         devices.Start();
         var creditHandler = new CreditHandler.CreditHandlerService(devices, settings);
+        creditHandler.SetCreditHandlerClient(CreditHandler.CreditHandlerClient.Factory(devices, creditHandler, settings));
         var temperatures = new TemperatureMonitorService.TemperatureMonitorService(devices, settings);
         return new MiddlewareService.MiddlewareService(devices, temperatures, creditHandler, settings, (int)EquipmentTypes.OMNIA);
     }
@@ -88,7 +89,22 @@ public class MiddlewareTests : IClassFixture<MiddlewareServer>
     [Fact]
     public void DownloadsLandInTheirTables()
     {
-        var middleware = Kiosk(Provisioned("downloads"), "downloads");
+        // The server's data gets a product of this run: in the catalogue, a slot, an image, a displayogram selection, a badge.
+        string code = "T" + Guid.NewGuid().ToString("N").Substring(0, 8), folder = server.Folder;
+        int slot = new Random().Next(1000, 100000);
+        var products = JArray.Parse(File.ReadAllText(Path.Combine(folder, "products.json")));
+        products.Add(new JObject { ["Code"] = code, ["Name"] = "Test", ["Price"] = 1.25m, ["Barcodes"] = new JArray(code + "1", code + "2") });
+        File.WriteAllText(Path.Combine(folder, "products.json"), products.ToString());
+        var planogram = JArray.Parse(File.ReadAllText(Path.Combine(folder, "planogram.json")));
+        planogram.Add(new JObject { ["ProductCode"] = code, ["SlotNum"] = slot, ["Par"] = 4 });
+        File.WriteAllText(Path.Combine(folder, "planogram.json"), planogram.ToString());
+        var displayograms = JArray.Parse(File.ReadAllText(Path.Combine(folder, "displayograms.json")));
+        ((JArray)displayograms[0]["Selections"]).Add(new JObject { ["Row"] = 9, ["Position"] = slot, ["ProductCode"] = code });
+        File.WriteAllText(Path.Combine(folder, "displayograms.json"), displayograms.ToString());
+        File.WriteAllBytes(Path.Combine(folder, "images", code + "_Thumbnail.png"), new byte[] { 9, 8, 7 });
+        File.AppendAllText(Path.Combine(folder, "badges.csv"), code + ",7\n");
+
+        var middleware = Kiosk(Provisioned("downloads"), "downloads", products: 3600);
         int productUpdates = 0, advertisementUpdates = 0;
         middleware.ProductUpdate += (s, e) => productUpdates++;
         middleware.AdvertisementUpdate += (s, e) => advertisementUpdates++;
@@ -96,22 +112,22 @@ public class MiddlewareTests : IClassFixture<MiddlewareServer>
         WaitFor(() =>
         {
             using (var db = new EfDbContext())
-                return db.DataFiles.Count(f => f.Id == "6f1c1f8e-8a43-4c1e-9a53-3f1f2a9b0a02") == 1 && db.Badges.Count(b => b.BadgeNum == "100201") == 1
-                    && db.Displayograms.Count(d => d.Days == "MTWTFSS") == 1 && db.ProductImages.Count(i => i.ProductCode == "1002") == 1;
+                return advertisementUpdates > 0 && db.ProductImages.Count(i => i.ProductCode == code && i.DataFileId != null) == 1 && db.Badges.Count(b => b.BadgeNum == code) == 1
+                    && db.DisplayogramSelections.Count(d => d.ProductCode == code) == 1 && db.DataFiles.Count(f => f.Id == "6f1c1f8e-8a43-4c1e-9a53-3f1f2a9b0a02") == 1;
         });
         middleware.Stop();
 
         using (var db = new EfDbContext())
         {
-            Assert.Equal(new[] { "1001", "1002", "1003" }, db.Products.Select(p => p.Code).OrderBy(c => c).ToArray());
-            Assert.Equal("0123456789029,0123456789036", db.Products.Single(p => p.Code == "1002").Barcodes);
-            Assert.Equal("1002", db.PlanogramSlots.Single(p => p.SlotNum == 2 && !p.Active).ProductCode);
-            Assert.Equal(File.ReadAllBytes(Path.Combine(server.Folder, "images", "1001_Thumbnail.png")), db.ProductImages.Include("DataFile").Single(i => i.ProductCode == "1001").DataFile.Data);
-            Assert.Equal(2, db.Displayograms.Include("Selections").Single(d => d.Days == "MTWTFSS").Selections.Count);
+            Assert.Equal(products.Select(p => (string)p["Code"]).OrderBy(c => c), db.Products.Select(p => p.Code).OrderBy(c => c).ToArray());
+            Assert.Equal(code + "1," + code + "2", db.Products.Single(p => p.Code == code).Barcodes);
+            Assert.Equal(code, db.PlanogramSlots.Single(p => p.SlotNum == slot && !p.Active).ProductCode);
+            Assert.Equal(new byte[] { 9, 8, 7 }, db.ProductImages.Include("DataFile").Single(i => i.ProductCode == code).DataFile.Data);
+            Assert.Equal(3, db.Displayograms.Include("Selections").Single(d => d.Days == "MTWTFSS").Selections.Count);
             Assert.Equal(AdvertisementTypes.Marquee, db.Advertisements.Include("DataFile").Single(a => a.Id == 1).AdvertisementType);
-            Assert.Equal(10, db.Badges.Single(b => b.BadgeNum == "100201").VendLimit);
+            Assert.Equal(7, db.Badges.Single(b => b.BadgeNum == code).VendLimit);
         }
-        Assert.True(productUpdates > 0 && advertisementUpdates > 0);
+        Assert.True(productUpdates > 0);
     }
 
     [Fact]
@@ -153,7 +169,7 @@ public class MiddlewareTests : IClassFixture<MiddlewareServer>
     {
         Directory.CreateDirectory(Path.Combine(server.Folder, "commands"));
         File.WriteAllLines(Path.Combine(server.Folder, "commands", "heartbeats.txt"), new[] { "SoftReboot", "HardReboot", "ResetTerminal", "DataSync" });
-        var middleware = Kiosk(Provisioned("heartbeats"), "heartbeats", heartbeat: 1, products: 0);
+        var middleware = Kiosk(Provisioned("heartbeats"), "heartbeats", heartbeat: 1);
         bool soft = false, hard = false, products = false;
         middleware.SoftReboot += (s, e) => soft = true;
         middleware.Reboot += (s, e) => hard = true;

@@ -76,6 +76,11 @@ namespace Discover.Ui
             SessionService.AddActivity(new ShoppingActivity(SessionService, DeviceService, CreditHandlerService, ShoppingCartService));
             SessionService.AddActivity(new CheckoutActivity(SessionService, DeviceService, CreditHandlerService, UCBMonitorService, ShoppingCartService, UdpMessageService, ConfigurationService));
             SessionService.AddActivity(new StoredValueActivity(SessionService, DeviceService, CreditHandlerService, FingerprintService));
+            SessionService.AddActivity(new StoredValueCashReloadActivity(SessionService, DeviceService, CreditHandlerService));
+            SessionService.AddActivity(new StoredValueCreditReloadActivity(SessionService, DeviceService, CreditHandlerService));
+            SessionService.AddActivity(new StoredValueRedeemPromoActivity(SessionService, DeviceService, CreditHandlerService));
+            SessionService.AddActivity(new StoredValueRegisterFingerprintActivity(DeviceService, CreditHandlerService, FingerprintService));
+            SessionService.AddActivity(new StoredValueUnregisterFingerprintActivity(DeviceService, CreditHandlerService, FingerprintService));
             SessionService.AddActivity(new SVCRegistrationActivity(SessionService, DeviceService, CreditHandlerService));
             SessionService.AddActivity(new OperatorMenuActivity());
             SessionService.AddActivity(new DeviceTestsActivity(SessionService, DeviceService));

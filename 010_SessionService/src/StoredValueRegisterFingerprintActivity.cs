@@ -19,6 +19,7 @@ namespace SessionService
         TransactionDto transaction;
         DeviceService.iDeviceService deviceService = null;
         CreditHandler.iCreditHandlerService creditHandler = null;
+        FingerprintService.iFingerprintService fingerprintService = null;
         iFingerprintScanner fingerprintScanner = null;
         Fingerprint fingerprint = null;
         string identity = null;
@@ -40,13 +41,14 @@ namespace SessionService
             IsCompleted = true;
         }
 
-        public StoredValueRegisterFingerprintActivity(DeviceService.iDeviceService deviceService, CreditHandler.iCreditHandlerService creditHandler)
+        public StoredValueRegisterFingerprintActivity(DeviceService.iDeviceService deviceService, CreditHandler.iCreditHandlerService creditHandler, FingerprintService.iFingerprintService fingerprintService)
         {
             logger.Info("Launching new StoredValueRegisterToken, registering devices to monitor for activity");
             this.deviceService = deviceService;
             this.creditHandler = creditHandler;
+            this.fingerprintService = fingerprintService;
 
-            IsCompleted = false;
+            IsCompleted = true;
             // The scanner may be null when no device service is given; Focus and Unfocus check for
             // that, but RegisterFingerprint calls it without checking.
             fingerprintScanner = deviceService?.GetDevice<iFingerprintScanner>();
@@ -70,6 +72,8 @@ namespace SessionService
                     context.Fingerprints.Add(fp);
                     context.SaveChanges();
                 }
+                // The identifying service reloads its prints, so the change counts from the next scan.
+                fingerprintService.Start();
 
                 RegisterFingerprintSuccess?.Invoke(this, (TransactionDto)sender);  // Success - We Registered the fingerprint
                 this.IsCompleted = true;
@@ -148,6 +152,8 @@ namespace SessionService
                             logger.Info("StoredValueRegisterToken - Attempting to attach fingerprint to IdentityID# " + identity);
                             this.identity = identity; // Store identity for usage later
                             transaction.StoredValueInfo = infoTransaction.StoredValueInfo; // This sets the value we track for the StoredValue
+                            // Accounts whose client gives no attributes get them here.
+                            transaction.StoredValueInfo.Attributes = transaction.StoredValueInfo.Attributes ?? new System.Collections.Generic.Dictionary<string, string>();
                             // This writes into the StoredValueInfo shared with infoTransaction, so
                             // the caller's object also gets the postal code.
                             transaction.StoredValueInfo.Attributes["billingPostalCode"] = billingPostalCode; // Set billing Postal code

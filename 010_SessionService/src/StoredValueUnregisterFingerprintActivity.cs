@@ -18,6 +18,7 @@ namespace SessionService
         TransactionDto transaction;
         DeviceService.iDeviceService deviceService = null;
         CreditHandler.iCreditHandlerService creditHandler = null;
+        FingerprintService.iFingerprintService fingerprintService = null;
         private static readonly NLog.Logger logger = LogManager.GetCurrentClassLogger();
         public event EventHandler<string> ActivityDetected;
         public event EventHandler<iSessionActivity> AddActivity;
@@ -35,13 +36,14 @@ namespace SessionService
             IsCompleted = true;
         }
 
-        public StoredValueUnregisterFingerprintActivity(DeviceService.iDeviceService deviceService, CreditHandler.iCreditHandlerService creditHandler)
+        public StoredValueUnregisterFingerprintActivity(DeviceService.iDeviceService deviceService, CreditHandler.iCreditHandlerService creditHandler, FingerprintService.iFingerprintService fingerprintService)
         {
             logger.Info("Launching new StoredValueRegisterToken, registering devices to monitor for activity");
             this.deviceService = deviceService;
             this.creditHandler = creditHandler;
+            this.fingerprintService = fingerprintService;
 
-            IsCompleted = false;
+            IsCompleted = true;
             // This object is the one submitted to the handler, so its Status changes are what
             // drive this activity to success or failure.
             transaction = new TransactionDto();  // New transaction, we are setting information and choices our user made using our own transactionDto
@@ -69,6 +71,8 @@ namespace SessionService
                     context.Fingerprints.RemoveRange(fingerprints);
                     context.SaveChanges();
                 }
+                // The identifying service reloads its prints, so the change counts from the next scan.
+                fingerprintService.Start();
 
                 // The event argument is the sender cast back to TransactionDto, which is the
                 // transaction this activity subscribed to.
@@ -120,12 +124,12 @@ namespace SessionService
                                 transaction.Token = infoTransaction.Token;
                                 transaction.TokenIdentity = infoTransaction.TokenIdentity;
                                 break;
-                            // On a method other than Token the failure event is raised, but
-                            // execution still falls through to the submit below.
+                            // On a method other than Token the failure event is raised and
+                            // nothing is submitted.
                             default:
                                 logger.Error($"{ACTIVITY_NAME} - Invalid TransactionMethod {infoTransaction.TransactionMethod}");
                                 UnregisterFingerprintFailure?.Invoke(this, null);
-                                break;
+                                return;
                         }
 
                         creditHandler.SubmitTransaction(transaction);  // Submit transaction to the handler

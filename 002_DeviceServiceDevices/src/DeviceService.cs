@@ -22,6 +22,11 @@ namespace DeviceService
 
         public event EventHandler<string> DeviceAlert;
 
+        /// <summary>
+        /// The camera App hands in before Start (FrontCamera is built with the screens); a stand-in without one.
+        /// </summary>
+        public iCamera Camera { get; set; }
+
         public DeviceService(iConfigurationService configurationService, iLanguageService languageService)
         {
             this.configurationService = configurationService;
@@ -38,7 +43,7 @@ namespace DeviceService
             devices.Add(Setting("Devices.SensorBoard") == "VE1015234" ? new VE1015234() : (object)new MockSensorBoard());
             devices.Add(new AValueGPIO(0, 0));
             devices.Add(Setting("Devices.RfidReader") == "PcProxPlus" ? new PcProxPlus() : (object)new MockRfidReader());
-            devices.Add(new MockCamera());
+            devices.Add(Camera ?? (object)new MockCamera());
             devices.Add(new MockUCB());
             devices.Add(new NayaxTerminal());
             if (Setting("Devices.CastlesTerminal") == "UPT1000")

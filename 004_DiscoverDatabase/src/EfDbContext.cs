@@ -70,6 +70,16 @@ namespace DatabaseService
         public DbSet<Transaction> Transactions { get; set; }
 
         /// <summary>
+        /// Deletes the content downloaded from the middleware or imported from USB (products,
+        /// their images and files, adverts, promotions, displayograms); the next updates download
+        /// it again. Sales, messages and their snapshots, settings, badges and the planogram stay.
+        /// </summary>
+        public void ClearContent()
+        {
+            Database.ExecuteSqlCommand("DELETE FROM DataFiles WHERE Id IN (SELECT DataFileId FROM ProductImages UNION SELECT DataFileGuid FROM Advertisements); DELETE FROM ProductImages; DELETE FROM Advertisements; DELETE FROM Products; DELETE FROM PromotionProducts; DELETE FROM Promotions; DELETE FROM DisplayogramSelections; DELETE FROM Displayograms;");
+        }
+
+        /// <summary>
         /// Most tables get a database-generated identity key. DataFile, Language, Advertisement and
         /// Setting do not, so callers must supply those keys before saving.
         /// </summary>

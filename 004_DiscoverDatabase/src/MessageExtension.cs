@@ -18,15 +18,19 @@ namespace DatabaseService
         /// <param name="receipient">The receipient.</param>
         /// <param name="subject">The subject.</param>
         /// <param name="body">The body.</param>
-        public static bool CreateNew(MessageTypes messageType, string receipient, string subject, string body="")
+        /// <param name="sale">The sale the message is about, stored as JSON.</param>
+        /// <param name="attachments">Comma-separated DataFile ids.</param>
+        public static bool CreateNew(MessageTypes messageType, string receipient, string subject, string body="", Sale sale=null, string attachments=null)
         {
             bool ret = false;
             try
             {
+                string saleJson = sale == null ? null : Newtonsoft.Json.JsonConvert.SerializeObject(sale, new Newtonsoft.Json.JsonSerializerSettings { ReferenceLoopHandling = Newtonsoft.Json.ReferenceLoopHandling.Ignore });
                 switch (messageType)
                 {
                     // Alerts have no recipient, so only a non-empty subject is required.
                     case MessageTypes.ALERT:
+                    case MessageTypes.Event:
                         {
                             if (!string.IsNullOrEmpty(subject))
                             {
@@ -39,7 +43,9 @@ namespace DatabaseService
                                         MessageType = (int)messageType,
                                         MessageTime = DateTime.UtcNow,
                                         Subject = subject,
-                                        Body = body
+                                        Body = body,
+                                        Sale = saleJson,
+                                        Attachments = attachments
                                     });
 
                                     ctx.SaveChanges();
@@ -72,7 +78,9 @@ namespace DatabaseService
                                             MessageTime = DateTime.UtcNow,
                                             Recipient = receipient,
                                             Subject = subject,
-                                            Body = body
+                                            Body = body,
+                                            Sale = saleJson,
+                                            Attachments = attachments
                                         });
 
                                         ctx.SaveChanges();
@@ -111,7 +119,9 @@ namespace DatabaseService
                                             MessageTime = DateTime.UtcNow,
                                             Recipient = receipient,
                                             Subject = subject,
-                                            Body = body
+                                            Body = body,
+                                            Sale = saleJson,
+                                            Attachments = attachments
                                         });
 
                                         ctx.SaveChanges();

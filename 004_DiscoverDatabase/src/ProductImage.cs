@@ -35,6 +35,9 @@ namespace DatabaseService
         NutritionalPortrait = 3,
         NutritionalLandscape = 1,
         ThreeDModelObjects = 13,
+        // The screens' image types (product picture and planogram thumbnail).
+        PRODUCT = 14,
+        ProductThumb = 15,
         Unknown = -1
     }
 }

@@ -4,6 +4,8 @@ using CreditHandler;
 using DatabaseService;
 using Discover.Ui.Activities;
 using DeviceService;
+using DeviceService.Devices;
+using Discover.Ui.Services;
 using FingerprintService;
 using LanguageService;
 using MiddlewareService;
@@ -33,10 +35,13 @@ namespace Discover.Ui
         public iUCBMonitorService UCBMonitorService { get; private set; }
         public iSessionService SessionService { get; private set; }
         public AlertService.iAlertService AlertService { get; private set; }
+        public iImportContentService ImportContentService { get; private set; }
+        public System.Windows.Media.MediaPlayer MediaPlayer { get; private set; }
 
         protected override void OnStartup(StartupEventArgs e)
         {
             ConfigurationService = new ConfigurationService.ConfigurationService();
+            MediaPlayer = new System.Windows.Media.MediaPlayer();
 
             LanguageService = new LanguageService.LanguageService();
             LanguageService.Start();
@@ -44,7 +49,7 @@ namespace Discover.Ui
             UdpMessageService = new UdpMessageService.UdpMessageService(ConfigurationService);
             UdpMessageService.Start();
 
-            DeviceService = new DeviceService.DeviceService(ConfigurationService, LanguageService);
+            DeviceService = new DeviceService.DeviceService(ConfigurationService, LanguageService) { Camera = new FrontCamera() };
             DeviceService.Start();
 
             FingerprintService = new FingerprintService.FingerprintService(ConfigurationService);
@@ -91,11 +96,15 @@ namespace Discover.Ui
             AlertService.Start();
             TempMonitorService.Start();
 
+            ImportContentService = new ImportContentService();
+            ImportContentService.Start();
+
             base.OnStartup(e);
         }
 
         protected override void OnExit(ExitEventArgs e)
         {
+            ImportContentService?.Stop();
             TempMonitorService?.Stop();
             AlertService?.Stop();
             SessionService?.Stop();

@@ -136,7 +136,7 @@ namespace Discover.Ui.ViewModel
             {
                advertisements = context.Advertisements
                                         .Include("DataFile")
-                                        .Where(p => p.AdvertisementType == DatabaseService.AdvertisementType.Marquee
+                                        .Where(p => p.AdvertisementType == DatabaseService.AdvertisementTypes.Marquee
                                            && (p.StartDate == null || p.StartDate < DateTime.UtcNow)
                                            && (p.EndDate == null || p.EndDate > DateTime.UtcNow)
                                            && p.DataFile != null

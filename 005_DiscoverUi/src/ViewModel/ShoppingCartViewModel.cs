@@ -496,7 +496,7 @@ namespace Discover.Ui.ViewModel
                 // A null StartDate or EndDate leaves that side of the UTC window open. DataFile is
                 // included so image bytes are loaded before the context is disposed.
                 advertisements = c.Advertisements.Include("DataFile")
-                    .Where(p => p.AdvertisementType == AdvertisementType.Promotion &&
+                    .Where(p => p.AdvertisementType == AdvertisementTypes.Promotion &&
                     p.HomeScreen == true &&
                     (p.StartDate == null || p.StartDate < DateTime.UtcNow) &&
                     (p.EndDate == null || p.EndDate > DateTime.UtcNow)).ToList();

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Discover.Ui.View
+{
+    public partial class CheckoutFailureInsufficientFundsControl : UserControl
+    {
+        public CheckoutFailureInsufficientFundsControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -115,7 +115,7 @@ CREATE TABLE IF NOT EXISTS ProductImages (
     Id INTEGER PRIMARY KEY AUTOINCREMENT,
     ProductCode nvarchar,
     MimeType nvarchar,
-    DataFileId nvarchar NOT NULL REFERENCES DataFiles (Id),
+    DataFileId nvarchar REFERENCES DataFiles (Id),
     ImageType nvarchar,
     LastUpdated datetime NOT NULL
 );

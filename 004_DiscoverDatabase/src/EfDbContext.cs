@@ -118,10 +118,10 @@ namespace DatabaseService
                 .HasKey(x => x.Id)
                 .Property(x => x.Id).IsRequired().HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.Identity);
 
-            // Every ProductImage must point at an existing DataFile through DataFileId. DataFile
-            // keeps no collection back to its images.
+            // A ProductImage points at its DataFile through DataFileId, or at none while its
+            // download has failed. DataFile keeps no collection back to its images.
             mb.Entity<ProductImage>()
-                .HasRequired(x => x.DataFile)
+                .HasOptional(x => x.DataFile)
                 .WithMany()
                 .HasForeignKey(f => f.DataFileId);
 

@@ -214,6 +214,7 @@ public class CreditHandlerTests
             purchase.CardSwipes.Add(new CardData { Track2Masked = ";5454545454545454=2512", CardType = CardType.CARD });
             purchase.ApplyTieredPricing(settings);
             Submit(creditHandler, purchase, CreditHandlerTransactionStatus.SUCCESS);
+            WaitFor(() => { using (var db = new EfDbContext()) return purchase.Sale.Id > 0 && db.Sales.Any(x => x.Id == purchase.Sale.Id); });
             creditHandler.Stop();
 
             using (var db = new EfDbContext())

@@ -11,11 +11,11 @@ using DatabaseService;
 using Newtonsoft.Json;
 using Xunit;
 
-public class CardRegistrationTests : IClassFixture<ElbenexServers>
+public class CardRegistrationTests : IClassFixture<PaymentServers>
 {
-    private readonly ElbenexServers servers;
+    private readonly PaymentServers servers;
 
-    public CardRegistrationTests(ElbenexServers servers) => this.servers = servers;
+    public CardRegistrationTests(PaymentServers servers) => this.servers = servers;
 
     private static void Configure(string uri) => File.WriteAllText("ELBENEXConfiguration.json",
         JsonConvert.SerializeObject(new ELBENEXConfiguration { CardRegistrationsEnabled = true, CardRegistrationUri = uri, CardRegistrationWebsite = "https://cards.test" }));

@@ -13,64 +13,15 @@ using DeviceService.Devices;
 using Microsoft.AspNetCore.Builder;
 using Xunit;
 
-/// <summary>The ePort, card-management and Lynx stand-ins on 127.0.0.1 at free ports, with their own books and
-/// their certificate trusted.</summary>
-public class ElbenexServers : IDisposable
-{
-    public int Port { get; } = FreePort();
-    public int HttpsPort { get; } = FreePort();
-    public X509Certificate2 Certificate { get; }
-    private readonly WebApplication server;
-
-    public ElbenexServers()
-    {
-        string folder = Directory.CreateTempSubdirectory("elbenex").FullName;
-        File.WriteAllText(Path.Combine(folder, "elbenex.json"), """
-            { "Terminals": [ { "SerialNumber": "SWIPE01", "Username": "kiosk", "Password": "old", "PasswordChanged": "2020-01-01T00:00:00" },
-                             { "SerialNumber": "ECOM01", "Username": "kiosk", "Password": "ecom" } ],
-              "Cards": [ { "CardNumber": "6396210000000011", "CardId": 11, "ConsumerId": 501, "SecurityCode": "11", "Balance": 2500 },
-                         { "CardNumber": "6396210000000012", "CardId": 12, "SecurityCode": "12" },
-                         { "CardNumber": "6396210000000013", "CardId": 13, "SecurityCode": "13" } ],
-              "Consumers": [ { "ConsumerId": 501, "Username": "pat@example.com", "Password": "pat-secret" } ] }
-            """);
-        File.WriteAllText(Path.Combine(folder, "lynx.json"), """{ "Operators": { "kiosk": "lynx" }, "Accounts": { "5400000000000021": { "Balance": 12.50 } } }""");
-        server = StandInServer.Program.Create(Port, folder, HttpsPort);
-        server.StartAsync().Wait();
-        Certificate = StandInServer.Payments.CardGateway.Certificate(folder);
-        using var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
-        store.Open(OpenFlags.ReadWrite);
-        store.Add(Certificate);
-    }
-
-    public void Dispose()
-    {
-        using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
-        {
-            store.Open(OpenFlags.ReadWrite);
-            store.Remove(Certificate);
-        }
-        server.StopAsync().Wait();
-    }
-
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
-}
-
-public class ElbenexNayaxTests : IClassFixture<ElbenexServers>, IDisposable
+public class ElbenexNayaxTests : IClassFixture<PaymentServers>, IDisposable
 {
     private readonly ConfigurationService.ConfigurationService settings = new ConfigurationService.ConfigurationService();
     private readonly Dictionary<string, string> saved = new Dictionary<string, string>();
-    private readonly ElbenexServers servers;
+    private readonly PaymentServers servers;
     private DeviceService.DeviceService deviceService;
     private CreditHandlerService creditHandler;
 
-    public ElbenexNayaxTests(ElbenexServers servers) => this.servers = servers;
+    public ElbenexNayaxTests(PaymentServers servers) => this.servers = servers;
 
     /// <summary>Points the kiosk at the stand-ins and starts the credit handler with the given client as App joins it.</summary>
     private void Start(string client, params string[] nameValues)

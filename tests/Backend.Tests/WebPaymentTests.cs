@@ -13,13 +13,13 @@ using DeviceService.Devices;
 using Microsoft.AspNetCore.Builder;
 using Xunit;
 
-/// <summary>The stand-in payment servers on 127.0.0.1 at free ports, with this class's accounts, and their gateway certificate trusted.</summary>
+/// <summary>The stand-in payment servers on 127.0.0.1 at free ports, with the tests' accounts, and their gateway certificate trusted.</summary>
 public class PaymentServers : IDisposable
 {
     public int Port { get; } = FreePort();
     public int HttpsPort { get; } = FreePort();
     private readonly WebApplication server;
-    private readonly X509Certificate2 certificate;
+    public X509Certificate2 Certificate { get; }
 
     public PaymentServers()
     {
@@ -27,12 +27,21 @@ public class PaymentServers : IDisposable
         File.WriteAllText(Path.Combine(folder, "storedvalue.json"), """{ "Token": "sv-key", "Accounts": { "62772200000011": { "Balance": 25 }, "62772200000012": { "Balance": 25 } }, "Promotions": { "WELCOME5": 5 } }""");
         File.WriteAllText(Path.Combine(folder, "cashcard.json"), """{ "Token": "cc-token", "Accounts": { "VE0000000021": { "Balance": 20 }, "VE0000000022": { "Balance": 20 } } }""");
         File.WriteAllText(Path.Combine(folder, "onecard.json"), """{ "Token": "dev-key", "Operators": { "kiosk": "1234" }, "Accounts": { "6277000000000031": { "Balance": 15, "Credit": 5 } } }""");
+        File.WriteAllText(Path.Combine(folder, "elbenex.json"), """
+            { "Terminals": [ { "SerialNumber": "SWIPE01", "Username": "kiosk", "Password": "old", "PasswordChanged": "2020-01-01T00:00:00" },
+                             { "SerialNumber": "ECOM01", "Username": "kiosk", "Password": "ecom" } ],
+              "Cards": [ { "CardNumber": "6396210000000011", "CardId": 11, "ConsumerId": 501, "SecurityCode": "11", "Balance": 2500 },
+                         { "CardNumber": "6396210000000012", "CardId": 12, "SecurityCode": "12" },
+                         { "CardNumber": "6396210000000013", "CardId": 13, "SecurityCode": "13" } ],
+              "Consumers": [ { "ConsumerId": 501, "Username": "pat@example.com", "Password": "pat-secret" } ] }
+            """);
+        File.WriteAllText(Path.Combine(folder, "lynx.json"), """{ "Operators": { "kiosk": "lynx" }, "Accounts": { "5400000000000021": { "Balance": 12.50 } } }""");
         server = StandInServer.Program.Create(Port, folder, HttpsPort);
         server.StartAsync().Wait();
-        certificate = StandInServer.Payments.CardGateway.Certificate(folder);
+        Certificate = StandInServer.Payments.CardGateway.Certificate(folder);
         using var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
         store.Open(OpenFlags.ReadWrite);
-        store.Add(certificate);
+        store.Add(Certificate);
     }
 
     public void Dispose()
@@ -40,7 +49,7 @@ public class PaymentServers : IDisposable
         using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
         {
             store.Open(OpenFlags.ReadWrite);
-            store.Remove(certificate);
+            store.Remove(Certificate);
         }
         server.StopAsync().Wait();
     }

@@ -25,7 +25,9 @@ namespace DatabaseService
             bool ret = false;
             try
             {
-                string saleJson = sale == null ? null : Newtonsoft.Json.JsonConvert.SerializeObject(sale, new Newtonsoft.Json.JsonSerializerSettings { ReferenceLoopHandling = Newtonsoft.Json.ReferenceLoopHandling.Ignore });
+                // The middleware reads the sale as a SaleDTO, which carries the date as TransactionDateOffset.
+                var saleJson = sale == null ? null : Newtonsoft.Json.Linq.JObject.FromObject(sale, Newtonsoft.Json.JsonSerializer.Create(new Newtonsoft.Json.JsonSerializerSettings { ReferenceLoopHandling = Newtonsoft.Json.ReferenceLoopHandling.Ignore }));
+                if (saleJson != null) saleJson["TransactionDateOffset"] = new DateTimeOffset(sale.TransactionDate);
                 switch (messageType)
                 {
                     // Alerts have no recipient, so only a non-empty subject is required.
@@ -44,7 +46,7 @@ namespace DatabaseService
                                         MessageTime = DateTime.UtcNow,
                                         Subject = subject,
                                         Body = body,
-                                        Sale = saleJson,
+                                        Sale = saleJson?.ToString(),
                                         Attachments = attachments
                                     });
 
@@ -79,7 +81,7 @@ namespace DatabaseService
                                             Recipient = receipient,
                                             Subject = subject,
                                             Body = body,
-                                            Sale = saleJson,
+                                            Sale = saleJson?.ToString(),
                                             Attachments = attachments
                                         });
 
@@ -120,7 +122,7 @@ namespace DatabaseService
                                             Recipient = receipient,
                                             Subject = subject,
                                             Body = body,
-                                            Sale = saleJson,
+                                            Sale = saleJson?.ToString(),
                                             Attachments = attachments
                                         });
 

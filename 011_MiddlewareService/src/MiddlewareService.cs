@@ -1178,7 +1178,9 @@ namespace MiddlewareService
                     {
                         MessageTypes.Email,
                         MessageTypes.Customer,
-                        MessageTypes.Vend
+                        MessageTypes.Vend,
+                        MessageTypes.RECEIPTEMAIL,
+                        MessageTypes.RECEIPTSMS
                     };
 
                     List<Message> unsentMessages = context.Messages.Where(s => s.ProcessedDate == null && messageTypes.Contains((MessageTypes)s.MessageType)).ToList();

@@ -140,9 +140,10 @@ public class MiddlewareTests : IClassFixture<MiddlewareServer>
             db.Reloads.Add(new Reload { TransactionId = id, TransactionDate = DateTime.Now, ReloadAmount = 20m });
             db.Bills.Add(new Bill { TransactionId = id, AcceptedDate = DateTime.Now, Denomination = 5m, CollectionDate = new DateTime(2020, 1, 2, 3, 4, 5) });
             db.DataFiles.Add(new DataFile { Id = attachment, Data = new byte[] { 1, 2, 3 }, Created = DateTime.Now, LastAccessed = DateTime.Now });
-            db.Messages.Add(new Message { MessageType = (int)MessageTypes.Event, MessageTime = DateTime.Now, Subject = id, Attachments = attachment });
             db.SaveChanges();
         }
+        MessageExtension.CreateNew(MessageTypes.SITESESSION_INFO, string.Empty, id, null, null, attachment);
+        MessageExtension.CreateNew(MessageTypes.RECEIPTEMAIL, "customer@example.com", id, "", new Sale { TransactionId = id, TransactionDate = new DateTime(2021, 2, 3), SaleItems = new[] { new SaleItem { ProductCode = "1001", Quantity = 2 } }.ToList() }, "");
         MessageExtension.CreateNew(MessageTypes.Alert, null, "DoorOpened", id);
         var middleware = Kiosk(Provisioned("uploads"), "uploads");
         middleware.Start();
@@ -160,6 +161,9 @@ public class MiddlewareTests : IClassFixture<MiddlewareServer>
         Assert.Contains(Received("reloads"), r => (string)r["TransactionId"] == id);
         Assert.Contains(Received("cash"), c => (string)c["TransactionId"] == new DateTimeOffset(new DateTime(2020, 1, 2, 3, 4, 5)).ToUnixTimeSeconds().ToString());
         Assert.Contains(Received("messages"), m => (string)m["Body"] == id && (int)m["MessageType"] == (int)MessageTypes.Alert);
+        var receipt = Received("messages").Single(m => (string)m["Subject"] == id)["Sale"];
+        Assert.Equal(2, (int)receipt["SaleItems"][0]["Quantity"]);
+        Assert.Equal(new DateTime(2021, 2, 3), ((DateTimeOffset)receipt["TransactionDateOffset"]).DateTime);
         Assert.Equal("AQID", (string)Received("events").Single(e => (string)e["Subject"] == id)["Attachments"][0]["Data"]);
         Assert.Equal(DeviceService.DeviceHelper.GetMacAddress(), (string)Received("MetadataUpdate")[0]["MacAddress"]);
     }

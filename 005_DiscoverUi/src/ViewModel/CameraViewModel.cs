@@ -156,18 +156,17 @@ namespace Discover.Ui.ViewModel
 			}
 			catch (Exception exception)
 			{
-				// After the error is logged, the snapshot dialog is still requested and closes
-				// after 7000 ms (7 seconds).
 				logger.Error(exception, "An exception was thrown while attempting to take a camera snapshot");
-
-				this.MessengerInstance.Send<NotificationMessage<DialogWindowMessage>>(
-					new NotificationMessage<DialogWindowMessage>(
-					new DialogWindowMessage()
-					{
-						UserControlType = typeof(ShowSnapshotControl),
-						DialogTimeout = new DialogTimeoutMessage { Name = "DisplaySnapShot", Timeout = 7000 }
-					}, @"TakeSnapshot"));
 			}
+
+			// The snapshot dialog is requested after an error too, and closes after 7000 ms (7 seconds).
+			this.MessengerInstance.Send<NotificationMessage<DialogWindowMessage>>(
+				new NotificationMessage<DialogWindowMessage>(
+				new DialogWindowMessage()
+				{
+					UserControlType = typeof(ShowSnapshotControl),
+					DialogTimeout = new DialogTimeoutMessage { Name = "DisplaySnapShot", Timeout = 7000 }
+				}, @"TakeSnapshot"));
 		}
 	}
 }

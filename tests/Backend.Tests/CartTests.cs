@@ -98,4 +98,30 @@ public class CartTests
             Assert.Single(kiosk.Cart.GetShoppingCart());
         }
     }
+
+    [Fact]
+    public void CheckoutThatTimesOutIsReversed()
+    {
+        var product = SessionKiosk.AddProduct(2.00m);
+        // A gateway that takes the connection and never answers.
+        var gateway = new TcpListener(IPAddress.Loopback, 0);
+        gateway.Start();
+        using (var kiosk = new SessionKiosk(("CreditHandler.Client", "Heartland"), ("CreditHandler.Heartland.Uri", "https://127.0.0.1:" + ((IPEndPoint)gateway.LocalEndpoint).Port + "/gateway")))
+        {
+            var checkout = kiosk.Session.GetActivity<iCheckoutActivity>(false);
+            kiosk.Session.GetActivity<iShoppingActivity>().AddItem(product, product.Barcodes, 0);
+            ((IngenicoUC285)kiosk.Devices.GetDevice<iCardReader>()).Swipe("%B4111111111111111^TEST/CARD^2512101?;4111111111111111=25121010000000?");
+            SessionKiosk.WaitFor(() => checkout.Transaction?.Status == CreditHandlerTransactionStatus.PROCESSING);
+
+            // The processing screen's timer ran out.
+            var purchase = checkout.Transaction;
+            checkout.SetTransactionTimedOut();
+            using (var db = new EfDbContext())
+            {
+                Assert.Equal(CreditHandlerTransactionStatus.RESPONSE_NEGATIVE.ToString(), db.Transactions.Single(x => x.Id == purchase.Id).Status);
+                Assert.Contains(db.Transactions.Where(x => x.Id > purchase.Id).ToList(), x => x.TransactionType == TransactionType.REVERSAL.ToString() && x.SaleData.Contains(product.Code));
+            }
+        }
+        gateway.Stop();
+    }
 }

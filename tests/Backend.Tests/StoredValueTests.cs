@@ -64,7 +64,7 @@ public class StoredValueTests
     public void CashReloadTotalsTheBillsTakenAndSubmitsOneCashReload()
     {
         var card = NewCard();
-        using (var kiosk = new SessionKiosk(("Devices.BillValidatorReader", "AE281U5M")))
+        using (var kiosk = new SessionKiosk(("Devices.BillValidatorReader", "AE281U5M"), ("CreditHandler.OfflineSales", "True")))
         {
             var info = LookUp(kiosk, card);
             var reload = kiosk.Session.GetActivity<iStoredValueCashReloadActivity>();
@@ -83,6 +83,14 @@ public class StoredValueTests
             SessionKiosk.WaitFor(() => result != null, 5);
             Assert.Equal((TransactionType.RELOAD, TransactionMethod.CASH, 15m, Account(card)),
                 (result.TransactionType, result.TransactionMethod, result.ReloadAmount, result.GetStoredValueCardNumber()));
+
+            // The processing screen timed out: the reload goes offline onto the local balance.
+            var balance = kiosk.CreditHandler.GetOfflineBalance(Account(card)).Amount;
+            reload.Reload();
+            validator.InsertBill(20);
+            reload.EndReload();
+            reload.SetOffline();
+            Assert.Equal(balance + 20m, kiosk.CreditHandler.GetOfflineBalance(Account(card)).Amount);
         }
     }
 

@@ -11,33 +11,15 @@ using Xunit;
 
 public class CreditHandlerTests
 {
-    // The credit handler as App joins it: device service, then the service, its client from the factory, then Start.
-    static CreditHandlerService StartCreditHandler(iConfigurationService settings, EventHandler<string> clientFailure = null)
-    {
-        var languageService = new LanguageService.LanguageService();
-        languageService.Start();
-        var deviceService = new DeviceService.DeviceService(settings, languageService);
-        deviceService.Start();
-        var creditHandler = new CreditHandlerService(deviceService, settings);
-        creditHandler.ClientFailure += clientFailure;
-        creditHandler.SetCreditHandlerClient(CreditHandlerClient.Factory(deviceService, creditHandler, settings));
-        creditHandler.Start();
-        return creditHandler;
-    }
+    static CreditHandlerService StartCreditHandler(iConfigurationService settings, EventHandler<string> clientFailure = null) =>
+        TestSettings.StartCreditHandler(settings, out _, clientFailure);
 
-    // Settings are shared by every test through the database, so each test puts back what it changed.
     static void WithSettings(Action<iConfigurationService> run, params (string Name, string Value)[] changes)
     {
-        var settings = new ConfigurationService.ConfigurationService();
-        var before = changes.Select(x => (x.Name, Value: settings.GetValue(x.Name))).ToList();
-        try
+        using (var changed = new TestSettings())
         {
-            changes.ToList().ForEach(x => settings.SaveToDB(x.Name, x.Value));
-            run(settings);
-        }
-        finally
-        {
-            before.ForEach(x => settings.SaveToDB(x.Name, x.Value));
+            changed.Set(changes.SelectMany(x => new[] { x.Name, x.Value }).ToArray());
+            run(changed.Settings);
         }
     }
 

@@ -11,8 +11,8 @@ using Xunit;
 
 public class DeviceTests : IDisposable
 {
-    private readonly ConfigurationService.ConfigurationService settings = new ConfigurationService.ConfigurationService();
-    private readonly Dictionary<string, string> saved = new Dictionary<string, string>();
+    private readonly TestSettings changed = new TestSettings();
+    private ConfigurationService.ConfigurationService settings => changed.Settings;
     private DeviceService.DeviceService deviceService;
     private readonly List<string> alerts = new List<string>();
 
@@ -21,11 +21,7 @@ public class DeviceTests : IDisposable
     /// </summary>
     private iDeviceService StartDevices(params string[] nameValues)
     {
-        for (int i = 0; i < nameValues.Length; i += 2)
-        {
-            saved.TryAdd(nameValues[i], settings.GetValue(nameValues[i]));
-            settings.SaveToDB(nameValues[i], nameValues[i + 1]);
-        }
+        changed.Set(nameValues);
         var languageService = new LanguageService.LanguageService();
         languageService.Start();
         deviceService = new DeviceService.DeviceService(settings, languageService);
@@ -37,8 +33,7 @@ public class DeviceTests : IDisposable
     public void Dispose()
     {
         deviceService?.Stop();
-        foreach (var setting in saved)
-            settings.SaveToDB(setting.Key, setting.Value);
+        changed.Dispose();
     }
 
     [Fact]

@@ -15,8 +15,8 @@ using Xunit;
 
 public class ElbenexNayaxTests : IClassFixture<PaymentServers>, IDisposable
 {
-    private readonly ConfigurationService.ConfigurationService settings = new ConfigurationService.ConfigurationService();
-    private readonly Dictionary<string, string> saved = new Dictionary<string, string>();
+    private readonly TestSettings changed = new TestSettings();
+    private ConfigurationService.ConfigurationService settings => changed.Settings;
     private readonly PaymentServers servers;
     private DeviceService.DeviceService deviceService;
     private CreditHandlerService creditHandler;
@@ -27,25 +27,14 @@ public class ElbenexNayaxTests : IClassFixture<PaymentServers>, IDisposable
     private void Start(string client, params string[] nameValues)
     {
         var all = new[] { SettingNames.CREDITHANDLER_CLIENT, client }.Concat(nameValues).ToArray();
-        for (int i = 0; i < all.Length; i += 2)
-        {
-            saved.TryAdd(all[i], settings.GetValue(all[i]));
-            settings.SaveToDB(all[i], all[i + 1]);
-        }
-        var languageService = new LanguageService.LanguageService();
-        languageService.Start();
-        deviceService = new DeviceService.DeviceService(settings, languageService);
-        deviceService.Start();
-        creditHandler = new CreditHandlerService(deviceService, settings);
-        creditHandler.SetCreditHandlerClient(CreditHandlerClient.Factory(deviceService, creditHandler, settings));
-        creditHandler.Start();
+        changed.Set(all);
+        creditHandler = TestSettings.StartCreditHandler(settings, out deviceService);
     }
 
     public void Dispose()
     {
         creditHandler?.Stop();
-        foreach (var setting in saved)
-            settings.SaveToDB(setting.Key, setting.Value);
+        changed.Dispose();
     }
 
     private static void WaitFor(Func<bool> done, int seconds = 20)

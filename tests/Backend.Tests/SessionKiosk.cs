@@ -14,7 +14,8 @@ using Xunit;
 /// </summary>
 sealed class SessionKiosk : IDisposable
 {
-    public readonly ConfigurationService.ConfigurationService Settings = new ConfigurationService.ConfigurationService();
+    private readonly TestSettings changed = new TestSettings();
+    public ConfigurationService.ConfigurationService Settings => changed.Settings;
     public readonly DeviceService.DeviceService Devices;
     public readonly CreditHandlerService CreditHandler;
     public readonly ShoppingCartService.ShoppingCartService Cart;
@@ -22,16 +23,11 @@ sealed class SessionKiosk : IDisposable
     public readonly SessionService.SessionService Session;
     public readonly AlertService.AlertService Alerts;
     public readonly TemperatureMonitorService.TemperatureMonitorService Temperatures;
-    private readonly List<(string Name, string Value)> saved = new List<(string, string)>();
     private readonly List<Action> stops = new List<Action>();
 
     public SessionKiosk(params (string Name, string Value)[] settings)
     {
-        foreach (var setting in settings)
-        {
-            saved.Add((setting.Name, Settings.GetValue(setting.Name)));
-            Settings.SaveToDB(setting.Name, setting.Value);
-        }
+        changed.Set(settings.SelectMany(x => new[] { x.Name, x.Value }).ToArray());
         var language = new LanguageService.LanguageService();
         language.Start();
         var udp = new UdpMessageService.UdpMessageService(Settings);
@@ -76,7 +72,7 @@ sealed class SessionKiosk : IDisposable
     public void Dispose()
     {
         stops.ForEach(stop => stop());
-        saved.ForEach(x => Settings.SaveToDB(x.Name, x.Value));
+        changed.Dispose();
     }
 
     public static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 10);

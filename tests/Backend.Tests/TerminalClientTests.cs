@@ -15,8 +15,8 @@ using Xunit;
 /// </summary>
 public class TerminalClientTests : IDisposable
 {
-    private readonly ConfigurationService.ConfigurationService settings = new ConfigurationService.ConfigurationService();
-    private readonly Dictionary<string, string> saved = new Dictionary<string, string>();
+    private readonly TestSettings changed = new TestSettings();
+    private ConfigurationService.ConfigurationService settings => changed.Settings;
     private DeviceService.DeviceService deviceService;
     private CreditHandlerService creditHandler;
     private UPT1000 device;
@@ -25,28 +25,16 @@ public class TerminalClientTests : IDisposable
     {
         nameValues = new[] { SettingNames.CREDITHANDLER_CLIENT, client, "Devices.CastlesTerminal", "UPT1000",
             SettingNames.SHOPPINGCART_MAXAMOUNT, null, SettingNames.SHOPPINGCART_MAXQUANTITY, null, SettingNames.CREDITHANDLER_TRANSACTIONTIMEOUTSECONDS, null }.Concat(nameValues).ToArray();
-        for (int i = 0; i < nameValues.Length; i += 2)
-        {
-            saved.TryAdd(nameValues[i], settings.GetValue(nameValues[i]));
-            if (nameValues[i + 1] != null)
-                settings.SaveToDB(nameValues[i], nameValues[i + 1]);
-        }
-        var languageService = new LanguageService.LanguageService();
-        languageService.Start();
-        deviceService = new DeviceService.DeviceService(settings, languageService);
-        deviceService.Start();
+        changed.Set(nameValues);
+        creditHandler = TestSettings.StartCreditHandler(settings, out deviceService);
         device = (UPT1000)deviceService.GetDevice<iCastlesTerminal>();
-        creditHandler = new CreditHandlerService(deviceService, settings);
-        creditHandler.SetCreditHandlerClient(CreditHandlerClient.Factory(deviceService, creditHandler, settings));
-        creditHandler.Start();
     }
 
     public void Dispose()
     {
         creditHandler?.Stop();
         deviceService?.Stop();
-        foreach (var setting in saved)
-            settings.SaveToDB(setting.Key, setting.Value);
+        changed.Dispose();
     }
 
     private static void WaitFor(Func<bool> done, int seconds = 20)

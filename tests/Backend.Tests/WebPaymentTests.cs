@@ -66,8 +66,8 @@ public class PaymentServers : IDisposable
 
 public class WebPaymentTests : IClassFixture<PaymentServers>, IDisposable
 {
-    private readonly ConfigurationService.ConfigurationService settings = new ConfigurationService.ConfigurationService();
-    private readonly Dictionary<string, string> saved = new Dictionary<string, string>();
+    private readonly TestSettings changed = new TestSettings();
+    private ConfigurationService.ConfigurationService settings => changed.Settings;
     private readonly PaymentServers servers;
     private CreditHandlerService creditHandler;
     private static readonly CardData Visa = new CardData { Track2 = ";4111111111111111=3012101?", Track2Masked = ";4111111111111111=3012" };
@@ -84,26 +84,15 @@ public class WebPaymentTests : IClassFixture<PaymentServers>, IDisposable
             SettingNames.CREDITHANDLER_CASHCARD_URI, $"http://127.0.0.1:{servers.Port}/cashcard",
             SettingNames.CREDITHANDLER_CASHCARD_WEBTOKEN, "cc-token",
             SettingNames.CREDITHANDLER_CASHCARD_PREFIX, "VE", SettingNames.CREDITHANDLER_CASHCARD_LENGTH, "0" }.Concat(nameValues).ToArray();
-        for (int i = 0; i < all.Length; i += 2)
-        {
-            saved.TryAdd(all[i], settings.GetValue(all[i]));
-            settings.SaveToDB(all[i], all[i + 1]);
-        }
-        var languageService = new LanguageService.LanguageService();
-        languageService.Start();
-        var deviceService = new DeviceService.DeviceService(settings, languageService);
-        deviceService.Start();
-        creditHandler = new CreditHandlerService(deviceService, settings);
-        creditHandler.SetCreditHandlerClient(CreditHandlerClient.Factory(deviceService, creditHandler, settings));
-        creditHandler.Start();
+        changed.Set(all);
+        creditHandler = TestSettings.StartCreditHandler(settings, out _);
         return creditHandler;
     }
 
     public void Dispose()
     {
         creditHandler?.Stop();
-        foreach (var setting in saved)
-            settings.SaveToDB(setting.Key, setting.Value);
+        changed.Dispose();
     }
 
     private TransactionDto Send(TransactionDto transaction)

@@ -24,8 +24,8 @@ namespace DeviceService.Devices
             logger.Info("MagneticStripeReader loading config, selecting device " + key);
             try
             {
-                // A missing setting selects the mock without an alert; only a value outside the
-                // known types reaches the default branch and raises one.
+                // A missing setting or None selects the mock without an alert; only a value outside
+                // the known types reaches the default branch and raises one.
                 switch (configurationService.GetValue(SettingNames.DEVICES_MAGNETICSTRIPEREADER, magneticStripeReaderTypes.MOCK))
                 {
                     case magneticStripeReaderTypes.DYNASCAN:
@@ -66,6 +66,7 @@ namespace DeviceService.Devices
                     case magneticStripeReaderTypes.SecureMoir:
                         magneticStripeReader = new SecureMoir();
                         break;
+                    case magneticStripeReaderTypes.None:
                     case magneticStripeReaderTypes.MOCK:
                         magneticStripeReader = new MockMagneticStripeReader();
                         break;

@@ -142,9 +142,15 @@ namespace DeviceService.Helpers
                 try
                 {
                     var frame = serialCommand.GetCommand();
-                    if (frame != null)
-                        port.Write(frame, 0, frame.Length);
                     var buffer = new byte[4096];
+                    if (frame != null)
+                    {
+                        // What already waits on the line (a late answer to a timed-out command, an
+                        // unsolicited frame) is dropped, so the answer read below is this command's.
+                        port.ReadTimeout = 0;
+                        try { while (port.Read(buffer, 0, buffer.Length) > 0) { } } catch (TimeoutException) { }
+                        port.Write(frame, 0, frame.Length);
+                    }
                     while (command.Completion == null)
                     {
                         var left = deadline - DateTime.UtcNow;

@@ -22,8 +22,8 @@ namespace DatabaseService
         }
 
         /// <summary>
-        /// Applies SQL scripts by comparing file-name numbers with SQLite's user_version. Paths are
-        /// relative to the process working directory.
+        /// Applies SQL scripts by comparing file-name numbers with SQLite's user_version. The scripts
+        /// are read from Database/Migrations beside the program, whatever the working directory.
         /// </summary>
         private void Migrate(DbContext context)
         {
@@ -33,11 +33,11 @@ namespace DatabaseService
             // as well.
             if (userVersion == 0)
             {
-                string script = File.ReadAllText("Database/Migrations/initial.sql");
+                string script = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Database/Migrations/initial.sql"));
                 context.Database.ExecuteSqlCommand(script);
             }
 
-            foreach (string file in Directory.GetFiles("Database/Migrations/", "*.sql"))
+            foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Database/Migrations/"), "*.sql"))
             {
                 // Takes the number before the first dot, so "3.add.sql" is migration 3. Files
                 // whose name does not start with a number are skipped.

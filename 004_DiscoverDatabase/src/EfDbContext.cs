@@ -135,11 +135,10 @@ namespace DatabaseService
                 .WithMany()
                 .HasForeignKey(f => f.DataFileId);
 
-            // The Advertisement Id is required but not marked as an identity column, so callers
-            // assign it.
+            // The Advertisement Id is the middleware's: it is not generated, so callers assign it.
             mb.Entity<Advertisement>()
                 .HasKey(x => x.Id)
-                .Property(x => x.Id).IsRequired();
+                .Property(x => x.Id).IsRequired().HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.None);
 
             // The foreign key to DataFile is the string DataFileGuid. The file may come later
             // (the middleware saves the advert first), so the DataFile is optional.

@@ -50,16 +50,19 @@ namespace Discover.Ui
             UdpMessageService.Start();
 
             DeviceService = new DeviceService.DeviceService(ConfigurationService, LanguageService) { Camera = new FrontCamera() };
+            // AlertService listens from the devices' start on, so an alert raised while they start
+            // becomes an ALERT row; the services it listens to are only created here.
+            CreditHandlerService = new CreditHandlerService(DeviceService, ConfigurationService);
+            TempMonitorService = new TemperatureMonitorService.TemperatureMonitorService(DeviceService, ConfigurationService);
+            SessionService = new SessionService.SessionService(ConfigurationService);
+            AlertService = new AlertService.AlertService(DeviceService, TempMonitorService, SessionService, CreditHandlerService);
             DeviceService.Start();
 
             FingerprintService = new FingerprintService.FingerprintService(ConfigurationService);
             FingerprintService.Start();
 
-            CreditHandlerService = new CreditHandlerService(DeviceService, ConfigurationService);
             CreditHandlerService.SetCreditHandlerClient(CreditHandlerClient.Factory(DeviceService, CreditHandlerService, ConfigurationService));
             CreditHandlerService.Start();
-
-            TempMonitorService = new TemperatureMonitorService.TemperatureMonitorService(DeviceService, ConfigurationService);
 
             MiddlewareService = new MiddlewareService.MiddlewareService(DeviceService, TempMonitorService, CreditHandlerService, ConfigurationService, (int)EquipmentTypes.OMNIA);
             // The server's SoftReboot (and a finished provisioning) restarts the program, so the
@@ -75,7 +78,6 @@ namespace Discover.Ui
             UCBMonitorService.Start();
 
             // Every activity is added, the idle one too, so that its Completed moves the focus on.
-            SessionService = new SessionService.SessionService(ConfigurationService);
             var idleActivity = new IdleActivity(SessionService, DeviceService, CreditHandlerService, ShoppingCartService);
             SessionService.AddActivity(idleActivity);
             SessionService.AddActivity(new ShoppingActivity(SessionService, DeviceService, CreditHandlerService, ShoppingCartService));
@@ -92,7 +94,6 @@ namespace Discover.Ui
             SessionService.IdleActivity = idleActivity;
             SessionService.Start();
 
-            AlertService = new AlertService.AlertService(DeviceService, TempMonitorService, SessionService, CreditHandlerService);
             AlertService.Start();
             TempMonitorService.Start();
 

@@ -2,7 +2,9 @@ namespace ConfigurationService
 {
     /// <summary>
     /// Setting names as DiscoverConfiguration spells them: each constant is its name upper-cased
-    /// with dots turned into underscores (SESSIONTIMEOUT reads the "Session.Timeout" row).
+    /// with dots turned into underscores (SESSIONTIMEOUT reads the "Session.Timeout" row). Each
+    /// client's stored-value name reads the one seeded "CreditHandler.StoredValueName", and the
+    /// advertisements' interval the row seeded as "Middleware.MiddlewareUpdatePromotions".
     /// </summary>
     public static class SettingNames
     {
@@ -16,7 +18,7 @@ namespace ConfigurationService
         public const string CREDITHANDLER_CANCELATIONAUDIOALERT = "CreditHandler.CancelationAudioAlert";
         public const string CREDITHANDLER_CASHCARD_LENGTH = "CreditHandler.CashCard.Length";
         public const string CREDITHANDLER_CASHCARD_PREFIX = "CreditHandler.CashCard.Prefix";
-        public const string CREDITHANDLER_CASHCARD_STOREDVALUENAME = "CreditHandler.CashCard.StoredValueName";
+        public const string CREDITHANDLER_CASHCARD_STOREDVALUENAME = "CreditHandler.StoredValueName";
         public const string CREDITHANDLER_CASHCARD_URI = "CreditHandler.CashCard.Uri";
         public const string CREDITHANDLER_CASHCARD_WEBTOKEN = "CreditHandler.CashCard.WebToken";
         public const string CREDITHANDLER_CLIENT = "CreditHandler.Client";
@@ -31,14 +33,14 @@ namespace ConfigurationService
         public const string CREDITHANDLER_ELBENEX_ECOMMERCE_TOKEN = "CreditHandler.ELBENEX.ECOMMERCE.Token";
         public const string CREDITHANDLER_ELBENEX_ECOMMERCE_URI = "CreditHandler.ELBENEX.ECOMMERCE.Uri";
         public const string CREDITHANDLER_ELBENEX_ECOMMERCE_USERNAME = "CreditHandler.ELBENEX.ECOMMERCE.Username";
-        public const string CREDITHANDLER_ELBENEX_STOREDVALUENAME = "CreditHandler.ELBENEX.StoredValueName";
+        public const string CREDITHANDLER_ELBENEX_STOREDVALUENAME = "CreditHandler.StoredValueName";
         public const string CREDITHANDLER_HEARTLAND_DEVELOPERID = "CreditHandler.Heartland.DeveloperId";
         public const string CREDITHANDLER_HEARTLAND_DEVICEID = "CreditHandler.Heartland.DeviceId";
         public const string CREDITHANDLER_HEARTLAND_ENCRYPTIONVERSIONTYPE = "CreditHandler.Heartland.EncryptionVersionType";
         public const string CREDITHANDLER_HEARTLAND_LICENSEID = "CreditHandler.Heartland.LicenseId";
         public const string CREDITHANDLER_HEARTLAND_PASSWORD = "CreditHandler.Heartland.Password";
         public const string CREDITHANDLER_HEARTLAND_SITEID = "CreditHandler.Heartland.SiteId";
-        public const string CREDITHANDLER_HEARTLAND_STOREDVALUENAME = "CreditHandler.Heartland.StoredValueName";
+        public const string CREDITHANDLER_HEARTLAND_STOREDVALUENAME = "CreditHandler.StoredValueName";
         public const string CREDITHANDLER_HEARTLAND_TALVENOTOKEN = "CreditHandler.Heartland.TalveNoToken";
         public const string CREDITHANDLER_HEARTLAND_TALVENOURI = "CreditHandler.Heartland.TalveNoUri";
         public const string CREDITHANDLER_HEARTLAND_URI = "CreditHandler.Heartland.Uri";
@@ -79,7 +81,7 @@ namespace ConfigurationService
         public const string MIDDLEWARE_MIDDLEWARESENDMESSAGES = "Middleware.MiddlewareSendMessages";
         public const string MIDDLEWARE_MIDDLEWARESENDRELOADS = "Middleware.MiddlewareSendReloads";
         public const string MIDDLEWARE_MIDDLEWARESENDSALES = "Middleware.MiddlewareSendSales";
-        public const string MIDDLEWARE_MIDDLEWAREUPDATEADVERTISEMENTS = "Middleware.MiddlewareUpdateAdvertisements";
+        public const string MIDDLEWARE_MIDDLEWAREUPDATEADVERTISEMENTS = "Middleware.MiddlewareUpdatePromotions";
         public const string MIDDLEWARE_MIDDLEWAREUPDATEBADGES = "Middleware.MiddlewareUpdateBadges";
         public const string MIDDLEWARE_MIDDLEWAREUPDATELOCATION = "Middleware.MiddlewareUpdateLocation";
         public const string MIDDLEWARE_MIDDLEWAREUPDATEPRODUCTS = "Middleware.MiddlewareUpdateProducts";

@@ -259,15 +259,11 @@ namespace CreditHandler
                     if (castlesTerminal.PendingTransactions != getSessionCommand.PendingTransactions)
                     {
                         logger.Info($"CastlesPay - PendingTransactions changed to {getSessionCommand.PendingTransactions} was {castlesTerminal.PendingTransactions}");
-                        if (castlesTerminal.PendingTransactions > 0)
+                        if (getSessionCommand.PendingTransactions > 0)
                         {
-                            // The service is told about pending offline transactions based on the
-                            // count held before this update.
                             creditHandlerService.OnPendingOfflineTransactions(getSessionCommand.PendingTransactions);
                         }
 
-                        // The new count is stored after the check above, so the comparison always
-                        // uses the earlier value.
                         castlesTerminal.PendingTransactions = getSessionCommand.PendingTransactions;
                     }
                     if (castlesTerminal.CellularReception != getSessionCommand.CellularReception)

@@ -250,11 +250,7 @@ namespace CreditHandler
         db.Add(account, accountInfo);
       }
 
-      // A cash reload changes no balance, yet it is still recorded as a sale and marked SUCCESS.
-      if(transaction.TransactionMethod != TransactionMethod.CASH)
-      {
-        accountInfo.Balance = accountInfo.Balance + transaction.ReloadAmount;
-      }
+      accountInfo.Balance = accountInfo.Balance + transaction.ReloadAmount;
       //Setting up Sale Object for Reload Logging
       transaction.Sale = new Sale
       {
@@ -438,8 +434,6 @@ namespace CreditHandler
             var cardStruct = transaction.CardSwipes.Where(x => x.CardType == CardType.Stored_Value)?.FirstOrDefault();
             if (cardStruct != null)
             {
-              // When a check fails here, Status is not set, so it keeps whatever value it already
-              // had.
               if (cardStruct.Track2Masked.Length >= 17)
               {
                 transaction.Token = GetStoredValueCardNumber(transaction);
@@ -465,6 +459,9 @@ namespace CreditHandler
             break;
         }
 
+        // A card or barcode that failed its check ends the registration as a failure.
+        if (transaction.Status != CreditHandlerTransactionStatus.SUCCESS)
+          transaction.Status = CreditHandlerTransactionStatus.FAILURE;
         transaction.SaveToDb();
       }
       catch (Exception error)

@@ -174,6 +174,8 @@ namespace CreditHandler
                     Token = transaction.Token,
                     TransactionId = transaction.TransactionId,
                     TransactionId2 = transaction.TransactionId2,
+                    TransactionDate = transaction.TransactionDate,
+                    LastAttempt = transaction.LastAttempt,
                     Offline = transaction.Offline
                 };
 
@@ -188,8 +190,8 @@ namespace CreditHandler
                     rVal.CardSwipes = (List<CardData>)xcs.Deserialize(reader);
                 }
 
-                // TransactionDate, TransactionData, TransactionResult, InsufficientFunds and
-                // LastAttempt are saved but not loaded back here.
+                // TransactionData, TransactionResult and InsufficientFunds are saved but not loaded
+                // back here.
                 rVal.StoredValueInfo = JsonConvert.DeserializeObject<AccountInfo>(transaction.StoredValueInfo);
 
                 TransactionType transactionType;

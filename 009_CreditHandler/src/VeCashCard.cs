@@ -50,7 +50,7 @@ namespace CreditHandler
         {
             bool result = false;
             string stored_value_prefix = configurationService.GetValue(SettingNames.CREDITHANDLER_CASHCARD_PREFIX);
-            int length = configurationService.GetValue(SettingNames.CREDITHANDLER_CASHCARD_PREFIX, 0);
+            int length = configurationService.GetValue(SettingNames.CREDITHANDLER_CASHCARD_LENGTH, 0);
 
             if (barcode != null && barcode != "")
             {

@@ -28,6 +28,7 @@ namespace CreditHandler
         bool CanRunOffline(TransactionDto transaction);
         Balance GetOfflineBalance(string credential);
         bool ReloadOffline(TransactionDto transaction);
+        bool PurchaseOffline(TransactionDto transaction);
         void GetCardDataType(CardData cardData);
         bool IsBarcodePayment(string barcode);
         bool HasBarcodePayment();

@@ -3,7 +3,7 @@ namespace SessionService
     using CreditHandler;
     using DeviceService;
     using DeviceService.Devices;
-    using DatabaseService;
+    using Kiosk.Database;
     using ShoppingCartService;
     using System;
     using System.Linq;

@@ -178,8 +178,8 @@ namespace SessionService
                 if (fingerprint != null)
                 {
                     logger.Info("StoredValueActivity FingerprintScanned - Successful scan & lookup - proceeding to checkout");
-                    // The fingerprint's token and id identify the account in place of card data.
-                    SetTransaction(new TransactionDto { TransactionType = TransactionType.GetInfo, TransactionMethod = TransactionMethod.Biometrics, Token = fingerprint.TokenData, TokenIdentity = fingerprint.Id.ToString() });
+                    // The fingerprint's token and identity identify the account in place of card data.
+                    SetTransaction(new TransactionDto { TransactionType = TransactionType.GetInfo, TransactionMethod = TransactionMethod.Biometrics, Token = fingerprint.TokenData, TokenIdentity = fingerprint.Identity });
 
                     GetInfo();
                 }

@@ -52,9 +52,6 @@ namespace SessionService
             // The scanner may be null when no device service is given; Focus and Unfocus check for
             // that, but RegisterFingerprint calls it without checking.
             fingerprintScanner = deviceService?.GetDevice<iFingerprintScanner>();
-            transaction = new TransactionDto();  // New transaction, we are setting information and choices our user made using our own transactionDto
-            transaction.TransactionType = TransactionType.RegisterFingerprint;
-            transaction.PropertyChanged += Transaction_PropertyChanged;  // This is how we'll monitor the credit handler status
         }
 
         private void Transaction_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
@@ -151,6 +148,10 @@ namespace SessionService
                         {
                             logger.Info("StoredValueRegisterToken - Attempting to attach fingerprint to IdentityID# " + identity);
                             this.identity = identity; // Store identity for usage later
+                            // Each registration is a transaction of its own, so it gets a row of its own.
+                            transaction = new TransactionDto();  // New transaction, we are setting information and choices our user made using our own transactionDto
+                            transaction.TransactionType = TransactionType.RegisterFingerprint;
+                            transaction.PropertyChanged += Transaction_PropertyChanged;  // This is how we'll monitor the credit handler status
                             transaction.StoredValueInfo = infoTransaction.StoredValueInfo; // This sets the value we track for the StoredValue
                             // Accounts whose client gives no attributes get them here.
                             transaction.StoredValueInfo.Attributes = transaction.StoredValueInfo.Attributes ?? new System.Collections.Generic.Dictionary<string, string>();

@@ -1,4 +1,4 @@
-using DatabaseService;
+using Kiosk.Database;
 
 namespace SessionService
 {

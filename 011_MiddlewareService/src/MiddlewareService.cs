@@ -309,7 +309,7 @@ namespace MiddlewareService
                                         UpdateProducts();
                                         UpdateAdvertisements();
                                         UpdateMetadata();
-                                        UpdateWeather();
+                                        Weather = UpdateWeather() ?? Weather;
                                         break;
                                     case "ResetTerminal":
                                         RebootTerminal();

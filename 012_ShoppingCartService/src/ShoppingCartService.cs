@@ -113,9 +113,8 @@ namespace ShoppingCartService
                 {
                     if (GetShoppingCartTotal().Total > shoppingCartMaxAmount)
                     {
-                        // The undo passes confirm = true, so a product that was new to the cart is
-                        // not removed here; ConfirmRemoval fires instead.
-                        RemoveItem(product);
+                        // The unit that broke the limit is taken out without asking.
+                        RemoveItem(product, false);
                         ShoppingCartMaxAmountExceeded?.Invoke(this, "Adding item causes cart to exceed maximum amount of " + shoppingCartMaxAmount.ToString("c"));
                         return;
                     }
@@ -125,7 +124,7 @@ namespace ShoppingCartService
                 {
                     if (GetShoppingCart().Sum(x => x.Quantity) > shoppingCartMaxQuantity)
                     {
-                        RemoveItem(product);
+                        RemoveItem(product, false);
                         ShoppingCartMaxQuantityExceeded?.Invoke(this, $"Adding item causes cart to exceed maximum quantity of {shoppingCartMaxQuantity}");
                         return;
                     }

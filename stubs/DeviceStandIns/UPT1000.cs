@@ -49,6 +49,7 @@ namespace DeviceService.Devices
     {
         private readonly BlockingCollection<byte[]> incoming = new BlockingCollection<byte[]>();
         private SerialLine other;
+        private byte[] unread;
 
         public SerialLine() { }
 
@@ -69,12 +70,18 @@ namespace DeviceService.Devices
             other.incoming.Add(buffer.Skip(offset).Take(count).ToArray());
         }
 
+        /// <summary>
+        /// At most count bytes; the rest of a longer chunk is kept for the next read.
+        /// </summary>
         public override int Read(byte[] buffer, int offset, int count)
         {
-            if (!incoming.TryTake(out var chunk, ReadTimeout))
+            var chunk = unread;
+            if (chunk == null && !incoming.TryTake(out chunk, ReadTimeout))
                 throw new TimeoutException();
-            Array.Copy(chunk, 0, buffer, offset, chunk.Length);
-            return chunk.Length;
+            var length = Math.Min(count, chunk.Length);
+            Array.Copy(chunk, 0, buffer, offset, length);
+            unread = length < chunk.Length ? chunk.Skip(length).ToArray() : null;
+            return length;
         }
 
         /// <summary>

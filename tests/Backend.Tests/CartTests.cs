@@ -48,11 +48,11 @@ public class CartTests
             Assert.Equal((1, 1.05m), saleItems.Where(x => x.PromotionId == code).Select(x => (x.Quantity, x.Discount)).Single());
             Assert.Equal(1, saleItems.Single(x => x.PromotionId == null).Quantity);
 
+            // The unit that breaks a limit is taken out without asking, a product new to the cart too.
             shopping.AddItem(b, null, 0);
-            kiosk.Cart.RemoveItem(b, false);
             shopping.AddItem(c, null, 0);
             shopping.AddItem(c, null, 0);
-            Assert.Equal(new[] { "confirm B", "amount", "quantity" }, events);
+            Assert.Equal(new[] { "amount", "quantity" }, events);
             Assert.Equal(new[] { (a.Code, 2), (c.Code, 1) }, kiosk.Cart.GetShoppingCart().Select(x => (x.Product.Code, x.Quantity)));
 
             kiosk.Cart.EmptyCart();
@@ -123,5 +123,29 @@ public class CartTests
             }
         }
         gateway.Stop();
+    }
+
+    [Fact]
+    public void StoredValueCheckoutTakenOfflineIsTakenFromTheOfflineBalance()
+    {
+        var product = SessionKiosk.AddProduct(2.34m);
+        var card = "212000" + Random.Shared.Next(10000000, 99999999);
+        // A stored-value service that takes the connection and never answers.
+        var service = new TcpListener(IPAddress.Loopback, 0);
+        service.Start();
+        using (var kiosk = new SessionKiosk(("CreditHandler.Client", "Heartland"), ("CreditHandler.Heartland.TalveNoUri", "http://127.0.0.1:" + ((IPEndPoint)service.LocalEndpoint).Port + "/"),
+            ("CreditHandler.OfflineSales", "True"), ("CreditHandler.OfflineSalesDefaultBalance", "20")))
+        {
+            var checkout = kiosk.Session.GetActivity<iCheckoutActivity>(false);
+            kiosk.Session.GetActivity<iShoppingActivity>().AddItem(product, product.Barcodes, 0);
+            kiosk.Devices.GetDevice<iBarcodeScanner>().ScanBarcode(card);
+            SessionKiosk.WaitFor(() => checkout.Transaction?.Status == CreditHandlerTransactionStatus.PROCESSING);
+
+            // The processing screen's timer ran out and the sale may run offline.
+            Assert.True(kiosk.CreditHandler.CanRunOffline(checkout.Transaction));
+            checkout.SetOffline();
+            Assert.Equal(17.66m, kiosk.CreditHandler.GetOfflineBalance(card).Amount);
+        }
+        service.Stop();
     }
 }

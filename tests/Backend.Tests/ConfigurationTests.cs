@@ -27,6 +27,19 @@ public class ConfigurationTests
     }
 
     [Fact]
+    public void SettingsTheCodeReadsWithoutADefaultHaveSeededRowsUnderTheNamesItReads()
+    {
+        var settings = new ConfigurationService.ConfigurationService();
+        Assert.All(new[] { SettingNames.ADMINPASSWORD, SettingNames.AGERESTRICTION_CATEGORY, SettingNames.AGERESTRICTION_PIN, SettingNames.CAMERASNAPSHOTPATH,
+            SettingNames.CREDITHANDLER_CASHCARD_PREFIX, SettingNames.CREDITHANDLER_CASHCARD_URI, SettingNames.CREDITHANDLER_CASHCARD_WEBTOKEN,
+            SettingNames.CREDITHANDLER_CASHCARD_STOREDVALUENAME, SettingNames.CREDITHANDLER_ELBENEX_STOREDVALUENAME, SettingNames.CREDITHANDLER_HEARTLAND_STOREDVALUENAME,
+            SettingNames.CREDITHANDLER_NAYAXLYNX_URL, SettingNames.CREDITHANDLER_NAYAXLYNX_USERNAME, SettingNames.CREDITHANDLER_NAYAXLYNX_PASSWORD, SettingNames.CREDITHANDLER_NAYAXLYNX_TOKENID,
+            SettingNames.CREDITHANDLER_ONECARD_URL, SettingNames.CREDITHANDLER_ONECARD_DEVKEY, SettingNames.CREDITHANDLER_ONECARD_OPERATORID, SettingNames.CREDITHANDLER_ONECARD_PIN,
+            SettingNames.CREDITHANDLER_ONECARD_TERMINALID, SettingNames.CREDITHANDLER_SWIPE_PREFIX, SettingNames.MIDDLEWARE_MIDDLEWAREAPIKEY, SettingNames.MIDDLEWARE_MIDDLEWAREUPDATEADVERTISEMENTS,
+            SettingNames.UDPMESSAGE_SUBNETADDRESS, SettingNames.VENGO_URI, SettingNames.VENGO_ORGID, SettingNames.VENGO_ADUNITID }, name => Assert.NotNull(settings.GetValue(name)));
+    }
+
+    [Fact]
     public void JsonExportAndImportReplaceTheSettings()
     {
         var json = new DiscoverConfiguration().ExportToJSON();

@@ -82,12 +82,15 @@ public class CreditHandlerTests
 
         Assert.Equal(0m, Send(new TransactionDto { TransactionType = TransactionType.BALANCE_INQUIRY }).StoredValueInfo.Balance);
         var reload = Send(new TransactionDto { TransactionType = TransactionType.RELOAD, TransactionMethod = TransactionMethod.CARD, ReloadAmount = 5m });
-        var purchase = Send(Purchase(Item(3m, 1)));
+        Send(new TransactionDto { TransactionType = TransactionType.RELOAD, TransactionMethod = TransactionMethod.CASH, ReloadAmount = 1m });
+        var purchase = Send(Purchase(Item(4m, 1)));
         Assert.Equal((CreditHandlerTransactionStatus.SUCCESS, 2m), (purchase.Status, purchase.StoredValueInfo.Balance));
         var declined = Send(Purchase(Item(10m, 1)));
         Assert.Equal((CreditHandlerTransactionStatus.FAILURE, true), (declined.Status, declined.InsufficientFunds));
         Assert.Equal(2.87m, Send(new TransactionDto { TransactionType = TransactionType.REDEEM_PROMO_CODE, PromoCode = "vekiosk" }).StoredValueInfo.Balance);
         Assert.Equal(card, Send(new TransactionDto { TransactionType = TransactionType.REGISTER_TOKEN, TransactionMethod = TransactionMethod.BARCODE }).Token);
+        // A card registration without a stored-value swipe ends as a failure.
+        Assert.Equal(CreditHandlerTransactionStatus.FAILURE, Send(new TransactionDto { TransactionType = TransactionType.REGISTER_TOKEN, TransactionMethod = TransactionMethod.CARD }).Status);
         creditHandler.Stop();
 
         using (var db = new EfDbContext())
@@ -136,6 +139,7 @@ public class CreditHandlerTests
     {
         var purchase = Purchase(Item(4m, 1));
         purchase.Barcode = Barcode();
+        purchase.TransactionDate = DateTime.Now.AddDays(-1);
         var reload = new TransactionDto { TransactionType = TransactionType.RELOAD, TransactionMethod = TransactionMethod.CASH, Barcode = Barcode(), ReloadAmount = 5m };
         var expired = Purchase(Item(1m, 1));
         expired.Barcode = Barcode();
@@ -172,6 +176,8 @@ public class CreditHandlerTests
                 Assert.Equal("FAILURE", db.Transactions.Single(x => x.Id == expired.Id).Status);
                 Assert.Equal(0, db.Transactions.Single(x => x.Id == expired.Id).NumberOfAttempts);
                 Assert.Equal(3, db.Transactions.Single(x => x.Id == reload.Id).NumberOfAttempts);
+                // A restored item keeps its age across the retries that save it again.
+                Assert.Equal(purchase.TransactionDate, db.Transactions.Single(x => x.Id == purchase.Id).TransactionDate, TimeSpan.FromSeconds(1));
                 Assert.Equal(7.5m, db.Balances.Single(x => x.Id == balance.Id).Amount);
             }
             Assert.Equal(new[] { 1, 2, 3 }, attempts.Select(x => x.Attempts).Where(x => x > 0));

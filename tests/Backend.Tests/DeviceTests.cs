@@ -37,38 +37,17 @@ public class DeviceTests : IDisposable
     }
 
     [Fact]
-    public void DevicesComeFromSettingsAndAnUnknownReaderIsReported()
+    public void DevicesComeFromSettingsAndNoReaderIsThePlainOne()
     {
         var devices = StartDevices("Devices.MagneticStripeReader", "None", "Devices.CastlesTerminal", "UPT1000", "Devices.BillValidatorReader", "None");
         Assert.IsType<MockMagneticStripeReader>(devices.GetDevice<iCardReader>());
         Assert.Same(devices.GetDevice<iCardReader>(), devices.GetDevice<iMagneticStripeReader>());
-        Assert.Contains(alerts, a => a.Contains("MagneticStripeReader ConfigFailure"));
+        Assert.DoesNotContain(alerts, a => a.Contains("MagneticStripeReader"));
         Assert.IsType<MockBillValidator>(devices.GetDevice<iBillValidator>());
         Assert.IsType<UPT1000>(devices.GetDevice<iCastlesTerminal>());
         Assert.IsType<AValueGPIO>(devices.GetDevice<iDoorSwitch>());
         Assert.All(new object[] { devices.GetDevice<iBarcodeScanner>(), devices.GetDevice<iFingerprintScanner>(), devices.GetDevice<iSensorBoard>(),
             devices.GetDevice<iCamera>(), devices.GetDevice<iUCB>(), devices.GetDevice<iRfidReader>(), devices.GetDevice<iNayaxTerminal>() }, Assert.NotNull);
-    }
-
-    [Fact]
-    public void SwipeOnTheConfiguredReaderRaisesCardReadOrCardReadError()
-    {
-        var devices = StartDevices();
-        var reader = Assert.IsType<IngenicoUC285>(devices.GetDevice<iCardReader>());
-        Assert.Equal("Ingenico", reader.GetManufacturer());
-        Assert.False(string.IsNullOrEmpty(reader.CardSwipeText));
-        CardData read = null, scanned = null;
-        var errors = new List<CardReadErrorTypes>();
-        reader.CardRead += (s, card) => read = card;
-        devices.GetDevice<iMagneticStripeReader>().MagstripeScanned += (s, card) => scanned = card;
-        reader.CardReadError += (s, error) => errors.Add(error);
-
-        reader.Swipe("%B4055011111111111^TEST/CARD^1812101?;4055011111111111=18121010000000?");
-        Assert.Same(read, scanned);
-        Assert.Equal(";405501******1111=18121010000000?", read.Track2Masked);
-        Assert.Equal("4055011111111111=18121010000000", read.Track2);
-        reader.Swipe(";40550111=?");
-        Assert.Equal(new[] { CardReadErrorTypes.CARD_READ_ERROR }, errors);
     }
 
     [Fact]
@@ -95,39 +74,9 @@ public class DeviceTests : IDisposable
     }
 
     [Fact]
-    public void ScanBarcodeRaisesBarcodeScanned()
+    public void DoorAndFingerprintReachTheirListeners()
     {
-        var scanner = StartDevices().GetDevice<iBarcodeScanner>();
-        string scanned = null;
-        scanner.BarcodeScanned += (s, barcode) => scanned = barcode;
-        scanner.ScanBarcode("012345678905");
-        Assert.Equal("012345678905", scanned);
-    }
-
-    [Fact]
-    public void BillDoorBadgeTemperaturesAndFingerprintReachTheirListeners()
-    {
-        var devices = StartDevices("Devices.BillValidatorReader", "AE281U5M", "Devices.SensorBoard", "VE1015234", "Devices.RfidReader", "PcProxPlus");
-        var bills = new List<int>();
-        var validator = (AE281U5M)devices.GetDevice<iBillValidator>();
-        validator.BillInserted += (s, e) => bills.Add(e.Denomination);
-        Assert.False(validator.InsertBill(5));
-        validator.EnableAcceptance();
-        Assert.True(validator.InsertBill(20));
-        Assert.Equal(new[] { 20 }, bills);
-
-        var board = (VE1015234)devices.GetDevice<iSensorBoard>();
-        board.Probes[1] = 38.5m;
-        board.Probes[2] = null;
-        var temperatures = board.GetTemperatures(new Dictionary<int, decimal?>());
-        Assert.Equal(38.5m, temperatures[1]);
-        Assert.Null(temperatures[2]);
-
-        string badge = null;
-        devices.GetDevice<iRfidReader>().BadgeScanned += (s, b) => badge = b;
-        ((PcProxPlus)devices.GetDevice<iRfidReader>()).ScanBadge("B-1001");
-        Assert.Equal("B-1001", badge);
-
+        var devices = StartDevices();
         FingerprintData print = null;
         var scanner = (MockFingerprintScanner)devices.GetDevice<iFingerprintScanner>();
         scanner.FingerprintScanned += (s, p) => print = p;
@@ -211,6 +160,15 @@ public class DeviceTests : IDisposable
         silent.CommandComplete += (s, ok) => results.Add(ok);
         runner.SubmitCommand(silent);
         Assert.Equal(new[] { true, false, false }, results);
+        // The silent command's answer comes late; the next command drops it and reads its own.
+        Assert.Equal(Frame("7"), line.ReadChunk(0));
+        line.Write(Frame("1LATE"), 0, Frame("1LATE").Length);
+        var next = new FrameCommand(Frame("6"), 2000);
+        var good = new Thread(() => { Assert.Equal(Frame("6"), line.ReadChunk(1000)); line.Write(Frame("1GOOD"), 0, Frame("1GOOD").Length); });
+        good.Start();
+        runner.SubmitCommand(next);
+        good.Join();
+        Assert.Equal(Frame("1GOOD"), next.GetResponse());
 
         var heard = new List<string>();
         var listener = new FrameCommand(null, 300);

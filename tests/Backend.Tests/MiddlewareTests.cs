@@ -103,6 +103,10 @@ public class MiddlewareTests : IClassFixture<MiddlewareServer>
         File.WriteAllText(Path.Combine(folder, "displayograms.json"), displayograms.ToString());
         File.WriteAllBytes(Path.Combine(folder, "images", code + "_Thumbnail.png"), new byte[] { 9, 8, 7 });
         File.AppendAllText(Path.Combine(folder, "badges.csv"), code + ",7\n");
+        // The kiosk keeps the server's advertisement Ids.
+        var advertisements = JArray.Parse(File.ReadAllText(Path.Combine(folder, "advertisements.json")));
+        advertisements.Add(new JObject { ["Id"] = slot, ["PlacementType"] = 3, ["Title"] = code });
+        File.WriteAllText(Path.Combine(folder, "advertisements.json"), advertisements.ToString());
 
         var middleware = Kiosk(Provisioned("downloads"), "downloads", products: 3600);
         int productUpdates = 0, advertisementUpdates = 0;
@@ -125,6 +129,7 @@ public class MiddlewareTests : IClassFixture<MiddlewareServer>
             Assert.Equal(new byte[] { 9, 8, 7 }, db.ProductImages.Include("DataFile").Single(i => i.ProductCode == code).DataFile.Data);
             Assert.Equal(3, db.Displayograms.Include("Selections").Single(d => d.Days == "MTWTFSS").Selections.Count);
             Assert.Equal(AdvertisementTypes.Marquee, db.Advertisements.Include("DataFile").Single(a => a.Id == 1).AdvertisementType);
+            Assert.Equal(code, db.Advertisements.Single(a => a.Id == slot).Title);
             Assert.Equal(7, db.Badges.Single(b => b.BadgeNum == code).VendLimit);
         }
         Assert.True(productUpdates > 0);
@@ -173,13 +178,17 @@ public class MiddlewareTests : IClassFixture<MiddlewareServer>
     {
         Directory.CreateDirectory(Path.Combine(server.Folder, "commands"));
         File.WriteAllLines(Path.Combine(server.Folder, "commands", "heartbeats.txt"), new[] { "SoftReboot", "HardReboot", "ResetTerminal", "DataSync" });
+        File.WriteAllText(Path.Combine(server.Folder, "weather.json"), "{\"Icon\":\"01d\",\"Temperature\":1}");
         var middleware = Kiosk(Provisioned("heartbeats"), "heartbeats", heartbeat: 1);
         bool soft = false, hard = false, products = false;
         middleware.SoftReboot += (s, e) => soft = true;
         middleware.Reboot += (s, e) => hard = true;
         middleware.ProductUpdate += (s, e) => products = true;
         middleware.Start();
-        WaitFor(() => products);
+        WaitFor(() => middleware.Weather != null);
+        // The data sync fetches the weather again.
+        File.WriteAllText(Path.Combine(server.Folder, "weather.json"), "{\"Icon\":\"01d\",\"Temperature\":2}");
+        WaitFor(() => products && middleware.Weather.Temperature == 2);
         middleware.Stop();
         Assert.True(soft && hard);
         Assert.Equal(1, ((DeviceService.Devices.IngenicoUC285)devices.GetDevice<DeviceService.Devices.iCardReader>()).Reboots);

@@ -11,18 +11,18 @@ public class MonitorTests
     [Fact]
     public void ActivityDeviceCreditAndBillValidatorEventsBecomeAlertRows()
     {
-        using (var kiosk = new SessionKiosk(("Devices.BillValidatorReader", "AE281U5M")))
+        var since = DateTime.UtcNow;
+        // A reader setting that names no reader is reported while the devices start.
+        using (var kiosk = new SessionKiosk(("Devices.BillValidatorReader", "AE281U5M"), ("Devices.MagneticStripeReader", "7")))
         {
-            var since = DateTime.UtcNow;
             var tag = SessionKiosk.Unique("T");
             kiosk.Session.ActivityAlert("OutOfService", tag);
-            kiosk.Devices.CreateDeviceServiceAlert("DeviceAlert", tag);
             kiosk.CreditHandler.OnAuthorizationFailure(tag);
             ((AE281U5M)kiosk.Devices.GetDevice<iBillValidator>()).RemoveCashBox();
 
             var alerts = SessionKiosk.AlertsSince(since).Select(x => (x.Subject, x.Body)).ToList();
             Assert.Contains(("OutOfService", tag), alerts);
-            Assert.Contains(("DeviceAlert", "DeviceAlert - " + tag), alerts);
+            Assert.Contains(("DeviceAlert", "DeviceAlert - MagneticStripeReader ConfigFailure - Configuration unrecognized 7"), alerts);
             Assert.Contains(("AuthorizationFailure", tag), alerts);
             Assert.Contains(("CashBoxRemoved", ""), alerts);
         }

@@ -33,20 +33,21 @@ sealed class SessionKiosk : IDisposable
         var udp = new UdpMessageService.UdpMessageService(Settings);
         udp.Start();
         Devices = new DeviceService.DeviceService(Settings, language);
+        CreditHandler = new CreditHandlerService(Devices, Settings);
+        Temperatures = new TemperatureMonitorService.TemperatureMonitorService(Devices, Settings);
+        Session = new SessionService.SessionService(Settings);
+        Alerts = new AlertService.AlertService(Devices, Temperatures, Session, CreditHandler);
         Devices.Start();
         var fingerprints = new FingerprintService.FingerprintService(Settings);
         fingerprints.Start();
-        CreditHandler = new CreditHandlerService(Devices, Settings);
         CreditHandler.SetCreditHandlerClient(CreditHandlerClient.Factory(Devices, CreditHandler, Settings));
         CreditHandler.Start();
-        Temperatures = new TemperatureMonitorService.TemperatureMonitorService(Devices, Settings);
         var middleware = new MiddlewareService.MiddlewareService(Devices, Temperatures, CreditHandler, Settings, 0);
         Cart = new ShoppingCartService.ShoppingCartService(Settings, middleware, CreditHandler);
         Cart.Start();
         Board = new UCBMonitorService.UCBMonitorService(Devices);
         Board.Start();
 
-        Session = new SessionService.SessionService(Settings);
         var idle = new IdleActivity(Session, Devices, CreditHandler, Cart);
         Session.AddActivity(idle);
         Session.AddActivity(new ShoppingActivity(Session, Devices, CreditHandler, Cart));
@@ -63,7 +64,6 @@ sealed class SessionKiosk : IDisposable
         Session.IdleActivity = idle;
         Session.Start();
 
-        Alerts = new AlertService.AlertService(Devices, Temperatures, Session, CreditHandler);
         Alerts.Start();
         Temperatures.Start();
         stops.AddRange(new Action[] { Temperatures.Stop, Alerts.Stop, Session.Stop, Board.Stop, Cart.Stop, CreditHandler.Stop, fingerprints.Stop, Devices.Stop, udp.Stop });

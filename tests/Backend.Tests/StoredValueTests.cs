@@ -13,12 +13,14 @@ using Xunit;
 
 public class StoredValueTests
 {
-    static string NewCard() => "627722" + new Random().Next(100000000, 999999999) + "1";
-
     /// <summary>
-    /// The account number the clients read from a swipe of the card: its masked track 2.
+    /// A closed-loop card: its number is no payment card's, so the reader hands it on as read.
     /// </summary>
-    static string Account(string card) => card.Substring(0, 6) + "******" + card.Substring(12);
+    static string NewCard()
+    {
+        var number = "627722" + Random.Shared.Next(100000000, 999999999);
+        return Enumerable.Range(0, 10).Select(d => number + d).First(card => !StandInSwipeReader.IsPaymentCard(card));
+    }
 
     static void Swipe(SessionKiosk kiosk, string track) => ((IngenicoUC285)kiosk.Devices.GetDevice<iCardReader>()).Swipe(track);
 
@@ -49,7 +51,7 @@ public class StoredValueTests
             var storedValue = kiosk.Session.GetActivity<iStoredValueActivity>(false);
             Assert.True(storedValue.IsFocused);
 
-            var hash = string.Concat(SHA256.HashData(Encoding.UTF8.GetBytes(Account(card))).Select(b => b.ToString("x2")));
+            var hash = string.Concat(SHA256.HashData(Encoding.UTF8.GetBytes(card)).Select(b => b.ToString("x2")));
             using (var db = new EfDbContext())
             {
                 db.Balances.Add(new Balance { Hash = hash, AccountId = "", Amount = 7.25m, Created = DateTime.Now, LastUpdated = DateTime.Now });
@@ -81,16 +83,16 @@ public class StoredValueTests
             Assert.False(validator.InsertBill(1));
 
             SessionKiosk.WaitFor(() => result != null, 5);
-            Assert.Equal((TransactionType.RELOAD, TransactionMethod.CASH, 15m, Account(card)),
+            Assert.Equal((TransactionType.RELOAD, TransactionMethod.CASH, 15m, card),
                 (result.TransactionType, result.TransactionMethod, result.ReloadAmount, result.GetStoredValueCardNumber()));
 
             // The processing screen timed out: the reload goes offline onto the local balance.
-            var balance = kiosk.CreditHandler.GetOfflineBalance(Account(card)).Amount;
+            var balance = kiosk.CreditHandler.GetOfflineBalance(card).Amount;
             reload.Reload();
             validator.InsertBill(20);
             reload.EndReload();
             reload.SetOffline();
-            Assert.Equal(balance + 20m, kiosk.CreditHandler.GetOfflineBalance(Account(card)).Amount);
+            Assert.Equal(balance + 20m, kiosk.CreditHandler.GetOfflineBalance(card).Amount);
         }
     }
 
@@ -153,23 +155,26 @@ public class StoredValueTests
             var info = LookUp(kiosk, card);
             var scanner = (MockFingerprintScanner)kiosk.Devices.GetDevice<iFingerprintScanner>();
             var register = kiosk.Session.GetActivity<iStoredValueRegisterFingerprintActivity>();
-            TransactionDto registered = null;
-            register.RegisterFingerprintSuccess += (s, t) => registered = t;
+            var registered = new ConcurrentQueue<TransactionDto>();
+            register.RegisterFingerprintSuccess += (s, t) => registered.Enqueue(t);
             register.SetInfoTransaction(info);
             register.RegisterFingerprint(identity, "12345");
             scanner.OnFingerprintScanned(finger);
-            SessionKiosk.WaitFor(() => registered != null, 5);
+            SessionKiosk.WaitFor(() => registered.Count == 1, 5);
+            // A second finger is a registration of its own, with a row of its own.
+            register.RegisterFingerprint(SessionKiosk.Unique("identity"), "12345");
+            scanner.OnFingerprintScanned(new Fmd(Guid.NewGuid().ToByteArray()));
+            SessionKiosk.WaitFor(() => registered.Count == 2, 5);
+            Assert.NotEqual(registered.First().Id, registered.Last().Id);
             kiosk.Session.Complete(register);
             Assert.True(kiosk.Session.IdleActivity.IsFocused);
 
             var byFinger = LookUp(kiosk, () => scanner.OnFingerprintScanned(finger));
-            Assert.Equal(Account(card), byFinger.Token);
+            Assert.Equal(card, byFinger.Token);
 
             var unregister = kiosk.Session.GetActivity<iStoredValueUnregisterFingerprintActivity>();
             TransactionDto unregistered = null;
             unregister.UnregisterFingerprintSuccess += (s, t) => unregistered = t;
-            // The screen hands over the account found by the finger with the token's identity.
-            byFinger.TokenIdentity = identity;
             unregister.SetInfoTransaction(byFinger);
             unregister.UnregisterFingerprint();
             SessionKiosk.WaitFor(() => unregistered != null, 5);

@@ -140,7 +140,7 @@ public class TerminalClientTests : IDisposable
         device.Terminal.Offline = true;
         Assert.Equal(CreditHandlerTransactionStatus.SUCCESS, Purchase(9m, card).Status);
         device.Terminal.SendHeartbeat();
-        WaitFor(() => device.PendingTransactions == 1);
+        WaitFor(() => device.PendingTransactions == 1 && pending.Contains("There are 1 offline transactions pending"));
         Assert.Equal(CreditHandlerTransactionStatus.SUCCESS, Purchase(9m, card).Status);
         device.Terminal.SendHeartbeat();
         WaitFor(() => device.PendingTransactions == 2 && pending.Contains("There are 2 offline transactions pending"));

@@ -70,6 +70,7 @@ public class WebPaymentTests : IClassFixture<PaymentServers>, IDisposable
     private ConfigurationService.ConfigurationService settings => changed.Settings;
     private readonly PaymentServers servers;
     private CreditHandlerService creditHandler;
+    private DeviceService.DeviceService devices;
     private static readonly CardData Visa = new CardData { Track2 = ";4111111111111111=3012101?", Track2Masked = ";4111111111111111=3012" };
 
     public WebPaymentTests(PaymentServers servers) => this.servers = servers;
@@ -85,7 +86,7 @@ public class WebPaymentTests : IClassFixture<PaymentServers>, IDisposable
             SettingNames.CREDITHANDLER_CASHCARD_WEBTOKEN, "cc-token",
             SettingNames.CREDITHANDLER_CASHCARD_PREFIX, "VE", SettingNames.CREDITHANDLER_CASHCARD_LENGTH, "0" }.Concat(nameValues).ToArray();
         changed.Set(all);
-        creditHandler = TestSettings.StartCreditHandler(settings, out _);
+        creditHandler = TestSettings.StartCreditHandler(settings, out devices);
         return creditHandler;
     }
 
@@ -172,7 +173,11 @@ public class WebPaymentTests : IClassFixture<PaymentServers>, IDisposable
     {
         Start("OneCard", SettingNames.CREDITHANDLER_ONECARD_URL, $"http://127.0.0.1:{servers.Port}/onecard/", SettingNames.CREDITHANDLER_ONECARD_DEVKEY, "dev-key",
             SettingNames.CREDITHANDLER_ONECARD_OPERATORID, "kiosk", SettingNames.CREDITHANDLER_ONECARD_PIN, "1234");
-        var oneCard = new CardData { Track2Masked = ";6277000000000031=4912" };
+        // The closed-loop card swiped on the kiosk's reader reaches the client as read.
+        CardData oneCard = null;
+        var reader = (IngenicoUC285)devices.GetDevice<iCardReader>();
+        reader.CardRead += (s, card) => oneCard = card;
+        reader.Swipe(";6277000000000031=4912?");
         creditHandler.GetCardDataType(oneCard);
 
         var inquiry = Request(TransactionType.BALANCE_INQUIRY, null);

@@ -444,6 +444,9 @@ namespace Discover.Ui.Activities
             logger.Info("CheckoutActivity - Transaction Offline - Offline Enabled - Success");
             // Set Offline
             Transaction.Offline = true;
+            // A stored-value purchase is taken from the card's offline balance.
+            if (Transaction.IsStoredValue())
+                creditHandler.PurchaseOffline(Transaction);
             // Continue with vend if there is any
             if (shoppingCartService.HasVends())
             {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DatabaseService;
+using Discover.Database;
 using MiddlewareService;
 
 namespace Discover.Ui.Extensions {

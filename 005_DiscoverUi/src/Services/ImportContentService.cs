@@ -169,7 +169,7 @@ namespace Discover.Ui.Services
                             productImages.ImportProductImages(directory);
                         }
                         //promotions
-                        if (directory.Where(x => x.EndsWith("promotions.json")).Any())
+                        if (directory.Where(x => x.EndsWith("advertisements.json")).Any())
                         {
                             var promos = JsonConvert.DeserializeObject<List<AdvertisementDTO>>(File.ReadAllText(extractPath + "\\advertisements.json"));
                             promos.ImportPromotions();

@@ -17,7 +17,7 @@ namespace Discover.Ui.ViewModel
     /// Checkout success dialog: the thank-you (with the new balance for stored value) and the
     /// receipt choices. CheckoutSuccessControl asks whether to show the receipt;
     /// CheckoutSuccessReceiptControl shows it at once through ReceiptDisplayViewModel, which
-    /// SetTransaction fills. The dialog closes on its timeout.
+    /// setting Transaction fills (online and offline alike). The dialog closes on its timeout.
     /// </summary>
     public class CheckoutSuccessViewModel : ViewModelBase
     {
@@ -39,7 +39,7 @@ namespace Discover.Ui.ViewModel
         public TransactionDto Transaction
         {
             get { return transaction; }
-            set { transaction = value; RaisePropertyChanged(nameof(Transaction)); }
+            set { transaction = value; RaisePropertyChanged(nameof(Transaction)); SimpleIoc.Default.GetInstance<ReceiptDisplayViewModel>().SetTransaction(value); }
         }
 
         public string CheckoutSuccessMessage
@@ -81,7 +81,6 @@ namespace Discover.Ui.ViewModel
         public void SetTransaction(TransactionDto transaction)
         {
             Transaction = transaction;
-            SimpleIoc.Default.GetInstance<ReceiptDisplayViewModel>().SetTransaction(transaction);
         }
 
         private void ViewLoaded()

@@ -55,7 +55,7 @@ namespace DeviceService.Devices {
 							DoorOpened?.Invoke(this, EventArgs.Empty);
 							LastButtonPress = DateTime.UtcNow;
 							IsDoorOpen = true;
-						} else {
+						} else if(IsDoorOpen && LastButtonPress.Add(Debounce) < DateTime.UtcNow) {
 							DoorClosed?.Invoke(this, EventArgs.Empty);
 							LastButtonPress = DateTime.UtcNow;
 							IsDoorOpen = false;

@@ -85,7 +85,8 @@ public class DeviceTests : IDisposable
         Assert.True(print.IsValidScan);
         Assert.Equal(new byte[] { 1, 2, 3 }, print.FmdData.ToFmd().Bytes);
 
-        // The door button opens the operator door once the debounce after start has passed; the next press closes it.
+        // The door button opens the operator door once the debounce after start has passed; a press within the
+        // debounce is ignored, the next one closes the door.
         var door = new List<string>();
         var doorSwitch = devices.GetDevice<iDoorSwitch>();
         doorSwitch.DoorOpened += (s, e) => door.Add("opened");
@@ -94,6 +95,10 @@ public class DeviceTests : IDisposable
         GPIOWrapper.PressButton();
         Assert.True(SpinWait.SpinUntil(() => door.Count == 1, 2000));
         Assert.True(((iToggleSwitch)doorSwitch).IsDoorOpen);
+        GPIOWrapper.PressButton();
+        Thread.Sleep(300);
+        Assert.True(((iToggleSwitch)doorSwitch).IsDoorOpen);
+        Thread.Sleep(1100);
         GPIOWrapper.PressButton();
         Assert.True(SpinWait.SpinUntil(() => door.Count == 2, 2000));
         Assert.Equal(new[] { "opened", "closed" }, door);

@@ -89,6 +89,7 @@ public class SessionTests
             var sensorResults = results.Skip(4).Select(x => x.Results).ToList();
             Assert.All(sensorResults, x => Assert.Equal("38°F", ((Dictionary<int, string>)x.Last())[1]));
             Assert.Contains(sensorResults, x => x[0] as string == "OPENED");
+            Thread.Sleep(1100);
             GPIOWrapper.PressButton();
             SessionKiosk.WaitFor(() => results.Count == 7, 3);
         }

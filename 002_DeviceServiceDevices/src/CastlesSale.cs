@@ -163,18 +163,16 @@ namespace DeviceService.Devices
             byte[] q = new byte[] { (byte)Int32.Parse(quantity.ToString(), System.Globalization.NumberStyles.HexNumber) };
             // A zero or negative amount builds no command and leaves the result as ERROR.
             if (amount > Decimal.Zero) {
-                // The amount is packed the same way as two BCD bytes, whole units then cents. For
-                // example, 12.34 becomes 0x12 0x34. Only the last two bytes of the six-byte amount
-                // field are filled, so whole units above 99 lose their high part in the byte cast.
-                String[] amt_ = amount.ToString("F2").Split(new char[] { '.' });
-                int d = Int32.Parse(amt_[0], System.Globalization.NumberStyles.HexNumber);
-                int c = Int32.Parse(amt_[1], System.Globalization.NumberStyles.HexNumber);
-                amt = new byte[] { (byte)d, (byte)c };
-                // The date and time bytes are plain binary, not BCD. For example, month 12 is sent
-                // as 0x0C.
-                byte[] tnew = new byte[] { (byte)(System.DateTime.UtcNow.Year % 100), (byte)System.DateTime.Now.Month, (byte)System.DateTime.Now.Day };
-                byte[] tim = new byte[] { (byte)System.DateTime.Now.Hour, (byte)System.DateTime.Now.Minute, (byte)System.DateTime.Now.Second };
-                byte[] temp = new byte[] { 0x02, 0x02, 0x03, 0x00, 0x00, 0x1E, 0x01, 0xD2, 0x00, 0x00, 0x00, 0x18, 0x9F, 0x02, 0x06, 0x00, 0x00, 0x00, 0x00 };
+                // The amount is packed the same way as six BCD bytes, whole units then cents. For
+                // example, 12.34 becomes 0x00 0x00 0x00 0x00 0x12 0x34, filling the whole six-byte
+                // amount field.
+                String[] amt_ = amount.ToString("F2", CultureInfo.InvariantCulture).Split(new char[] { '.' });
+                String bcd = (amt_[0] + amt_[1]).PadLeft(12, '0');
+                amt = Enumerable.Range(0, 6).Select(i => Convert.ToByte(bcd.Substring(i * 2, 2), 16)).ToArray();
+                // The date and time bytes are BCD too. For example, month 12 is sent as 0x12.
+                byte[] tnew = new byte[] { Convert.ToByte((System.DateTime.UtcNow.Year % 100).ToString(), 16), Convert.ToByte(System.DateTime.Now.Month.ToString(), 16), Convert.ToByte(System.DateTime.Now.Day.ToString(), 16) };
+                byte[] tim = new byte[] { Convert.ToByte(System.DateTime.Now.Hour.ToString(), 16), Convert.ToByte(System.DateTime.Now.Minute.ToString(), 16), Convert.ToByte(System.DateTime.Now.Second.ToString(), 16) };
+                byte[] temp = new byte[] { 0x02, 0x02, 0x03, 0x00, 0x00, 0x1E, 0x01, 0xD2, 0x00, 0x00, 0x00, 0x18, 0x9F, 0x02, 0x06 };
                 temp = temp.Concat(amt).ToArray();
                 temp = temp.Concat(new byte[] { 0x9A, 0x03 }.Concat(tnew).ToArray()).ToArray();
                 temp = temp.Concat(new byte[] { 0x9F, 0x21, 0x03 }.Concat(tim).ToArray()).ToArray();

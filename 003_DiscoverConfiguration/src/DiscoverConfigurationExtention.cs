@@ -254,7 +254,7 @@ namespace Discover.Configuration
 				config.LoadFromDB();
 				// The following save deletes the database row of any setting no longer in the
 				// list.
-				config.Settings.Remove(deleteSetting);
+				config.Settings.Remove(config.Settings.Where(x => x.Name == deleteSetting.Name).FirstOrDefault());
 				config.SaveChangesToDB();
 			}
 			catch (Exception ex)

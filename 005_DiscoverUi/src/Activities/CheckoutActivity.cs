@@ -255,6 +255,11 @@ namespace Discover.Ui.Activities
             sessionService.ActivityDetected(this, "CheckoutActivity OnActivity - Rfid Badge Scanned");
             try
             {
+                if (!canCheckout)
+                {
+                    logger.Warn("CheckoutActivity - RfidReader - additional scan after checkout started - ignoring");
+                    return;
+                }
                 logger.Info("CheckoutActivity - Payment Barcode detected, cart is eligible to checkout");
 
                 Transaction.BadgeNum = badgeNum;
@@ -345,7 +350,7 @@ namespace Discover.Ui.Activities
                                 // the vend status event and before the sale is sent.
                                 Task.Delay(1000).Wait();
 
-                                var slotNum = slot.SlotNum;
+                                var slotNum = slot?.SlotNum ?? 0;
                                 if (slotNum != 0)
                                 {
                                     // Stock is checked before the sale is recorded. The

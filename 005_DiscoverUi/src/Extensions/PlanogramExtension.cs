@@ -205,10 +205,10 @@ namespace Discover.Ui.Extensions
                 {
                     foreach (var item in modifiedSelections)
                     {
-                        // Slots are matched by slot number only, and the first matching row is
-                        // taken. If no row is found but a pending selection exists, a new active
-                        // row is created instead.
-                        PlanogramSlot planogramSlot = item.CurrentSelection == null ? null : dbContext.PlanogramSlots.FirstOrDefault(x => x.SlotNum == item.CurrentSelection.SlotNum);
+                        // Slots are matched by slot number among the active rows. If no row is
+                        // found but a pending selection exists, a new active row is created
+                        // instead.
+                        PlanogramSlot planogramSlot = item.CurrentSelection == null ? null : dbContext.PlanogramSlots.FirstOrDefault(x => x.SlotNum == item.CurrentSelection.SlotNum && x.Active);
                         if (planogramSlot != null)
                         {
                             planogramSlot.Active = true;

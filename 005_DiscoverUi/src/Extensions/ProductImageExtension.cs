@@ -58,9 +58,9 @@ namespace Discover.Ui.Extensions
         }
 
         /// <summary>
-        /// The DataFile is reloaded by DataFileId rather than taken from the passed object. Unless
-        /// a placeholder from GetProductImage was saved, its id matches no row and null is
-        /// returned.
+        /// The DataFile is reloaded by DataFileId rather than taken from the passed object. When
+        /// no row matches, as for an unsaved placeholder from GetProductImage, the DataFile
+        /// carried by the passed object is used.
         /// </summary>
         public static System.Windows.Media.ImageSource GetProductImageSource(this ProductImage productImage)
         {
@@ -74,7 +74,7 @@ namespace Discover.Ui.Extensions
                     {
                         datafile = dbContext.DataFiles
                              .Where(x => x.Id == productImage.DataFileId)
-                             .FirstOrDefault();
+                             .FirstOrDefault() ?? productImage.DataFile;
 
                         if (datafile != null)
                         {

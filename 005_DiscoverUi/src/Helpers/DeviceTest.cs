@@ -103,7 +103,7 @@ namespace Discover.Ui.Helpers
             DeviceType = deviceType;
             DeviceName = name;
             // A new device starts UNTESTED and offline, and Tests stays null until assigned.
-            SetStatusColor(TestStatus.UNTESTED);
+            Status = TestStatus.UNTESTED;
             SetOnlineState(false);
         }
 

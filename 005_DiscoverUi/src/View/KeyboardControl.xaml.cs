@@ -117,6 +117,10 @@ namespace Discover.Ui.View
             UpperCaseButton2.Background = new SolidColorBrush(Colors.LightGray);
             if (sender is Button)
             {
+                if (BtnList == null)
+                {
+                    GetAllButtons();
+                }
                 foreach (Button btn in BtnList)
                 {
                     if (btn != null && btn.Content?.ToString().Length == 1)

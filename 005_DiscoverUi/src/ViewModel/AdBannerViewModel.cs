@@ -101,6 +101,9 @@ namespace Discover.Ui.ViewModel
 
          delayTimer.Elapsed -= DelayTimer_Elapsed;
          delayTimer.Stop();
+
+         if (story != null)
+            story.Completed -= Story_Completed;
       }
 
       private void MiddlewareService_PromotionUpdate(object sender, System.EventArgs e)
@@ -110,6 +113,8 @@ namespace Discover.Ui.ViewModel
          // at once.
          Application.Current.Dispatcher.Invoke(() =>
          {
+            if (story != null)
+               story.Completed -= Story_Completed;
             LoadBannerAds();
             GetNextBannerAd();
          });

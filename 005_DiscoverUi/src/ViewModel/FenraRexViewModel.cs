@@ -52,13 +52,14 @@ namespace Discover.Ui.ViewModel
             this.languageService = languageService;
 
             VendVisibility = Visibility.Visible;
-            VendControl vendControl = new VendControl();
+            VendControl = new VendControl();
 
             MessengerInstance.Send(new NotificationMessage<AdBannerVisible>(new AdBannerVisible() { Visible = true }, "AdBannerVisible"));
             MessengerInstance.Send(new NotificationMessage<HotButtonsVisible>(new HotButtonsVisible() { Visible = false }, "HotButtonsVisible"));
             MessengerInstance.Send(new NotificationMessage<TimeAndWeatherVisible>(new TimeAndWeatherVisible() { Visible = false }, "TimeAndWeatherVisible"));
             MessengerInstance.Send(new NotificationMessage<CameraVisible>(new CameraVisible() { Visible = false }, "CameraVisible"));
 
+            SelectNumberCommand = new RelayCommand<string>(OnSelectNumber);
             ClearCommand = new RelayCommand(OnClear);
             DeleteCommand = new RelayCommand(OnDelete);
 
@@ -322,6 +323,7 @@ namespace Discover.Ui.ViewModel
             else if (shoppingCart.SelectionText.Length == 0)
             {
                 shoppingCart.clicks++;
+                waitTimer.Start();
             }
             else
             {

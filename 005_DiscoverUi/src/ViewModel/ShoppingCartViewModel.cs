@@ -1282,6 +1282,7 @@ namespace Discover.Ui.ViewModel
             else if (SelectionText.Length == 0)
             {
                 clicks++;
+                waitTimer.Start();
             }
             else
             {

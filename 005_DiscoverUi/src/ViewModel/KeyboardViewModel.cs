@@ -633,7 +633,8 @@ namespace Discover.Ui.ViewModel
         private void LetterButtonClicked(string letter)
         {
             // Runs before the new letter is added, so CheckEmailUserEnter holds the domain text as
-            // it stood before this key. The matching loop below also uses that earlier value.
+            // it stood before this key. The matching loop below uses the value refreshed after the
+            // key is added.
             EmailExtension();
 
             if (isSuggestedEmailClicked == true)
@@ -644,9 +645,9 @@ namespace Discover.Ui.ViewModel
                 letter = EmailAddressToChoose;
                 // Strips the partial domain typed after "@" so the full suggestion can take its
                 // place. EmailExtension refreshed CheckEmailUserEnter at the top of this method,
-                // and the caret must sit right after that text: for "ann@gm" with caret 6 and
-                // partial "gm", Remove(4, 2) leaves "ann@".
-                UserEntry = UserEntry.Remove(CurrentIndexOfCaret - CheckEmailUserEnter.Length, CheckEmailUserEnter.Length);
+                // and that text runs to the end of the entry: for "ann@gm" with partial "gm",
+                // Remove(4, 2) leaves "ann@" and the caret moves to the end.
+                UserEntry = UserEntry.Remove(UserEntry.Length - CheckEmailUserEnter.Length, CheckEmailUserEnter.Length);
                 MessengerInstance.Send(new NotificationMessage<KeyboardWindowMessage>(
                     new KeyboardWindowMessage
                     {
@@ -658,7 +659,7 @@ namespace Discover.Ui.ViewModel
                         EntryLength = UserEntry.Length,
                         CurrentIndex = UserEntry.Length,
                         CountOfDeletingLetters = CheckEmailUserEnter.Length,
-                        NextIndex = CurrentIndexOfCaret != CurrentEntryLength ? CurrentIndexOfCaret : CurrentIndexOfCaret = CurrentIndexOfCaret - CheckEmailUserEnter.Length
+                        NextIndex = CurrentIndexOfCaret = UserEntry.Length
                     },
                     "Suggested Email Clicked"));
             }
@@ -672,6 +673,7 @@ namespace Discover.Ui.ViewModel
             {
                 UserEntry += letter;
             }
+            EmailExtension();
             // Skipped when a whole suggestion was inserted, so only single keys go through prefix
             // matching.
             if (isSuggestEmailOn == true && letter.Length == 1)

@@ -67,7 +67,7 @@ namespace Discover.Ui.ViewModel
             {
                 if (ex.InnerException?.Message != null)
                 {
-                    errorMessage.Add(url, ex.InnerException.Message);
+                    errorMessage[url] = ex.InnerException.Message;
                 }
                 else
                 {

@@ -85,6 +85,7 @@ namespace Discover.Ui.ViewModel
         private int CurrentAdIndex = 0;
         private int LastPromoIndex = 0;
         private int CurrentColorSetIndex = 0;
+        private bool manualIndex = false;
 
         string BannerMessage;
 
@@ -335,7 +336,7 @@ namespace Discover.Ui.ViewModel
                 // Out of every ten display slots, the first vengoRatio go to the ad network. With
                 // the default 8, slots 0–7 of each ten request a network ad and slots 8–9 show
                 // stored ads. A ratio of 0 never uses the network, and 10 or more always does.
-                if (vengoEnabled && ((displayCount % 10) < vengoRatio))
+                if (vengoEnabled && !manualIndex && ((displayCount % 10) < vengoRatio))
                 {
                     logger.Info($"GetNextDisplay - Get Vengo {displayCount} % {vengoRatio}");
                     vast = vengo.AdRequest();
@@ -398,6 +399,7 @@ namespace Discover.Ui.ViewModel
             // This counts every slot, including failures and logo slots, so the network ratio
             // applies to all of them.
             displayCount++;
+            manualIndex = false;
         }
 
         private void IndexAd(string direction)
@@ -438,6 +440,7 @@ namespace Discover.Ui.ViewModel
                     GetNextPromoIndex(0);
                 }
 
+                manualIndex = true;
                 delayTimer.Start();
             }
             else
@@ -499,6 +502,11 @@ namespace Discover.Ui.ViewModel
                     // Every video is written to the same temporary file, replacing the previous
                     // one.
                     var uri = ByteArrayToFile($"{System.IO.Path.GetTempPath()}advertisement.mp4", advertisement.DataFile.Data);
+                    if (uri == null)
+                    {
+                        EndOfDisplay();
+                        return;
+                    }
 
                     videoContent = new MediaElement();
                     videoContent.Source = uri;
@@ -697,6 +705,7 @@ namespace Discover.Ui.ViewModel
             if (!videoContent.HasVideo)
             {
                 logger.Error("Advertisement video corrupted or type not supported");
+                ClearEvents();
                 CreateAdDisplay(displayLogo: true);
             }
         }
@@ -879,7 +888,7 @@ namespace Discover.Ui.ViewModel
 
                 if(videoContent != null)
                 {
-                    videoTimer.Stop();
+                    videoTimer?.Stop();
                     videoTimer = null;
                     videoStart = false;
                     videoFirstQuartile = false;

@@ -251,9 +251,9 @@ namespace Discover.Ui.ViewModel
             FilledText = languageService.GetValueToUpper("FILLED");
             FilledDateText = CurrentSelection == null ? "N/A" : CurrentSelection.FillDate.ToShortDateString() + " " + CurrentSelection.FillDate.ToShortTimeString();
 
-            // Unlike the texts above, this line has no null check, so a null CurrentSelection
-            // throws here.
-            ToFillValue = CurrentSelection.CheckInventory(false).ToFillValue;
+            // Like the texts above, a null CurrentSelection is handled; it leaves nothing to
+            // fill.
+            ToFillValue = CurrentSelection == null ? 0 : CurrentSelection.CheckInventory(false).ToFillValue;
             if (ToFillValue > 0)
             {
                 FillVisibility = Visibility.Visible;

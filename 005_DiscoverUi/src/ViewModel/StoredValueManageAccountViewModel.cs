@@ -221,7 +221,7 @@ namespace Discover.Ui.ViewModel
       // is read only when the reader passes both checks.
       if ((!(creditHandlerService.Client is CastlesPay) && (
         (cardReader is MockCardReader) || !cardReader.Status() ||
-        storedValueActivity.Transaction.GetStoredValueCardNumber().Substring(0, 6).Equals(QUADPREFIX)))
+        HasQuadPrefix()))
         )
       {
         AddCreditRow = new GridLength(0, GridUnitType.Star);
@@ -233,7 +233,7 @@ namespace Discover.Ui.ViewModel
 
       // The promo row needs at least one promotion code and a card number outside QUADPREFIX.
       // HasPromotionCodes is checked first, so the card number is read only when codes exist.
-      if (!creditHandlerService.HasPromotionCodes() || storedValueActivity.Transaction.GetStoredValueCardNumber().Substring(0, 6).Equals(QUADPREFIX))
+      if (!creditHandlerService.HasPromotionCodes() || HasQuadPrefix())
       {
         RedeemPromoCodesRow = new GridLength(0, GridUnitType.Star);
       }
@@ -241,6 +241,14 @@ namespace Discover.Ui.ViewModel
       {
         RedeemPromoCodesRow = new GridLength(1, GridUnitType.Star);
       }
+    }
+
+    /// <summary>
+    /// True when the current card number starts with QUADPREFIX; false when there is no transaction.
+    /// </summary>
+    private bool HasQuadPrefix()
+    {
+      return storedValueActivity?.Transaction != null && storedValueActivity.Transaction.GetStoredValueCardNumber().StartsWith(QUADPREFIX, StringComparison.Ordinal);
     }
 
     /// <summary>

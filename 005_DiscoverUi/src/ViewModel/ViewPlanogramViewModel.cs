@@ -423,7 +423,7 @@ namespace Discover.Ui.ViewModel
 
         private void Right()
         {
-            if (currentRow < rows.Count())
+            if (currentRow < rows.Count() - 1)
             {
                 currentRow++;
                 Selections?.Clear();

@@ -99,15 +99,28 @@ namespace FingerprintService
             {
                 // Ordering by Id gives a stable load order so both lists are rebuilt
                 // index-for-index.
-                localFingerprints = database.Fingerprints.OrderBy(fp => fp.Id).ToList();
-                logger.Info($"FingerprintService - Local Fingerprints database loaded, {localFingerprints.Count} Fingerprints loaded, starting Fmd Data Init");
+                List<Fingerprint> loadedFingerprints = database.Fingerprints.OrderBy(fp => fp.Id).ToList();
+                logger.Info($"FingerprintService - Local Fingerprints database loaded, {loadedFingerprints.Count} Fingerprints loaded, starting Fmd Data Init");
+                localFingerprints = new List<Fingerprint>();
 
                 // Cleared before refilling so a reload never leaves templates from a previous load
                 // behind.
                 localFmds.Clear();
-                // A record whose FmdData fails to deserialize throws here and stops the load
-                // partway, leaving the two lists with different counts.
-                localFingerprints.ForEach((x) => localFmds.Add((Fmd)Fmd.DeserializeXml(x.FmdData)));
+                // A record whose FmdData fails to deserialize is logged and left out of both
+                // lists, so the two lists keep the same counts.
+                foreach (Fingerprint x in loadedFingerprints)
+                {
+                    try
+                    {
+                        Fmd loadedFmd = (Fmd)Fmd.DeserializeXml(x.FmdData);
+                        localFmds.Add(loadedFmd);
+                        localFingerprints.Add(x);
+                    }
+                    catch (Exception e)
+                    {
+                        logger.Error(e, $"FingerprintService - Fmd Data Init failed for Fingerprint {x.Id}");
+                    }
+                }
                 logger.Info($"FingerprintService - Local Fmd dataset loaded, {localFmds.Count} Fmds extracted");
             }
         }

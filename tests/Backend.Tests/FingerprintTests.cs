@@ -33,5 +33,19 @@ public class FingerprintTests
         fingerprintService.RemoveAccountFingerprint(account);
         Assert.Null(fingerprintService.IdentifyFingerprint(Scan(3)));
         Assert.Null(fingerprintService.GetAccountFingerprint(account));
+
+        // A stored print whose template can't be read is left out, and a print enrolled after it is found under its own account.
+        var broken = "acct-" + Guid.NewGuid();
+        using (var database = new DatabaseService.EfDbContext())
+        {
+            database.Fingerprints.Add(new DatabaseService.Fingerprint { AccountId = broken, FmdData = "broken", Created = DateTime.Now, LastAccessed = DateTime.Now });
+            database.SaveChanges();
+        }
+        fingerprintService = new FingerprintService.FingerprintService(new ConfigurationService.ConfigurationService());
+        fingerprintService.Start();
+        fingerprintService.AddAccountFingerprint(account, new List<FingerprintData> { new FingerprintData { Fmd = Scan(2) } }, "token");
+        Assert.Equal(account, fingerprintService.IdentifyFingerprint(Scan(3)).AccountId);
+        fingerprintService.RemoveAccountFingerprint(broken);
+        fingerprintService.RemoveAccountFingerprint(account);
     }
 }

@@ -61,7 +61,7 @@ namespace DalteLin
             CancellationTokenSource cts = new CancellationTokenSource();
             // The last four characters are kept for masked logging, so "12345678" gives "5678". A
             // null or empty number is logged as "NULL".
-            cardLast4 = string.IsNullOrEmpty(reg.CardNumber) ? "NULL" : reg.CardNumber.Substring((reg.CardNumber.Length - 4));
+            cardLast4 = string.IsNullOrEmpty(reg.CardNumber) ? "NULL" : reg.CardNumber.Substring(Math.Max(0, reg.CardNumber.Length - 4));
             try
             {
                 cts.CancelAfter(5000); //--cancel the registration if we don't get finished within 5 seconds
@@ -89,7 +89,7 @@ namespace DalteLin
 
             // A blank CardRegistrationWebsite falls back to the fixed URL, which is shown to the
             // customer and sent in the confirmation.
-            var registrationUrl = string.IsNullOrEmpty(ELBENEXConfig.CardRegistrationWebsite) ? "https://cards.example" : ELBENEXConfig.CardRegistrationWebsite;
+            var registrationUrl = string.IsNullOrEmpty(ELBENEXConfig?.CardRegistrationWebsite) ? "https://cards.example" : ELBENEXConfig.CardRegistrationWebsite;
             var offlineRegistrationMessage = "Thank you for registering." + System.Environment.NewLine + "Please login to " + registrationUrl + " to complete your new account.";
             DatabaseService.MessageTypes kMessageType = DatabaseService.MessageTypes.None;
                 try

@@ -40,26 +40,22 @@ namespace CreditHandler.Commands.Adaria
 
             if (amount > 0)
             {
-                // The amount is split at the decimal point and each part is packed as BCD. 12.50
-                // gives "12" and "50", which become 0x12 and 0x50. The dollar part must stay
-                // within 0 to 99.
-                var _cents = amount.ToString("F2").Split('.');
-                var _dol = int.Parse(_cents[0], NumberStyles.HexNumber);
-                var _cent = int.Parse(_cents[1], NumberStyles.HexNumber);
-                _amount = new byte[] { (byte)_dol, (byte)_cent };
+                // The amount is split at the decimal point and packed as six BCD bytes. 12.50
+                // gives "12" and "50", which become 00 00 00 00 12 50.
+                var _cents = amount.ToString("F2", CultureInfo.InvariantCulture).Split('.');
+                _amount = Convert.FromHexString((_cents[0] + _cents[1]).PadLeft(12, '0'));
 
                 // Current Date
-                var _year = new byte[] { (byte)(DateTime.UtcNow.Year % 100) };
-                // Month, day and time are sent as plain binary values, not BCD like the amount;
-                // December is 0x0C.
-                var _month = new byte[] { (byte)DateTime.Now.Month };
-                var _day = new byte[] { (byte)DateTime.Now.Day };
-                var _hour = new byte[] { (byte)DateTime.Now.Hour };
-                var _minute = new byte[] { (byte)DateTime.Now.Minute };
-                var _second = new byte[] { (byte)DateTime.Now.Second };
+                var _year = new byte[] { Convert.ToByte((DateTime.UtcNow.Year % 100).ToString(), 16) };
+                // Month, day and time are sent as BCD like the amount; December is 0x12.
+                var _month = new byte[] { Convert.ToByte(DateTime.Now.Month.ToString(), 16) };
+                var _day = new byte[] { Convert.ToByte(DateTime.Now.Day.ToString(), 16) };
+                var _hour = new byte[] { Convert.ToByte(DateTime.Now.Hour.ToString(), 16) };
+                var _minute = new byte[] { Convert.ToByte(DateTime.Now.Minute.ToString(), 16) };
+                var _second = new byte[] { Convert.ToByte(DateTime.Now.Second.ToString(), 16) };
 
                 // Hardcoded Semi-Static Value set
-                var Notification = new byte[] { 0x02, 0x02, 0x03, 0x00, 0x00, 0x1E, 0x01, (byte)0xD2, 0x00, 0x00, 0x00, 0x18, (byte)0x9F, 0x02, 0x06, 0x00, 0x00, 0x00, 0x00 };
+                var Notification = new byte[] { 0x02, 0x02, 0x03, 0x00, 0x00, 0x1E, 0x01, (byte)0xD2, 0x00, 0x00, 0x00, 0x18, (byte)0x9F, 0x02, 0x06 };
 
                 // Build Command
                 Notification = Notification.Concat(_amount).ToArray();

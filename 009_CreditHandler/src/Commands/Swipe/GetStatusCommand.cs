@@ -69,18 +69,22 @@ namespace CreditHandler.Commands.Swipe
             // buffer never completes, so the command is left to its timeout.
             if (this.response.Length == 31)
             {
-                // A zero at byte 15 means the ACI is online. The flag is only ever set here, never
-                // cleared.
+                // A zero at byte 15 means the ACI is online. The flag is set from it on each
+                // reply.
                 if (this.response[15] == 0x00)
                 {
                     IsAciConnected = true;
+                }
+                else
+                {
+                    IsAciConnected = false;
                 }
                 // Uses the same BCD decoding as the heartbeat. For example, 0x05 means 5 vends,
                 // and 00 00 00 01 00 00 means 100.00.
                 MaxVends = int.Parse(BitConverter.ToString(new byte[] { this.response[19] }));
                 var maxAmountString = BitConverter.ToString(this.response.Skip(23).Take(6).ToArray());
                 maxAmountString = maxAmountString.Replace("-", "").TrimStart(new char[] { '0' });
-                MaxAmount = decimal.Parse(maxAmountString) / 100;
+                MaxAmount = decimal.Parse(string.IsNullOrEmpty(maxAmountString) ? "0" : maxAmountString) / 100;
 
                 Complete(true);
                 return;

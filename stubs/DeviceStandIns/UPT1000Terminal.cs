@@ -141,8 +141,8 @@ namespace DeviceService.Devices
                     Send(Block(0x00, new byte[0]));
                     break;
                 case 0xD2:
-                    // Amount in BCD dollars and cents after the 9F02 tag.
-                    var amount = decimal.Parse(Convert.ToHexString(frame, 19, 2)) / 100m;
+                    // Amount in six BCD bytes of dollars and cents after the 9F02 tag.
+                    var amount = decimal.Parse(Convert.ToHexString(frame, 15, 6)) / 100m;
                     var taken = TakeCard(amount);
                     if (taken == null)
                         // Cancelled: 0x01 no card came in time, 0x02 the sale cleared the reader.

@@ -83,6 +83,10 @@ public class TerminalClientTests : IDisposable
         Assert.EndsWith("CARD(LAST4):1111", approved.TransactionResult);
         Assert.StartsWith("FAILURE DECLINED", declined.TransactionResult);
         Assert.Equal(1.75m, card.Funds);
+        // An amount of 100 or more is sent whole.
+        var large = Card(150m);
+        Assert.Equal(CreditHandlerTransactionStatus.SUCCESS, Purchase(123.45m, large).Status);
+        Assert.Equal(26.55m, large.Funds);
 
         device.Terminal.Offline = true;
         device.Terminal.MaxVends = 12;
@@ -105,6 +109,9 @@ public class TerminalClientTests : IDisposable
         var card = Card(2m);
         Assert.Equal(CreditHandlerTransactionStatus.SUCCESS, Purchase(1.5m, card).Status);
         Assert.StartsWith("FAILURE DECLINED", Purchase(1.5m, card).TransactionResult);
+        var large = Card(150m);
+        Assert.Equal(CreditHandlerTransactionStatus.SUCCESS, Purchase(123.45m, large).Status);
+        Assert.Equal(26.55m, large.Funds);
     }
 
     [Fact]

@@ -39,12 +39,10 @@ namespace CreditHandler.Commands.Swipe
             var quantityTerminalArray = new byte[] { (byte)int.Parse(quantity.ToString(), System.Globalization.NumberStyles.HexNumber) };
             if (amount >= 0.0M)
             {
-                // Dollars and cents each go into one BCD byte. For example, 12.34 gives 0x12 and
-                // 0x34. Dollar amounts of 100 or more do not fit in one byte.
-                var amountArray = amount.ToString("F2").Split('.');
-                var dollarsHex = int.Parse(amountArray[0], System.Globalization.NumberStyles.HexNumber);
-                var centsHex = int.Parse(amountArray[1], System.Globalization.NumberStyles.HexNumber);
-                dollarsTerminalArray = new byte[] { (byte)dollarsHex, (byte)centsHex };
+                // Dollars and cents fill the six BCD bytes of the amount. For example, 123.45
+                // gives 00 00 00 01 23 45.
+                var amountArray = amount.ToString("F2", System.Globalization.CultureInfo.InvariantCulture).Split('.');
+                dollarsTerminalArray = Convert.FromHexString((amountArray[0] + amountArray[1]).PadLeft(12, '0'));
                 // Header 10 Bytes 02 02 03 00 00 1E 01 D2 00 00 
                 // Transaction 11 Bytes
                 // Lead by Field Seperator
@@ -57,12 +55,12 @@ namespace CreditHandler.Commands.Swipe
                 // DF48 - Length 01
                 // NN - Receipt Count, use quantity selected
                 // 03 - Field Seperator
-                var yearArray = new byte[] { (byte)(DateTime.Now.Year % 100), (byte)DateTime.Now.Month, (byte)DateTime.Now.Day };
-                var timeArray = new byte[] { (byte)DateTime.Now.Hour, (byte)DateTime.Now.Minute, (byte)DateTime.Now.Second };
+                var yearArray = new byte[] { Convert.ToByte((DateTime.Now.Year % 100).ToString(), 16), Convert.ToByte(DateTime.Now.Month.ToString(), 16), Convert.ToByte(DateTime.Now.Day.ToString(), 16) };
+                var timeArray = new byte[] { Convert.ToByte(DateTime.Now.Hour.ToString(), 16), Convert.ToByte(DateTime.Now.Minute.ToString(), 16), Convert.ToByte(DateTime.Now.Second.ToString(), 16) };
                 // The header length bytes 00 1E and the inner 00 18 must match the field layout
                 // below. Adding or removing a field means both must be updated.
                 var transactionFieldArray = new byte[] { 0x02, 0x02, 0x03, 0x00, 0x00, 0x1E, 0x01, 0xD2, 0x00, 0x00, 0x00, 0x18 };
-                transactionFieldArray = transactionFieldArray.Concat(new byte[] { 0x9F, 0x02, 0x06, 0x00, 0x00, 0x00, 0x00 }).ToArray();
+                transactionFieldArray = transactionFieldArray.Concat(new byte[] { 0x9F, 0x02, 0x06 }).ToArray();
                 transactionFieldArray = transactionFieldArray.Concat(dollarsTerminalArray).ToArray();
                 transactionFieldArray = transactionFieldArray.Concat(new byte[] { 0x9A, 0x03 }).Concat(yearArray).ToArray();
                 transactionFieldArray = transactionFieldArray.Concat(new byte[] { 0x9F, 0x21, 0x03 }).Concat(timeArray).ToArray();

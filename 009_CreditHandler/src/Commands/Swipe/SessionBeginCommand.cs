@@ -74,9 +74,9 @@ namespace CreditHandler.Commands.Swipe
                         var maxAmountString = BitConverter.ToString(this.response.Skip(23).Take(6).ToArray());
                         // Six BCD bytes become 12 digits, and the leading zeros are trimmed. For
                         // example, 00 00 00 00 25 00 gives "2500", which is 25.00. When every byte
-                        // is zero, trimming leaves an empty string and decimal.Parse throws.
+                        // is zero, trimming leaves an empty string, which is read as 0.
                         maxAmountString = maxAmountString.Replace("-", "").TrimStart(new char[] { '0' });
-                        MaxAmount = decimal.Parse(maxAmountString) / 100;
+                        MaxAmount = maxAmountString.Length == 0 ? 0m : decimal.Parse(maxAmountString) / 100;
                         Result = SwipeTransactionResult.HEARTBEAT;
                         Complete(true);
                         return;

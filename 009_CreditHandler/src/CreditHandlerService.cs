@@ -388,9 +388,13 @@ namespace CreditHandler
 
                     }
 
-                    // SubmitTransaction resets each restored item to SUBMITTED and saves it again
-                    // before queueing it.
-                    dtos.ForEach(x => SubmitTransaction(x));
+                    // SubmitTransaction resets each restored item that is not already held in memory
+                    // to SUBMITTED and saves it again before queueing it.
+                    lock (inboundTransactions)
+                    lock (transactions)
+                    {
+                        dtos.Where(x => !transactions.Any(t => t.Id == x.Id) && !inboundTransactions.Any(t => t.Id == x.Id)).ToList().ForEach(x => SubmitTransaction(x));
+                    }
                 }
             }
 
@@ -473,9 +477,12 @@ namespace CreditHandler
                 // At most one inbound transaction is moved into the working list per 250 ms pass,
                 // so a burst of submissions drains one at a time. The stack pops the newest
                 // submission first.
-                if (inboundTransactions.Count() > 0)
+                lock (inboundTransactions)
                 {
-                    transactions.Add(inboundTransactions.Pop());
+                    if (inboundTransactions.Count() > 0)
+                    {
+                        lock (transactions) transactions.Add(inboundTransactions.Pop());
+                    }
                 }
                 if (transactions.Any())
                 {
@@ -500,10 +507,10 @@ namespace CreditHandler
                         //fire message to anyone who is listening;
                         var failedTransactions = removeTransactions.Where(x => x.Status == CreditHandlerTransactionStatus.FAILURE).ToList();
                         failedTransactions.ForEach(x => TransactionFailure?.Invoke(this, string.Format("Transaction ID: {0} {1} Failed, Attempts: {2}, Offline: {3}, PaymentType: {4}, AccountId: {5}, Insufficient Funds: {6}, Detail: {7}", x.Id, x.TransactionType.ToString(), x.NumberOfAttempts, x.Offline ? "Yes" : "No", x.TransactionMethod.ToString(), x.StoredValueInfo?.AccountId, x.InsufficientFunds ? "Yes" : "No", x.TransactionResult)));
-                        removeTransactions.ForEach(x => transactions.Remove(x));
+                        lock (transactions) removeTransactions.ForEach(x => transactions.Remove(x));
                     }
                     //Process transactions that are ready to run
-                    pendingTransactions = GetPendingTransactions();
+                    lock (transactions) pendingTransactions = GetPendingTransactions();
 
                     if (pendingTransactions.Any())
                     {
@@ -530,7 +537,7 @@ namespace CreditHandler
                 // restart.
                 transaction.Status = CreditHandlerTransactionStatus.SUBMITTED;
                 transaction.SaveToDb();
-                inboundTransactions.Push(transaction);
+                lock (inboundTransactions) inboundTransactions.Push(transaction);
             }
         }
 
@@ -569,7 +576,7 @@ namespace CreditHandler
             if (Client is CastlesPay)
                 return deviceService.GetDevice<iCastlesTerminal>().PendingTransactions;
 
-            return GetPendingTransactions().Count;
+            lock (transactions) return GetPendingTransactions().Count;
         }
 
         private List<TransactionDto> GetPendingTransactions()

@@ -669,6 +669,8 @@ namespace CreditHandler
             catch(Exception ex)
             {
                 logger.Error(ex, $"ELBENEX an unhandled exception has occurred while trying to ChargeEncrypted on Transaction:{transaction.TransactionId}");
+                transaction.Status = CreditHandlerTransactionStatus.FAILURE;
+                transaction.SaveToDb();
             }
 
             
@@ -897,6 +899,8 @@ namespace CreditHandler
             catch(Exception ex)
             {
                 logger.Error(ex, $"ELBENEX an unhandled exception has occurred while trying to Reload account on Transaction:{transaction.TransactionId}");
+                transaction.Status = CreditHandlerTransactionStatus.FAILURE;
+                transaction.SaveToDb();
             }
         }
         

@@ -410,7 +410,7 @@ namespace CreditHandler
                 }
                 PurchaseVECashDto purchase = new PurchaseVECashDto
                 {
-                    id = Guid.NewGuid(),
+                    id = Guid.Parse(transaction.TransactionId2),
                     accountToken = transaction.GetStoredValueCardNumber(),
                     equipmentId = this.configurationService.GetValue(SettingNames.NAME),
                     saleType = "SALE",

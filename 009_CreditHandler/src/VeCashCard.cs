@@ -288,7 +288,7 @@ namespace CreditHandler
                     bool completeLoad = false;
 
                     // TransactionId2 is set only when empty, so it stays the same across retries
-                    // of one transaction. The request id below is new on every attempt.
+                    // of one transaction. The request id below is taken from it.
                     if (string.IsNullOrEmpty(transaction.TransactionId2))
                     {
                         transaction.TransactionId2 = Guid.NewGuid().ToString();
@@ -296,7 +296,7 @@ namespace CreditHandler
 
                     ReloadCashCardDto reloadTransaction = new ReloadCashCardDto()
                     {
-                        id = Guid.NewGuid(),
+                        id = Guid.Parse(transaction.TransactionId2),
                         accountToken = card_number,
                         equipmentId = configurationService.GetValue(SettingNames.NAME),
                         saleType = "LOAD",
@@ -476,7 +476,7 @@ namespace CreditHandler
 
                 PurchaseVECashDto saleRequest = new PurchaseVECashDto()
                 {
-                    id = Guid.NewGuid(),
+                    id = Guid.Parse(transaction.TransactionId2),
                     accountToken = transaction.GetStoredValueCardNumber(),
                     equipmentId = configurationService.GetValue(ConfigurationService.SettingNames.NAME),
                     saleType = "SALE",

@@ -268,6 +268,10 @@ namespace SessionService
             IsCompleted = true;
             // The transaction is dropped, so a later GetInfo call logs an error until a new scan
             // sets one.
+            if (Transaction != null)
+            {
+                Transaction.PropertyChanged -= Transaction_PropertyChanged;
+            }
             Transaction = null;
         }
     }

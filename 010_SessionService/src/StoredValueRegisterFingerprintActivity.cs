@@ -24,6 +24,7 @@ namespace SessionService
         Fingerprint fingerprint = null;
         string identity = null;
         string fmdData = null;
+        bool transactionSubmitted = false;
         private static readonly NLog.Logger logger = LogManager.GetCurrentClassLogger();
         public event EventHandler<string> ActivityDetected;
         public event EventHandler<iSessionActivity> AddActivity;
@@ -77,6 +78,7 @@ namespace SessionService
             }
             if (e.PropertyName == "Status" && transaction.Status == CreditHandlerTransactionStatus.StatusError) 
             {
+                transactionSubmitted = false;
                 RegisterFingerprintFailure?.Invoke(this, (TransactionDto)sender); // Failure - Unable to Register Fingerprint, must reset
             }
         }
@@ -94,10 +96,16 @@ namespace SessionService
 
         private void FingerPrintScanner_FingerPrintScanned(object sender, FingerprintScannerEventArgs e)
         {
-            // A scan is accepted only after RegisterFingerprint has stored an identity; every
-            // accepted scan submits the same transaction again.
+            // A scan is accepted only after RegisterFingerprint has stored an identity; each
+            // registration's transaction is submitted once unless that submission ended in error.
             if (e.IsValidScan & !string.IsNullOrEmpty(identity))  // We scanned and have an identity, now get it to Credit Handler
             {
+                if (transactionSubmitted)
+                {
+                    logger.Info($"StoredValueRegisterToken - FingerprintScanned - Registration already submitted, scan ignored");
+                    return;
+                }
+                transactionSubmitted = true;
                 this.fmdData = e.FmdData; // We store only fmdData
                 
                 logger.Info($"StoredValueRegisterToken - FingerprintScanned - FmdData received and stored, processing Credit Handler Registration");
@@ -148,6 +156,7 @@ namespace SessionService
                         {
                             logger.Info("StoredValueRegisterToken - Attempting to attach fingerprint to IdentityID# " + identity);
                             this.identity = identity; // Store identity for usage later
+                            transactionSubmitted = false;
                             // Each registration is a transaction of its own, so it gets a row of its own.
                             transaction = new TransactionDto();  // New transaction, we are setting information and choices our user made using our own transactionDto
                             transaction.TransactionType = TransactionType.RegisterFingerprint;

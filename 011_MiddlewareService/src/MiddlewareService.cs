@@ -899,23 +899,23 @@ namespace MiddlewareService
                                 // Check whether the data in the database is older than that on the Middleware server
                                 if (productImage.LastUpdated < importProduct.LastUpdated)
                                 {
-                                    productImage.LastUpdated = importProduct.LastUpdated;
                                     if (productImage.MimeType != importProduct.MimeType)
                                     {
                                         productImage.MimeType = importProduct.MimeType;
-                                    }
-
-                                    // If an existing Data File has been found, remove it - since the file has been updated on the server
-                                    if (existingDataFile != null)
-                                    {
-                                        context.DataFiles.Remove(existingDataFile);
-                                        existingDataFile = null;
                                     }
 
                                     var productDataFile = client.GetProductImage(name, importProduct.ProductCode, importProduct.ImageType);
 
                                     if (productDataFile != null)
                                     {
+                                        // If an existing Data File has been found, remove it - since the file has been updated on the server
+                                        if (existingDataFile != null)
+                                        {
+                                            context.DataFiles.Remove(existingDataFile);
+                                            existingDataFile = null;
+                                        }
+                                        productImage.LastUpdated = importProduct.LastUpdated;
+
                                         // Add new data file
                                         DataFile newDataFile = new DataFile()
                                         {
@@ -925,10 +925,8 @@ namespace MiddlewareService
                                             Created = DateTime.Now
                                         };
                                         context.DataFiles.Add(newDataFile);
-                                        // If the download fails the record keeps the new
-                                        // LastUpdated with no data file. Later passes see it as
-                                        // current and do not try again until the server timestamp
-                                        // changes.
+                                        // If the download fails the record keeps its old
+                                        // LastUpdated and data file, so a later pass tries again.
                                         productImage.DataFileId = newDataFile.Id;
                                     }
                                     else
@@ -1258,11 +1256,15 @@ namespace MiddlewareService
                                 {
                                     List<DataFileDTO> attachments = new List<DataFileDTO>();
                                     // Attachments holds comma-separated DataFile ids. A listed id
-                                    // with no DataFile row makes dataFile null, which throws below
-                                    // and ends the whole pass.
+                                    // with no DataFile row is skipped.
                                     foreach (string dataFileGuid in message.Attachments.Split(','))
                                     {
                                         var dataFile = context.DataFiles.Where(y => y.Id == dataFileGuid).FirstOrDefault();
+                                        if (dataFile == null)
+                                        {
+                                            logger.Warn(SERVICE_NAME + " - PostEvents - Missing attachment data file " + dataFileGuid);
+                                            continue;
+                                        }
 
                                         attachments.Add(new DataFileDTO()
                                         {

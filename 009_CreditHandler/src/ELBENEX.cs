@@ -93,12 +93,12 @@ namespace CreditHandler
                     // GetSerialNumber.
                     serialNumber = msr.GetMfgSerialNumber();
                     serialNumberPrefix = INGENICO_SERIAL_NUMBER_PREFIX;
-                    ReaderType = 17;
+                    ReaderType = (int)CardReaderType.CARD_READER_INGENICO_TELIUM;
                     break;
                 case "Magtek":
                     serialNumber = msr.GetSerialNumber();
                     serialNumberPrefix = MAGTEK_SERIAL_NUMBER_PREFIX;
-                    ReaderType = 1;
+                    ReaderType = (int)CardReaderType.CARD_READER_MAGTEK_MAGNESAFE;
                     break;
             }
             
@@ -119,7 +119,7 @@ namespace CreditHandler
                 // Both size limits are set to Int32.MaxValue, so responses of any size are
                 // accepted.
                 httpsTransportBindingElement.MaxBufferSize = Int32.MaxValue;
-                httpsTransportBindingElement.MaxReceivedMessageSize = 2147483647;
+                httpsTransportBindingElement.MaxReceivedMessageSize = Int32.MaxValue;
 
                 var mtomMessageEncodingBindingElement = new MtomMessageEncodingBindingElement();
                 mtomMessageEncodingBindingElement.MessageVersion = MessageVersion.Soap12;
@@ -208,7 +208,7 @@ namespace CreditHandler
                         // Only this return code is logged as success for processUpdates. Anything
                         // else is passed to OnAuthorizationFailure, and its result is what gets
                         // logged.
-                        if (response.returnCode != 5)
+                        if (response.returnCode != (int)ELBENEXReturnCodeType.RES_OK_NO_UPDATE)
                         {
                             logger.Error(creditHandlerService.OnAuthorizationFailure(string.Format("Process Updates: Failure return code = {0}({1}), message = {2}, terminal = {3}",
                                 (ELBENEXReturnCodeType)response.returnCode, response.returnCode, response.returnMessage, response.serialNumber)));
@@ -257,7 +257,7 @@ namespace CreditHandler
                         {                    
                             var response = GetClient(ELBENEXTerminalType.ECOMMERCE)
                                 .processUpdates(username, password, serialNumber, 0, 2, string.Empty, string.Empty, string.Empty);
-                            if (response.returnCode != 5)
+                            if (response.returnCode != (int)ELBENEXReturnCodeType.RES_OK_NO_UPDATE)
                             {
                                 logger.Error(creditHandlerService.OnAuthorizationFailure(string.Format("Process Updates: Failure return code = {0}({1}), message = {2}, terminal = {3}",
                                     (ELBENEXReturnCodeType)response.returnCode, response.returnCode, response.returnMessage, response.serialNumber)));
@@ -328,7 +328,7 @@ namespace CreditHandler
 
                                 transaction.TransactionResult += response.ToXml();
 
-                                if (response.returnCode != 1)
+                                if (response.returnCode != (int)ELBENEXReturnCodeType.RES_SUCCESS)
                                 {
                                     // Authentication failures are told apart only by this exact
                                     // message text. They go to OnAuthorizationFailure so
@@ -393,7 +393,7 @@ namespace CreditHandler
 
                                 transaction.TransactionResult += response.ToXml();
 
-                                if (response.returnCode != 1)
+                                if (response.returnCode != (int)ELBENEXReturnCodeType.RES_SUCCESS)
                                 {
                                     if (response.returnCode == (int)ELBENEXReturnCodeType.RES_FAILED && response.returnMessage == "Authentication failure")
                                     {
@@ -927,7 +927,7 @@ namespace CreditHandler
                     logger.Info($@"EPortConnectService.EC2Response response = client?.batch(Username, Password, {elbenexSerialNumber}, {elbenexTransactionId}, {amount}, TRAN_RESULT_SUCCESS, string.Empty, string.Empty)");
                     var response = client?.batch(username, password, elbenexSerialNumber, elbenexTransactionId,
                         amount, TRAN_RESULT_SUCCESS, string.Empty, string.Empty);
-                    if (response.returnCode != 1)
+                    if (response.returnCode != (int)ELBENEXReturnCodeType.RES_SUCCESS)
                     {
                         logger.Error("ELBENEX Batch: RES_FAILED - AddToBatch Failed");
                         transaction.Status = CreditHandlerTransactionStatus.FAILURE;

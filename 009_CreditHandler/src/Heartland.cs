@@ -52,7 +52,7 @@ namespace CreditHandler
                     HttpsTransportBindingElement httpsTransport = new HttpsTransportBindingElement();
                     // This adjustment is to allow messages larger than 65,536 bytes.
                     httpsTransport.MaxBufferSize = int.MaxValue;
-                    httpsTransport.MaxReceivedMessageSize = 2147483647;
+                    httpsTransport.MaxReceivedMessageSize = int.MaxValue;
 
                     TextMessageEncodingBindingElement textBindingElement = new TextMessageEncodingBindingElement();
                     textBindingElement.MessageVersion = MessageVersion.Soap12;

@@ -36,7 +36,7 @@ namespace CreditHandler.Commands.Adaria
             // reply data.
             if (!responseMode && response.Length == 1)
             {
-                if (response[0] == 0x06)
+                if (response[0] == ACK)
                 {
                     responseMode = true;
                 }

@@ -23,7 +23,7 @@ namespace CreditHandler.Commands.GlobalConnectCastles
 
             // Frame is STX, the command character, ETX, then an LRC byte computed over those three
             // bytes and appended.
-            this.command = new byte[] { 0x02, (byte)'6', 0x03 };
+            this.command = new byte[] { (byte)GCCastlesCommandByte.STX, (byte)'6', (byte)GCCastlesCommandByte.ETX };
             this.command = this.command.Concat(new byte[] { SerialCommand.CalculateLRC(this.command) }).ToArray();
         }
 

@@ -121,57 +121,57 @@ namespace CreditHandler.Commands.GlobalConnectCastles
                 {
                     // Type codes jump from 0x39 to 0x40, so 0x3A to 0x3F fall to the default
                     // branch and are only logged.
-                    case 0x31:
+                    case (byte)GctSetting.SERIALNUMBER:
                         SerialNumber = Encoding.ASCII.GetString(_setting);
                         break;
-                    case 0x32:
+                    case (byte)GctSetting.OFFLINECC:
                         // OfflineCC is true unless the value starts with '0'. An empty value gives
                         // true here, the reverse of the Offline flag in SessionBeginCommand.
                         OfflineCC = _setting.FirstOrDefault() != (byte)'0';
                         break;
-                    case 0x33:
+                    case (byte)GctSetting.RETRYINTERVAL:
                         // A non-numeric value throws, is caught below, and leaves the earlier
                         // value in place.
                         RetryInterval = int.Parse(Encoding.ASCII.GetString(_setting));
                         break;
-                    case 0x34:
+                    case (byte)GctSetting.MAXRETRIES:
                         MaxRetries = int.Parse(Encoding.ASCII.GetString(_setting));
                         break;
-                    case 0x35:
+                    case (byte)GctSetting.PIGGYBACKRETRIES:
                         PiggybackRetries = int.Parse(Encoding.ASCII.GetString(_setting));
                         break;
-                    case 0x36:
+                    case (byte)GctSetting.ASSETID:
                         AssetID = Encoding.ASCII.GetString(_setting);
                         break;
-                    case 0x37:
+                    case (byte)GctSetting.LICENSEID:
                         LicenseID = Encoding.ASCII.GetString(_setting);
                         break;
-                    case 0x38:
+                    case (byte)GctSetting.SITEID:
                         SiteID = Encoding.ASCII.GetString(_setting);
                         break;
-                    case 0x39:
+                    case (byte)GctSetting.DEVICEID:
                         DeviceID = Encoding.ASCII.GetString(_setting);
                         break;
-                    case 0x40:
+                    case (byte)GctSetting.USERNAME:
                         Username = Encoding.ASCII.GetString(_setting);
                         break;
-                    case 0x41:
+                    case (byte)GctSetting.PASSWORD:
                         Password = Encoding.ASCII.GetString(_setting);
                         break;
-                    case 0x42:
+                    case (byte)GctSetting.MACADDRESS:
                         MacAddress = Encoding.ASCII.GetString(_setting);
                         break;
-                    case 0x43:
+                    case (byte)GctSetting.ICCID:
                         IccID = Encoding.ASCII.GetString(_setting);
                         break;
-                    case 0x44:
+                    case (byte)GctSetting.VERSION:
                         Version = Encoding.ASCII.GetString(_setting);
                         break;
-                    case 0x45:
+                    case (byte)GctSetting.ENDPOINT:
                         // Like OfflineCC, an empty value counts as true.
                         Endpoint = _setting.FirstOrDefault() != (byte)'0';
                         break;
-                    case 0x46:
+                    case (byte)GctSetting.OPERATORID:
                         OperatorID = Encoding.ASCII.GetString(_setting);
                         break;
                     default:

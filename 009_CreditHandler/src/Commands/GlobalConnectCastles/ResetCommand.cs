@@ -55,7 +55,7 @@ namespace CreditHandler.Commands.GlobalConnectCastles
             timeout = 60000;
             // The frame is 0x02, then 0x37 (the ASCII code for '7'), then 0x03. The LRC byte is
             // appended last.
-            command = new byte[] {0x02, 0x37, 0x03}; //Simple reset
+            command = new byte[] {(byte)GCCastlesCommandByte.STX, 0x37, (byte)GCCastlesCommandByte.ETX}; //Simple reset
             // The LRC is calculated over all three framing bytes and then added as a fourth byte.
             // Any change to the frame bytes must come before this line.
             command = command.Concat(new[] { CalculateLRC(command) }).ToArray();

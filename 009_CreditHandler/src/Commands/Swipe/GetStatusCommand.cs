@@ -44,7 +44,7 @@ namespace CreditHandler.Commands.Swipe
             // part of the reply frame.
             if (!responseMode && response.Length == 1)
             {
-                if (response[0] == 0x06)
+                if (response[0] == ACK)
                 {
                     responseMode = true;
                 }

@@ -23,7 +23,7 @@ namespace CreditHandler.Commands.Swipe
         {
             if (!responseMode && response.Length == 1)
             {
-                if (response[0] == 0x06)
+                if (response[0] == ACK)
                 {
                     responseMode = true;
                 }

@@ -23,7 +23,7 @@ namespace CreditHandler.Commands.Swipe
         /// </summary>
         public SaleTransactionCommand(decimal amount, int quantity)
         {
-            acknowledgment = new byte[] { 0x06 };
+            acknowledgment = new byte[] { ACK };
             timeout = 120000;
 
             this.amount = amount;
@@ -89,7 +89,7 @@ namespace CreditHandler.Commands.Swipe
             // frame arrives.
             if (!responseMode && response.Length == 1)
             {
-                if (response[0] == 0x06)
+                if (response[0] == ACK)
                 {
                     logger.Info("UPT1000 has accepted the SaleTransactionCommand");
                     responseMode = true;

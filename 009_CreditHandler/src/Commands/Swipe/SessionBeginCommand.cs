@@ -26,7 +26,7 @@ namespace CreditHandler.Commands.Swipe
         /// </summary>
         public SessionBeginCommand()
         {
-            acknowledgment = new byte[] { 0x06 };
+            acknowledgment = new byte[] { ACK };
 
         }
 

@@ -66,7 +66,7 @@ namespace CreditHandler.Commands.Swipe
             // waits out its 2-second timeout.
             if (response.Length == 1)
             {
-                if (response[0] == 0x06)
+                if (response[0] == ACK)
                 {
                     Complete(true);
                 }

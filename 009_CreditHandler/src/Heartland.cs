@@ -1355,7 +1355,7 @@ namespace CreditHandler
             try
             {
                 // Setting the CardType - This is important for identifying an account for charging to
-                List<string> spacecowboys = new List<string> { "627722", "627700", "6277**", QUADPREFIX };
+                List<string> storedValuePrefixes = new List<string> { "627722", "627700", "6277**", QUADPREFIX };
                 // With no masked track, CardType is left as it was. Callers filter on
                 // CardType.CREDIT, so such a swipe is never charged as a credit card.
                 if (!string.IsNullOrEmpty(cardData.Track2Masked))
@@ -1363,7 +1363,7 @@ namespace CreditHandler
                     // Take(6) copes with tracks shorter than seven characters. Such a track yields
                     // a shorter string that cannot match the list, so the card is classed as
                     // CREDIT.
-                    if (spacecowboys.Contains(new string(cardData.Track2Masked.Substring(1).Take(6).ToArray())))
+                    if (storedValuePrefixes.Contains(new string(cardData.Track2Masked.Substring(1).Take(6).ToArray())))
                     {
                         cardData.CardType = CardType.SV;
                     }

@@ -100,10 +100,7 @@ namespace CreditHandler
                         // Nothing is charged on this path, so the id is the current Unix time in
                         // seconds, for example "1700000000". Two zero-amount sales within the same
                         // second receive the same id.
-                        TransactionDto transactionDto = transaction;
-                        DateTimeOffset dateTimeOffset = new DateTimeOffset(DateTime.Now);
-                        long num = dateTimeOffset.ToUnixTimeSeconds();
-                        transactionDto.TransactionId = num.ToString();
+                        transaction.TransactionId = new DateTimeOffset(DateTime.Now).ToUnixTimeSeconds().ToString();
                         transaction.TransactionResult = "SUCCESS - Zero amount transaction " + transaction.TransactionId;
                         transaction.Status = CreditHandlerTransactionStatus.SUCCESS;
                         // Sale lines are saved only when nothing is being reloaded. The

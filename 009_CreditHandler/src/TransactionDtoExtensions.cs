@@ -409,9 +409,7 @@ namespace CreditHandler
 
         public static decimal GetGrandTotal(this TransactionDto transaction)
         {
-            Helpers.SaleTotal saleTotal = transaction.GetSaleTotal();
-
-            return saleTotal.Total;
+            return transaction.GetSaleTotal().Total;
         }
 
         /// <summary>

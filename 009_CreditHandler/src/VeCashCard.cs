@@ -84,7 +84,7 @@ namespace CreditHandler
         public void ProcessTransaction(TransactionDto transaction)
         {
             var stored_value_uid = transaction.GetStoredValueCardNumber();
-            var come_pin = this.configurationService.GetValue(ConfigurationService.SettingNames.CREDITHANDLER_CASHCARD_PREFIX).ToUpper();
+            var cashCardPrefix = this.configurationService.GetValue(ConfigurationService.SettingNames.CREDITHANDLER_CASHCARD_PREFIX).ToUpper();
             // A new attempt is recorded before dispatch, on every call, including retries.
             transaction.NewAttempt();
 

@@ -67,9 +67,9 @@ namespace CreditHandler.Commands.Adaria
                 Notification = Notification.Concat(new byte[] { 0x03 }).ToArray();
 
                 // The LRC covers every byte after the leading STX, including the closing 0x03.
-                var etx = new byte[] { CalculateLRC(Notification.Skip(1).Take(Notification.Length - 1).ToArray()) };
+                var lrcArray = new byte[] { CalculateLRC(Notification.Skip(1).Take(Notification.Length - 1).ToArray()) };
 
-                command = Notification.Concat(etx).ToArray();
+                command = Notification.Concat(lrcArray).ToArray();
 
                 Result.TransactionData = SerialCommandRunner.PrintByteArray(command);
                 logger.Info(Result.TransactionData);

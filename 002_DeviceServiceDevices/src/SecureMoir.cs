@@ -152,14 +152,14 @@ namespace DeviceService.Devices
 
 
                 byte byte_9 = report.Data[9];
-                bool bitIsGzipTrack1 = IsBitSet(byte_9, 0);
-                bool bitIsGzipTrack2 = IsBitSet(byte_9, 1);
-                bool bitIsGzipTrack3 = IsBitSet(byte_9, 2);
+                bool bitIsEncryptedTrack1 = IsBitSet(byte_9, 0);
+                bool bitIsEncryptedTrack2 = IsBitSet(byte_9, 1);
+                bool bitIsEncryptedTrack3 = IsBitSet(byte_9, 2);
                 bool bitIsRsa1k = IsBitSet(byte_9, 3);
                 bool bitIsRsa2k = IsBitSet(byte_9, 4);
                 bool bitIsConcatenation = IsBitSet(byte_9, 5);
                 bool bitIsXzTrack1 = IsBitSet(byte_9, 6);
-                bool bitIsXzTrack2 = IsBitSet(byte_9, 7);
+                bool bitIsKeySerialNumber = IsBitSet(byte_9, 7);
 
                 // Offsets after byte 9 are not fixed. Each optional block below advances index
                 // only when its flag is set, and blocks are consumed in this exact order.
@@ -228,7 +228,7 @@ namespace DeviceService.Devices
 
                 //TRACK 1
                 byte[] track1RawData = null;
-                if (bitIsGzipTrack1)
+                if (bitIsEncryptedTrack1)
                 {
                     // The encrypted block length is the track length rounded up to a whole cipher
                     // block. For example, 37 bytes gives 48 with 16-byte blocks and 40 with 8-byte
@@ -241,7 +241,7 @@ namespace DeviceService.Devices
 
                 //TRACK 2
                 byte[] track2RawData = null;
-                if (bitIsGzipTrack2)
+                if (bitIsEncryptedTrack2)
                 {
                     int newLen = (int)(Math.Ceiling((double)track2Length / aesBlockSize) * aesBlockSize);
                     track2RawData = report.Data.Skip(index).Take(newLen).ToArray();
@@ -251,7 +251,7 @@ namespace DeviceService.Devices
 
                 //TRACK 3
                 byte[] track3RawData = null;
-                if (bitIsGzipTrack3)
+                if (bitIsEncryptedTrack3)
                 {
                     int newLen = (int)(Math.Ceiling((double)track3Length / aesBlockSize) * aesBlockSize);
                     track3RawData = report.Data.Skip(index).Take(newLen).ToArray();
@@ -284,7 +284,7 @@ namespace DeviceService.Devices
                 }
 
                 byte[] magSN = null;
-                if (bitIsXzTrack2)
+                if (bitIsKeySerialNumber)
                 {
                     magSN = report.Data.Skip(index).Take(10).ToArray();
                     index += 10;

@@ -17,18 +17,18 @@ namespace DatabaseService
         /// </summary>
         public static List<Fingerprint> GetFingerprintsByIdentity(string identity)
         {
-            List<Fingerprint> tmp = new List<Fingerprint>();
+            List<Fingerprint> fingerprints = new List<Fingerprint>();
 
             try
             {
                 using (EfDbContext ctx = new EfDbContext())
                 {
-                    tmp = ctx.Fingerprints.Where(fp => fp.Identity == identity).ToList();
+                    fingerprints = ctx.Fingerprints.Where(fp => fp.Identity == identity).ToList();
                 }
 
-                if (tmp.Count > 1)
+                if (fingerprints.Count > 1)
                 {
-                    logger.Warn($"GetFingerprintsByIdentity - Multiple fingerprints: ({tmp.Count}) match given identity ({identity})");
+                    logger.Warn($"GetFingerprintsByIdentity - Multiple fingerprints: ({fingerprints.Count}) match given identity ({identity})");
                 }
             }
             catch (Exception ex)
@@ -36,7 +36,7 @@ namespace DatabaseService
                 logger.Error(ex, "GetFingerprintsByIdentity - an unhandled exception has occurred");
             }
 
-            return tmp;
+            return fingerprints;
         }
 
         /// <summary>

@@ -30,10 +30,10 @@ namespace DatabaseService
                         status.POGSlotProduct = db.Products.Where(x => x.Code == pogItem.ProductCode).FirstOrDefault();
                         // Compared with TransactionDate, so sale dates are taken to be stored in
                         // UTC.
-                        DateTime localdatetime = pogItem.FillDate.ToUniversalTime();
+                        DateTime fillDateUtc = pogItem.FillDate.ToUniversalTime();
                         // Loads every sale since the fill together with its items, then filters in
                         // memory.
-                        var sales = db.Sales.Include("SaleItems").Where(x => x.TransactionDate > localdatetime).ToList();
+                        var sales = db.Sales.Include("SaleItems").Where(x => x.TransactionDate > fillDateUtc).ToList();
 
                         if (sales.Any())
                         {

@@ -166,7 +166,7 @@ namespace FingerprintService
                 // returned.
                 if (enrollment.Any())
                 {
-                    DataResult<Fmd> enrollmentResult = Enrollment.CreateEnrollmentFmd(Constants.Formats.Fmd.ISO, enrollment.Select(x => (Fmd)x.Fmd));
+                    DataResult<Fmd> enrollmentResult = Enrollment.CreateEnrollmentFmd(Constants.Formats.Fmd.ISO, enrollment.Select(x => x.Fmd));
 
                     if (enrollmentResult.ResultCode == Constants.ResultCode.DP_SUCCESS)
                     {

@@ -83,7 +83,7 @@ namespace DalteLin
         {
             //wrap the whole call in a Task in order for it to be cancelled
             await Task.Factory.StartNew(() => {
-                var communicationType = string.Empty;
+                var login = string.Empty;
                 var message = string.Empty;
             var communicationIdentification = string.Empty;
 
@@ -127,13 +127,13 @@ namespace DalteLin
                                 // email-first order used for the metadata above. Any value other
                                 // than Email selects the mobile number, so the login and the
                                 // confirmation channel can differ.
-                                communicationType = reg.CommunicationType == CardRegistrationCommunicationType.Email ? reg.EmailAddress : reg.MobileNumber;
+                                login = reg.CommunicationType == CardRegistrationCommunicationType.Email ? reg.EmailAddress : reg.MobileNumber;
 
                                 // A returnCode of 1 from getUser adds the card to that account.
                                 // Any other code falls through to creating a new account.
-                                if (client.getUser(communicationType, reg.Password).returnCode == 1)
+                                if (client.getUser(login, reg.Password).returnCode == 1)
                                 {
-                                    resp = client.registerAnotherCard(communicationType, reg.Password, reg.CardNumber, reg.CardSecurityCode);
+                                    resp = client.registerAnotherCard(login, reg.Password, reg.CardNumber, reg.CardSecurityCode);
                                 }
                                 else
                                 {
@@ -202,7 +202,6 @@ namespace DalteLin
                 var config = new ELBENEXConfiguration().LoadFromFile();
                 if (config != null)
                 {
-                    //CASHLESSAPI-41 Change version to 1.2 
                     var bindingElement = new HttpsTransportBindingElement()
                     {
                         MaxBufferSize = int.MaxValue,

@@ -904,7 +904,7 @@ namespace MiddlewareService
         /// </summary>
         public List<AdvertisementDTO> GetAdvertisements(string equipmentName)
         {
-            List<AdvertisementDTO> assetFilename = null;
+            List<AdvertisementDTO> advertisements = null;
 
             try
             {
@@ -920,7 +920,7 @@ namespace MiddlewareService
                     {
                         var readResponseTask = response.Content.ReadAsStringAsync();
                         readResponseTask.Wait();
-                        assetFilename = JsonConvert.DeserializeObject<List<AdvertisementDTO>>(readResponseTask.Result);
+                        advertisements = JsonConvert.DeserializeObject<List<AdvertisementDTO>>(readResponseTask.Result);
                     }
                     else if (response.StatusCode == HttpStatusCode.Unauthorized)
                     {
@@ -937,7 +937,7 @@ namespace MiddlewareService
                 logger.Warn(ex, $"An unhandled exception has occurred");
             }
 
-            return assetFilename;
+            return advertisements;
         }
 
         /// <summary>

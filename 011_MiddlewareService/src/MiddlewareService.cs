@@ -857,39 +857,39 @@ namespace MiddlewareService
                 using (EfDbContext context = new EfDbContext())
                 {
                     // Get Product Images
-                    List<ProductImageDTO> importProducts = client.GetProductImages(name);
+                    List<ProductImageDTO> importImages = client.GetProductImages(name);
 
-                    if (importProducts != null && importProducts.Any())
+                    if (importImages != null && importImages.Any())
                     {
-                        logger.Info(string.Format("{0} - GetProductImages - There are {1} ProductImages returned from Middleware", MiddlewareService.SERVICE_NAME, importProducts.Count));
+                        logger.Info(string.Format("{0} - GetProductImages - There are {1} ProductImages returned from Middleware", MiddlewareService.SERVICE_NAME, importImages.Count));
 
-                        List<ProductImage> oldProducts = context.ProductImages.ToList();
+                        List<ProductImage> localImages = context.ProductImages.ToList();
 
                         // Remove Products that do not/no longer exist
-                        var removeProducts = oldProducts.Where(x => !importProducts.Select(y => x.ProductCode == y.ProductCode && x.ImageType == y.ImageType).ToList().Contains(true)).ToList();
+                        var removeImages = localImages.Where(x => !importImages.Select(y => x.ProductCode == y.ProductCode && x.ImageType == y.ImageType).ToList().Contains(true)).ToList();
 
-                        if (removeProducts.Any())
+                        if (removeImages.Any())
                         {
-                            context.DataFiles.RemoveRange(removeProducts.Where(x => x.DataFile != null).Select(x => x.DataFile));
-                            context.ProductImages.RemoveRange(removeProducts);
+                            context.DataFiles.RemoveRange(removeImages.Where(x => x.DataFile != null).Select(x => x.DataFile));
+                            context.ProductImages.RemoveRange(removeImages);
                             // Saved before the loop so the database queries inside it no longer
                             // find the removed rows.
                             context.SaveChanges();
                         }
 
-                        foreach (var importProduct in importProducts)
+                        foreach (var importImage in importImages)
                         {
                             // Ignore import for Unknown type of images
-                            if (importProduct.ImageType != ImageTypes.Unknown.ToString())
+                            if (importImage.ImageType != ImageTypes.Unknown.ToString())
                             {
-                                var productImage = context.ProductImages.Where(p => p.ProductCode == importProduct.ProductCode && p.ImageType == importProduct.ImageType).FirstOrDefault();
+                                var productImage = context.ProductImages.Where(p => p.ProductCode == importImage.ProductCode && p.ImageType == importImage.ImageType).FirstOrDefault();
                                 if (productImage == null)
                                 {
                                     productImage = new ProductImage
                                     {
-                                        ProductCode = importProduct.ProductCode,
-                                        ImageType = importProduct.ImageType,
-                                        MimeType = importProduct.MimeType,
+                                        ProductCode = importImage.ProductCode,
+                                        ImageType = importImage.ImageType,
+                                        MimeType = importImage.MimeType,
                                         LastUpdated = DateTime.MinValue,
                                     };
                                     context.ProductImages.Add(productImage);
@@ -897,14 +897,14 @@ namespace MiddlewareService
                                 var existingDataFile = context.DataFiles.Where(f => f.Id == productImage.DataFileId).FirstOrDefault();
 
                                 // Check whether the data in the database is older than that on the Middleware server
-                                if (productImage.LastUpdated < importProduct.LastUpdated)
+                                if (productImage.LastUpdated < importImage.LastUpdated)
                                 {
-                                    if (productImage.MimeType != importProduct.MimeType)
+                                    if (productImage.MimeType != importImage.MimeType)
                                     {
-                                        productImage.MimeType = importProduct.MimeType;
+                                        productImage.MimeType = importImage.MimeType;
                                     }
 
-                                    var productDataFile = client.GetProductImage(name, importProduct.ProductCode, importProduct.ImageType);
+                                    var productDataFile = client.GetProductImage(name, importImage.ProductCode, importImage.ImageType);
 
                                     if (productDataFile != null)
                                     {
@@ -914,7 +914,7 @@ namespace MiddlewareService
                                             context.DataFiles.Remove(existingDataFile);
                                             existingDataFile = null;
                                         }
-                                        productImage.LastUpdated = importProduct.LastUpdated;
+                                        productImage.LastUpdated = importImage.LastUpdated;
 
                                         // Add new data file
                                         DataFile newDataFile = new DataFile()

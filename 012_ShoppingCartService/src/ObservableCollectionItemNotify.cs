@@ -46,8 +46,7 @@ namespace ShoppingCartService
         private void item_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Reset carries no item detail, so listeners must reread the whole collection.
-            NotifyCollectionChangedEventArgs e2 = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset);
-            OnCollectionChanged(e2);
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
     }
 }

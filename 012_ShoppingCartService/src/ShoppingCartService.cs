@@ -515,8 +515,8 @@ namespace ShoppingCartService
             ShoppingCartTotal total = new ShoppingCartTotal();
 
             decimal tieredPricingFee = configurationService.GetValue(ConfigurationService.SettingNames.TIEREDPRICING_TIEREDPRICINGFEE, 0.00M);
-            ConfigurationService.tieredPricingFeeTypes tieredPricingType = configurationService.GetValue(ConfigurationService.SettingNames.TIEREDPRICING_TIEREDPRICINGFEETYPE, ConfigurationService.tieredPricingFeeTypes.Flat);
-            ConfigurationService.tieredPricingTypes tieredPricing = configurationService.GetValue(ConfigurationService.SettingNames.TIEREDPRICING_TIEREDPRICINGTYPE, ConfigurationService.tieredPricingTypes.Disabled);
+            ConfigurationService.tieredPricingFeeTypes tieredPricingFeeType = configurationService.GetValue(ConfigurationService.SettingNames.TIEREDPRICING_TIEREDPRICINGFEETYPE, ConfigurationService.tieredPricingFeeTypes.Flat);
+            ConfigurationService.tieredPricingTypes tieredPricingType = configurationService.GetValue(ConfigurationService.SettingNames.TIEREDPRICING_TIEREDPRICINGTYPE, ConfigurationService.tieredPricingTypes.Disabled);
 
             if (ShoppingCart.Any())
             {
@@ -560,9 +560,9 @@ namespace ShoppingCartService
                 if (total.Total > 0)
                 {
                     // Check to see if Tiered Pricing is enabled, greater than zero, and to see if it's type is standard and applied on the cart
-                    if (tieredPricingFee > 0 && tieredPricing == ConfigurationService.tieredPricingTypes.Standard)
+                    if (tieredPricingFee > 0 && tieredPricingType == ConfigurationService.tieredPricingTypes.Standard)
                     {
-                        if (tieredPricingType == ConfigurationService.tieredPricingFeeTypes.Flat)
+                        if (tieredPricingFeeType == ConfigurationService.tieredPricingFeeTypes.Flat)
                         {
                             // A flat fee is charged per unit, not per cart. Example: a 0.25 fee on
                             // 3 units adds 0.75.
@@ -579,7 +579,7 @@ namespace ShoppingCartService
                             total.Total += total.TieredFee;
                         }
 
-                        if (tieredPricingType == ConfigurationService.tieredPricingFeeTypes.Percentage)
+                        if (tieredPricingFeeType == ConfigurationService.tieredPricingFeeTypes.Percentage)
                         {
                             // A percentage fee is taken on price alone and rounded to cents per
                             // line. Its tax is left unrounded until the final rounding of
@@ -597,14 +597,14 @@ namespace ShoppingCartService
                             total.Total += total.TieredFee;
                         }
                     }
-                    else if (tieredPricingFee > 0 && tieredPricing == ConfigurationService.tieredPricingTypes.Credit && creditHandlerService?.Client.DeviceDriven() != true)
+                    else if (tieredPricingFee > 0 && tieredPricingType == ConfigurationService.tieredPricingTypes.Credit && creditHandlerService?.Client.DeviceDriven() != true)
                     {
-                        if (tieredPricingType == ConfigurationService.tieredPricingFeeTypes.Flat)
+                        if (tieredPricingFeeType == ConfigurationService.tieredPricingFeeTypes.Flat)
                         {
                             total.TieredDiscount = ShoppingCart.Sum(x => tieredPricingFee * x.Quantity);
                         }
 
-                        if (tieredPricingType == ConfigurationService.tieredPricingFeeTypes.Percentage)
+                        if (tieredPricingFeeType == ConfigurationService.tieredPricingFeeTypes.Percentage)
                         {
                             total.TieredDiscount = ShoppingCart.Sum(x => (x.Product.Price * (tieredPricingFee / 100)) * x.Quantity);
                         }

@@ -428,14 +428,14 @@ namespace Discover.Ui.Activities
 
             // The reversal points at the original through TransactionId2 and carries the same
             // method and sale.
-            var origTransaction = new TransactionDto
+            var reversal = new TransactionDto
             {
                 TransactionType = TransactionType.REVERSE,
                 TransactionMethod = Transaction.TransactionMethod,
                 TransactionId = Transaction.TransactionId2,
                 Sale = Transaction.Sale,
             };
-            creditHandler.SubmitTransaction(origTransaction);
+            creditHandler.SubmitTransaction(reversal);
 
             Completed?.Invoke(this, EventArgs.Empty);
         }

@@ -301,19 +301,19 @@ namespace Discover.Ui.Extensions
                 {
                     using (MemoryStream memoryStream = new MemoryStream(bytes))
                     {
-                        BitmapImage currentLogoImage = new BitmapImage();
-                        currentLogoImage.BeginInit();
-                        currentLogoImage.StreamSource = memoryStream;
+                        BitmapImage thumbnailImage = new BitmapImage();
+                        thumbnailImage.BeginInit();
+                        thumbnailImage.StreamSource = memoryStream;
                         // OnLoad reads the whole stream during EndInit, so the bitmap stays valid
                         // after the MemoryStream is disposed.
-                        currentLogoImage.CacheOption = BitmapCacheOption.OnLoad;
-                        currentLogoImage.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
-                        currentLogoImage.EndInit();
+                        thumbnailImage.CacheOption = BitmapCacheOption.OnLoad;
+                        thumbnailImage.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
+                        thumbnailImage.EndInit();
                         // Freezing makes the bitmap read-only, so it can be used from threads
                         // other than the one that created it.
-                        currentLogoImage.Freeze();
+                        thumbnailImage.Freeze();
 
-                        return currentLogoImage;
+                        return thumbnailImage;
                     }
                 }
                 catch (Exception ex)
@@ -340,16 +340,16 @@ namespace Discover.Ui.Extensions
                             // Find selection product.
                             Product foundProduct = GetProductFromCode(s.ProductCode);
 
-                            ImageSource item = s.ProductCode.GetProductImage(ImageTypes.ProductThumb.ToString()).GetProductImageSource();
+                            ImageSource imageSource = s.ProductCode.GetProductImage(ImageTypes.ProductThumb.ToString()).GetProductImageSource();
                             SelectionViewModel selection = new SelectionViewModel(languageService)
                             {
                                 CurrentSelection = s,
                                 CurrentSelectionID = string.Format(languageService.GetValueToUpper("POG_SELECTION_LABEL"), s.SlotNum),
                                 CurrentSelectionPrice = string.Format(languageService.GetValueToUpper("POG_PRICE_LABEL"), foundProduct?.Price),
                                 CurrentProduct = foundProduct,
-                                CurrentProductImage = item,
-                                CurrentImageAvailable = item == null ? Visibility.Collapsed : Visibility.Visible,
-                                DisplayCurrentProductName = item == null ? Visibility.Visible : Visibility.Collapsed
+                                CurrentProductImage = imageSource,
+                                CurrentImageAvailable = imageSource == null ? Visibility.Collapsed : Visibility.Visible,
+                                DisplayCurrentProductName = imageSource == null ? Visibility.Visible : Visibility.Collapsed
                             };
 
                             loadedSelections.Add(selection);

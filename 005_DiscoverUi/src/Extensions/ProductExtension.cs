@@ -28,18 +28,18 @@ namespace Discover.Ui.Extensions
                 using (var db = new EfDbContext())
                 {
                     // Load up all existing products to data in memory.
-                    var productsDTOsRemoved = db.Products.ToList().GroupJoin(productDTOs, p => p.Code, d => d.Code, (p, g) => new { p, g })
+                    var productsToRemove = db.Products.ToList().GroupJoin(productDTOs, p => p.Code, d => d.Code, (p, g) => new { p, g })
                                                          .SelectMany(x => x.g.DefaultIfEmpty(), (d, g1) => new { d, g1 })
                                                          .Where(x => x.g1 == null)
                                                          .Select(x => x.d.p)
                                                          .ToList();
 
                     // remove dtos that are to be removed
-                    if (productsDTOsRemoved.Any())
+                    if (productsToRemove.Any())
                     {
                         // Removals are saved before the upsert loop, so they stay committed even
                         // if the later save throws.
-                        db.Products.RemoveRange(productsDTOsRemoved);
+                        db.Products.RemoveRange(productsToRemove);
                         db.SaveChanges();
                     }
 

@@ -60,26 +60,26 @@ namespace Discover.Ui.Extensions {
                     using (EfDbContext db = new EfDbContext()) {
                         foreach (var setting in settings) {
                             // Compared with == here, not lowered as in GetSetting.
-                            var temp = db.Settings.Where(s => s.Name == setting.Name).FirstOrDefault();
-                            if (temp == null) {
+                            var existingSetting = db.Settings.Where(s => s.Name == setting.Name).FirstOrDefault();
+                            if (existingSetting == null) {
                                 setting.LastModified = DateTime.UtcNow;
                                 // The caller's own object is added to the context.
                                 db.Settings.Add(setting);
                             } else {
-                                if (temp.Value != setting.Value) {
-                                    temp.Value = setting.Value;
+                                if (existingSetting.Value != setting.Value) {
+                                    existingSetting.Value = setting.Value;
                                 }
-                                if (temp.Label != setting.Label) {
-                                    temp.Label = setting.Label;
+                                if (existingSetting.Label != setting.Label) {
+                                    existingSetting.Label = setting.Label;
                                 }
-                                if (temp.Description != setting.Description) {
-                                    temp.Description = setting.Description;
+                                if (existingSetting.Description != setting.Description) {
+                                    existingSetting.Description = setting.Description;
                                 }
-                                if (temp.LastModifiedBy != setting.LastModifiedBy) {
-                                    temp.LastModifiedBy = setting.LastModifiedBy;
+                                if (existingSetting.LastModifiedBy != setting.LastModifiedBy) {
+                                    existingSetting.LastModifiedBy = setting.LastModifiedBy;
                                 }
                                 // Stamped even when no field differed.
-                                temp.LastModified = DateTime.UtcNow;
+                                existingSetting.LastModified = DateTime.UtcNow;
                             }
                             db.SaveChanges();
                             change_saved = true;

@@ -64,10 +64,9 @@ namespace Discover.Ui.Helpers
 
             if (GlyphiconNames.Contains(hotButton.GlyphiconName))
             {
-                ImageSource imgSource = new BitmapImage(new Uri("../Images/Glyphicons/" + hotButton.GlyphiconName + ".png", UriKind.Relative));
                 returnGlyphiconImage = new Image
                 {
-                    Source = imgSource,
+                    Source = new BitmapImage(new Uri("../Images/Glyphicons/" + hotButton.GlyphiconName + ".png", UriKind.Relative)),
                     Stretch = System.Windows.Media.Stretch.Uniform
                 };
             }

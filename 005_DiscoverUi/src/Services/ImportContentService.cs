@@ -59,17 +59,17 @@ namespace Discover.Ui.Services
             {
                 var volumeChange = eventArrived.NewEvent;
                 var driveName = volumeChange.Properties["DriveName"].Value.ToString();
-                var directory = Directory.GetFiles(driveName, "USBPackage_*.zip");
+                var packageFiles = Directory.GetFiles(driveName, "USBPackage_*.zip");
                 string file = string.Empty;
-                if (directory.Count() > 1)
+                if (packageFiles.Count() > 1)
                 {
                     logger.Info($"{SERVICE_NAME} - Multiple potential content sources detected on inserted drive - sorting by name");
-                    file = directory.OrderByDescending(x => x).FirstOrDefault();
+                    file = packageFiles.OrderByDescending(x => x).FirstOrDefault();
                 }
-                else if (directory.Count() == 1)
+                else if (packageFiles.Count() == 1)
                 {
                     logger.Info($"{SERVICE_NAME} - Content source detected - validating");
-                    file = directory[0];
+                    file = packageFiles[0];
                 }
                 else
                 {
@@ -79,9 +79,9 @@ namespace Discover.Ui.Services
                 if (!string.IsNullOrEmpty(file))
                 {
                     logger.Info($"{SERVICE_NAME} - validating {file}");
-                    using (var readFile = ZipFile.OpenRead(file))
+                    using (var archive = ZipFile.OpenRead(file))
                     {
-                        if (readFile.Entries.Where(x => x.FullName.EndsWith(".json", StringComparison.OrdinalIgnoreCase)).Any())
+                        if (archive.Entries.Where(x => x.FullName.EndsWith(".json", StringComparison.OrdinalIgnoreCase)).Any())
                         {
                             logger.Info($"{SERVICE_NAME} - valid json data detected marking content as available for import");
                             this.ContentAvailable = true;
@@ -148,34 +148,34 @@ namespace Discover.Ui.Services
                 {
                     //extract archive
                     ZipFile.ExtractToDirectory(contentFile, extractPath);
-                    var directory = Directory.GetFiles(extractPath);
+                    var extractedFiles = Directory.GetFiles(extractPath);
 
                     //products
-                    if (directory.Where(x => x.EndsWith("products.json")).Any())
+                    if (extractedFiles.Where(x => x.EndsWith("products.json")).Any())
                     {
                         var products = JsonConvert.DeserializeObject<List<ProductDTO>>(File.ReadAllText(extractPath + "\\products.json"));
                         ProductExtension.ImportProducts(products);
                         //planogram
-                        if (directory.Where(x => x.EndsWith("planogram.json")).Any())
+                        if (extractedFiles.Where(x => x.EndsWith("planogram.json")).Any())
                         {
                             var planogram = JsonConvert.DeserializeObject<List<PlanogramSlotDTO>>(File.ReadAllText(extractPath + "\\planogram.json"));
                             PlanogramExtension.ImportPlanogram(planogram);
                         }
                         //product images
-                        if (directory.Where(x => x.EndsWith("productimages.json")).Any())
+                        if (extractedFiles.Where(x => x.EndsWith("productimages.json")).Any())
                         {
                             var productImages = JsonConvert.DeserializeObject<List<ProductImageDTO>>(File.ReadAllText(extractPath + "\\productimages.json"));
                             productImages.ForEach(x => x.ProductCode = products.Where(y => y.Id == x.ProductId).Select(y => y.Code).FirstOrDefault());
-                            productImages.ImportProductImages(directory);
+                            productImages.ImportProductImages(extractedFiles);
                         }
                         //promotions
-                        if (directory.Where(x => x.EndsWith("advertisements.json")).Any())
+                        if (extractedFiles.Where(x => x.EndsWith("advertisements.json")).Any())
                         {
                             var promos = JsonConvert.DeserializeObject<List<AdvertisementDTO>>(File.ReadAllText(extractPath + "\\advertisements.json"));
                             promos.ImportPromotions();
                             foreach (var missingPromoId in AdvertisementExtension.PromosMissingDataFiles(promos))
                             {
-                                var dataFile = directory.Where(x => x.Contains(missingPromoId.ToString())).FirstOrDefault();
+                                var dataFile = extractedFiles.Where(x => x.Contains(missingPromoId.ToString())).FirstOrDefault();
                                 if (!string.IsNullOrEmpty(dataFile))
                                 {
                                     AdvertisementExtension.ImportDataFile(missingPromoId, File.ReadAllBytes(dataFile));

@@ -21,7 +21,7 @@ namespace Discover.Ui.View
         private Timer timer;
         private Regex upperCaseRegex = new Regex("[A-Z]");
         private Regex lowerCaseRegex = new Regex("[a-z]");
-        private Regex letterEntry = new Regex("[a-zA-Z]");
+        private Regex letterRegex = new Regex("[a-zA-Z]");
         private bool KeepUppercase;
         private List<Button> BtnList;
         public KeyboardControl()
@@ -72,7 +72,7 @@ namespace Discover.Ui.View
             }
             // Only letter entries reset the case. Without caps lock, shift applies to a single
             // letter.
-            if (!string.IsNullOrEmpty(m.Content.LetterEntry) && letterEntry.Match(m.Content.LetterEntry).Success)
+            if (!string.IsNullOrEmpty(m.Content.LetterEntry) && letterRegex.Match(m.Content.LetterEntry).Success)
             {
                 if (KeepUppercase)
                 {
@@ -96,13 +96,12 @@ namespace Discover.Ui.View
         /// </summary>
         private void GetAllButtons()
         {
-            List<Button> temp = new List<Button>();
+            List<Button> buttons = new List<Button>();
             foreach (UIElement element in InnerGrid.Children)
             {
-                Button ele = element as Button;
-                temp.Add(ele);
+                buttons.Add(element as Button);
             }
-            BtnList = temp;
+            BtnList = buttons;
         }
 
         /// <summary>

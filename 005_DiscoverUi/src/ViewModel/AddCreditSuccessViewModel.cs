@@ -155,8 +155,7 @@ namespace Discover.Ui.ViewModel
                     new DialogWindowMessage(), "ExitCreditReloadReceipt"
                 )
             );
-            iStoredValueActivity activity = this.sessionService.GetActivity<iStoredValueActivity>();
-            this.sessionService.Complete(activity);
+            this.sessionService.Complete(this.sessionService.GetActivity<iStoredValueActivity>());
         }
 
         private void Email()

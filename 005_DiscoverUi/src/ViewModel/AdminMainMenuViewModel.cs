@@ -48,13 +48,13 @@ namespace Discover.Ui.ViewModel
         private void Loaded()
         {
             //make sure door is shut
-            var d =
+            var doorSwitch =
                    deviceService.GetDevice<iDoorSwitch>();
             // Only a toggle-type door switch is reset to closed when the menu opens. Other door
             // switch types are left as they are.
-            if (d is iToggleSwitch)
+            if (doorSwitch is iToggleSwitch)
             {
-                ((iToggleSwitch)d).IsDoorOpen = false;
+                ((iToggleSwitch)doorSwitch).IsDoorOpen = false;
             }
 
             AdminMenuText = languageService.GetValueToUpper("ADMINISTRATIVE_MENU");
@@ -473,8 +473,7 @@ namespace Discover.Ui.ViewModel
             ViewPOGCommand = new RelayCommand(ViewPOG);
             UCBConsoleCommand = new RelayCommand(UCBConsole);
 
-            string versionNumber = Assembly.GetEntryAssembly().GetCustomAttribute<AssemblyFileVersionAttribute>().Version;
-            VersionNumber = "Build: " + versionNumber;
+            VersionNumber = "Build: " + Assembly.GetEntryAssembly().GetCustomAttribute<AssemblyFileVersionAttribute>().Version;
         }
 
 

@@ -368,7 +368,7 @@ namespace Discover.Ui.ViewModel
                         // The report is stored as an EMAIL message for later delivery rather than
                         // sent here. The subject uses the raw kiosk name, not the "DEVICE TESTS
                         // FOR:" label, and no sale is attached.
-                        DatabaseService.MessageExtension.CreateNew(DatabaseService.MessageTypes.EMAIL, EmailAddress, "Device Test Report for Kiosk " + name, report, (DatabaseService.Sale)null, "");
+                        DatabaseService.MessageExtension.CreateNew(DatabaseService.MessageTypes.EMAIL, EmailAddress, "Device Test Report for Kiosk " + name, report, null, "");
 
                         // The success dialog is shown only after the message is stored, and it
                         // closes itself after 2000 ms.

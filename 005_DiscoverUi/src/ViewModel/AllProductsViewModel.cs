@@ -182,12 +182,12 @@ namespace Discover.Ui.ViewModel
 
                     // The number of product-type images for slotted products. Paging and
                     // visibility are driven by this image count, not by the product count.
-                    int pageCount = db.ProductImages.Where(x => x.ImageType == ImageTypes.PRODUCT.ToString() && productCodes.Contains(x.ProductCode)).Select(x => x.Id).Count();
+                    int imageCount = db.ProductImages.Where(x => x.ImageType == ImageTypes.PRODUCT.ToString() && productCodes.Contains(x.ProductCode)).Select(x => x.Id).Count();
 
                     // Resets to the first page when the index is negative or when the next page
                     // index reaches the image count. The check compares a page index with an item
                     // count, not with the page total.
-                    if (this.currentPage + 1 >= pageCount || this.currentPage < 0)
+                    if (this.currentPage + 1 >= imageCount || this.currentPage < 0)
                     {
                         this.currentPage = 0;
                     }
@@ -196,29 +196,29 @@ namespace Discover.Ui.ViewModel
                     // The right arrow shows only while more images remain after this page. For
                     // example, with 20 images, page index 1 ends at 18, which is still under 20,
                     // so the arrow shows.
-                    this.RightVisibility = ((this.currentPage + 1) * 9) < pageCount ? Visibility.Visible : Visibility.Hidden;
+                    this.RightVisibility = ((this.currentPage + 1) * 9) < imageCount ? Visibility.Visible : Visibility.Hidden;
                     this.CurrentPageNumber = this.currentPage + 1;
                     // Page total is the ceiling of the count over nine. For example, 20 images
                     // give 20 / 9 = 2, and the remainder of 2 adds a third page, so the total is
                     // 3.
-                    this.TotalPageNumber = pageCount / 9;
-                    if (pageCount % 9 != 0)
+                    this.TotalPageNumber = imageCount / 9;
+                    if (imageCount % 9 != 0)
                     {
                         this.TotalPageNumber++;
                     }
                     this.PaginationText = string.Format("{0} / {1}", this.CurrentPageNumber, this.TotalPageNumber);
 
-                    if (pageCount > 0)
+                    if (imageCount > 0)
                     {
 
                         int skipItems;
                         int takeItems;
                         // Chooses which window of nine to fetch. For example, with 20 images on
                         // page index 1, it skips 9 and takes 9.
-                        if (this.currentPage * 9 < pageCount)
+                        if (this.currentPage * 9 < imageCount)
                         {
                             skipItems = this.currentPage * 9;
-                            takeItems = pageCount > 9 ? 9 : pageCount;
+                            takeItems = imageCount > 9 ? 9 : imageCount;
 
                         }
                         else
@@ -226,8 +226,8 @@ namespace Discover.Ui.ViewModel
                             // The fallback window is the final partial page. For example, 20
                             // images give a skip of 18 and a take of 2. When the count is an exact
                             // multiple of nine, the take here is zero.
-                            skipItems = (pageCount / 9) * 9;
-                            takeItems = pageCount % 9;
+                            skipItems = (imageCount / 9) * 9;
+                            takeItems = imageCount % 9;
                         }
                         // Orders by product name before paging so each page is stable across
                         // reloads. The paging itself runs in the database query.

@@ -109,14 +109,14 @@ namespace Discover.Ui.ViewModel
                     Style cancelCss = Application.Current.FindResource("DialogueButtonExit") as Style;
                     Style confirmCss = Application.Current.FindResource("DialogueButtonContinue") as Style;
                     // Button labels are literal, not looked up through languageService.
-                    Button d = new Button() { Content = "No / Exit", Style = cancelCss, FontSize = 25, Height = 50, Width = 250 };
-                    Button c = new Button() { Content = "Yes", Style = confirmCss, FontSize = 25, Height = 50, Width = 250 };
+                    Button exitButton = new Button() { Content = "No / Exit", Style = cancelCss, FontSize = 25, Height = 50, Width = 250 };
+                    Button yesButton = new Button() { Content = "Yes", Style = confirmCss, FontSize = 25, Height = 50, Width = 250 };
 
-                    confirm.Children.Add(c);
-                    dont.Children.Add(d);
+                    confirm.Children.Add(yesButton);
+                    dont.Children.Add(exitButton);
                     SendingEmail = confirm;
                     NoSendingEmail = dont;
-                    c.Click += (s, args) =>
+                    yesButton.Click += (s, args) =>
                     {
                         // The route is picked by the literal words "Text", then "Email", so a
                         // message with both opens the SMS control. A message with neither makes
@@ -146,7 +146,7 @@ namespace Discover.Ui.ViewModel
                                                                 ));
                         }
                     };
-                    d.Click += (s, args) =>
+                    exitButton.Click += (s, args) =>
                     {
                         MessengerInstance.Send<NotificationMessage<DialogWindowMessage>>(new NotificationMessage<DialogWindowMessage>
                         (

@@ -38,8 +38,8 @@ namespace Discover.Ui.ViewModel
 
         private System.Timers.Timer MessageTimer;
         private System.Timers.Timer WaitTimer;
-        private System.Timers.Timer waitTimer;
-        private int SelectedNumber = 777;
+        private System.Timers.Timer deleteClicksTimer;
+        private int addAllSelection = 777;
 
         public ICommand SelectNumberCommand { get; private set; }
         public ICommand ClearCommand { get; private set; }
@@ -77,8 +77,8 @@ namespace Discover.Ui.ViewModel
 
             // This timer repeats every five seconds. Its handler stops it and zeroes the
             // delete-press count.
-            waitTimer = new System.Timers.Timer(5000);
-            waitTimer.Elapsed += waitTimer_Elapsed;
+            deleteClicksTimer = new System.Timers.Timer(5000);
+            deleteClicksTimer.Elapsed += DeleteClicksTimer_Elapsed;
         }
 
         /// <summary>
@@ -93,10 +93,10 @@ namespace Discover.Ui.ViewModel
         /// When this fires, the delete-press count is zeroed, so earlier presses no longer count
         /// toward the login.
         /// </summary>
-        private void waitTimer_Elapsed(Object sender, ElapsedEventArgs e)
+        private void DeleteClicksTimer_Elapsed(Object sender, ElapsedEventArgs e)
         {
             ShoppingCartViewModel shoppingCart = SimpleIoc.Default.GetInstance<ShoppingCartViewModel>();
-            waitTimer.Stop();
+            deleteClicksTimer.Stop();
             shoppingCart.clicks = 0;
         }
 
@@ -213,7 +213,7 @@ namespace Discover.Ui.ViewModel
         }
 
         /// <summary>
-        /// Matching SelectedNumber adds every product to the cart and skips the slot lookup. A
+        /// Matching addAllSelection adds every product to the cart and skips the slot lookup. A
         /// known slot opens the product dialog and clears the entry. An unknown slot shows the
         /// invalid message. Any exception shows the error text and is logged.
         /// </summary>
@@ -221,7 +221,7 @@ namespace Discover.Ui.ViewModel
         {
             try
             {
-                if (selection == SelectedNumber)
+                if (selection == addAllSelection)
                 {
                     ShoppingCartViewModel shoppingCart = SimpleIoc.Default.GetInstance<ShoppingCartViewModel>();
                     shoppingCart.AddAll();
@@ -323,7 +323,7 @@ namespace Discover.Ui.ViewModel
             else if (shoppingCart.SelectionText.Length == 0)
             {
                 shoppingCart.clicks++;
-                waitTimer.Start();
+                deleteClicksTimer.Start();
             }
             else
             {
@@ -333,7 +333,7 @@ namespace Discover.Ui.ViewModel
 
             if (shoppingCart.clicks >= 5)
             {
-                waitTimer.Stop();
+                deleteClicksTimer.Stop();
                 // The count is reset before the dialog opens, so the next five presses are needed
                 // again.
                 shoppingCart.clicks = 0;

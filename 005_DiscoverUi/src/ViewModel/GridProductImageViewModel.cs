@@ -122,9 +122,9 @@ namespace Discover.Ui.ViewModel
 
                 // SlotNums must be set before selection. Dictionary.Add throws if two slots share
                 // an Id. This map is only used for a new line.
-                foreach (var slotId in SlotNums)
+                foreach (var slot in SlotNums)
                 {
-                    slotNumbers.Add(slotId.Id, slotId.SlotNum);
+                    slotNumbers.Add(slot.Id, slot.SlotNum);
                 }
 
                 if (shoppingCartItem == null)

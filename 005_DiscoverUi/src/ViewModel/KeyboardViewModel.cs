@@ -166,7 +166,7 @@ namespace Discover.Ui.ViewModel
         /// <summary>
         /// Partial domain after "@" as last computed by EmailExtension. It starts empty.
         /// </summary>
-        private string CheckEmailUserEnter = string.Empty;
+        private string typedEmailDomain = string.Empty;
         public KeyboardViewModel(ConfigurationService.iConfigurationService configuration)
         {
             this.configuration = configuration;
@@ -632,7 +632,7 @@ namespace Discover.Ui.ViewModel
 
         private void LetterButtonClicked(string letter)
         {
-            // Runs before the new letter is added, so CheckEmailUserEnter holds the domain text as
+            // Runs before the new letter is added, so typedEmailDomain holds the domain text as
             // it stood before this key. The matching loop below uses the value refreshed after the
             // key is added.
             EmailExtension();
@@ -644,10 +644,10 @@ namespace Discover.Ui.ViewModel
 
                 letter = EmailAddressToChoose;
                 // Strips the partial domain typed after "@" so the full suggestion can take its
-                // place. EmailExtension refreshed CheckEmailUserEnter at the top of this method,
+                // place. EmailExtension refreshed typedEmailDomain at the top of this method,
                 // and that text runs to the end of the entry: for "ann@gm" with partial "gm",
                 // Remove(4, 2) leaves "ann@" and the caret moves to the end.
-                UserEntry = UserEntry.Remove(UserEntry.Length - CheckEmailUserEnter.Length, CheckEmailUserEnter.Length);
+                UserEntry = UserEntry.Remove(UserEntry.Length - typedEmailDomain.Length, typedEmailDomain.Length);
                 MessengerInstance.Send(new NotificationMessage<KeyboardWindowMessage>(
                     new KeyboardWindowMessage
                     {
@@ -658,7 +658,7 @@ namespace Discover.Ui.ViewModel
                         isDeleteLetters = true,
                         EntryLength = UserEntry.Length,
                         CurrentIndex = UserEntry.Length,
-                        CountOfDeletingLetters = CheckEmailUserEnter.Length,
+                        CountOfDeletingLetters = typedEmailDomain.Length,
                         NextIndex = CurrentIndexOfCaret = UserEntry.Length
                     },
                     "Suggested Email Clicked"));
@@ -683,7 +683,7 @@ namespace Discover.Ui.ViewModel
                     // The length test keeps Substring in range for descriptions shorter than the
                     // typed prefix. The loop keeps the last matching member, not the first, and an
                     // empty prefix matches every member.
-                    if (item.GetEnumDescription().Length >= CheckEmailUserEnter.Length && item.GetEnumDescription().Substring(0, CheckEmailUserEnter.Length) == CheckEmailUserEnter)
+                    if (item.GetEnumDescription().Length >= typedEmailDomain.Length && item.GetEnumDescription().Substring(0, typedEmailDomain.Length) == typedEmailDomain)
                     {
                         EmailAddressToChoose = item.GetEnumDescription();
 
@@ -714,14 +714,14 @@ namespace Discover.Ui.ViewModel
         }
         /// <summary>
         /// Takes everything after the first "@" as the partial domain. Without an "@",
-        /// CheckEmailUserEnter keeps whatever it held before.
+        /// typedEmailDomain keeps whatever it held before.
         /// </summary>
         private void EmailExtension()
         {
             if (UserEntry.Contains("@"))
             {
-                var emailMissingPart = UserEntry.IndexOf("@");
-                CheckEmailUserEnter = UserEntry.Substring(emailMissingPart + 1);
+                var atIndex = UserEntry.IndexOf("@");
+                typedEmailDomain = UserEntry.Substring(atIndex + 1);
             }
         }
 

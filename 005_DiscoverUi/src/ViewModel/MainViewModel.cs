@@ -734,8 +734,7 @@ namespace Discover.Ui.ViewModel
             if (CurrentDialogView as View.ReceiptEmailControl != null)
             {
                 var vm = SimpleIoc.Default.GetInstance<ReceiptEmailViewModel>();
-                var email = vm.CustomerEmail;
-                vm.SubmitEmail(email);
+                vm.SubmitEmail(vm.CustomerEmail);
                 return;
             }
             if (CurrentDialogView as View.ReceiptSMSControl != null)

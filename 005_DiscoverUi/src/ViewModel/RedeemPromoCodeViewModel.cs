@@ -322,10 +322,10 @@ namespace Discover.Ui.ViewModel
                 SelectedTextBoxText = m.Content.AllUserEntry;
                 // GetProperty is case-sensitive and returns null when no public property has this
                 // name, so SelectedTextBox must match one exactly.
-                PropertyInfo privProp = typeof(RedeemPromoCodeViewModel).GetProperty(SelectedTextBox);
+                PropertyInfo targetProperty = typeof(RedeemPromoCodeViewModel).GetProperty(SelectedTextBox);
                 // The value goes to the instance SimpleIoc returns for this type. The text only
                 // appears if the view is bound to that instance.
-                privProp.SetValue(SimpleIoc.Default.GetInstance<RedeemPromoCodeViewModel>(), SelectedTextBoxText);
+                targetProperty.SetValue(SimpleIoc.Default.GetInstance<RedeemPromoCodeViewModel>(), SelectedTextBoxText);
             }
         }
 

@@ -143,8 +143,8 @@ namespace Discover.Ui.ViewModel
             // If an application resource named "NO" exists, its string becomes the language key.
             // Otherwise the literal "NO" is looked up, so that resource can redirect which entry
             // the No button shows.
-            string val = (System.Windows.Application.Current.Resources["NO"] != null ? System.Windows.Application.Current.Resources["NO"].ToString() : "NO");
-            NoText = languageService.GetValueToUpper(val);
+            string noTextKey = (System.Windows.Application.Current.Resources["NO"] != null ? System.Windows.Application.Current.Resources["NO"].ToString() : "NO");
+            NoText = languageService.GetValueToUpper(noTextKey);
         }
 
         /// <summary>

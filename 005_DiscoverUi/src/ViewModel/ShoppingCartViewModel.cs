@@ -288,7 +288,7 @@ namespace Discover.Ui.ViewModel
             set { _cartItem = value; RaisePropertyChanged("CartItem"); }
         }
 
-        int SelectedNumber = 777;
+        int addAllSelection = 777;
         private string _selectionText;
         public string SelectionText { get { return _selectionText; } set { _selectionText = value; RaisePropertyChanged("SelectionText"); } }
 
@@ -315,7 +315,7 @@ namespace Discover.Ui.ViewModel
         System.Timers.Timer WaitTimer;
 
         //THIS IS THE TIMER FOR OPERATOR LOGIN BY DELETING 5 TIMES IN TO THE NUMBERS
-        System.Timers.Timer waitTimer;
+        System.Timers.Timer deleteClicksTimer;
         public int clicks = 0;
         #endregion
 
@@ -374,8 +374,8 @@ namespace Discover.Ui.ViewModel
             WaitTimer.AutoReset = false;
             WaitTimer.Elapsed += new ElapsedEventHandler(WaitTimer_Elapsed);
             // When it fires, the delete count for operator login drops back to zero.
-            waitTimer = new System.Timers.Timer(5000);
-            waitTimer.Elapsed += new ElapsedEventHandler(waitTimer_Elapsed);
+            deleteClicksTimer = new System.Timers.Timer(5000);
+            deleteClicksTimer.Elapsed += new ElapsedEventHandler(DeleteClicksTimer_Elapsed);
 
         }
         #endregion
@@ -423,9 +423,9 @@ namespace Discover.Ui.ViewModel
         {
             ClearSelection();
         }
-        void waitTimer_Elapsed(object sender, ElapsedEventArgs e)
+        void DeleteClicksTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            waitTimer.Stop();
+            deleteClicksTimer.Stop();
             clicks = 0;
         }
         private void ResetWaitTimer()
@@ -518,8 +518,7 @@ namespace Discover.Ui.ViewModel
                 {
                     CurrentPromoIndex = 0;
                 }
-                Advertisement adToLoad = advertisements.ElementAtOrDefault(CurrentPromoIndex++);
-                CreateAdvertisementButton(adToLoad);
+                CreateAdvertisementButton(advertisements.ElementAtOrDefault(CurrentPromoIndex++));
             }
             else
             {
@@ -750,7 +749,7 @@ namespace Discover.Ui.ViewModel
 
         private void SelectAdvertisement(int promoID)
         {
-            var to = new DialogTimeoutMessage
+            var dialogTimeout = new DialogTimeoutMessage
             {
                 Timeout = 20000,
                 Name = "PromoDetails"
@@ -762,7 +761,7 @@ namespace Discover.Ui.ViewModel
             DialogWindowMessage msg = new DialogWindowMessage
             {
                 UserControlType = typeof(PromotionDetailsControl),
-                DialogTimeout = to
+                DialogTimeout = dialogTimeout
             };
             Messenger.Default.Send(new NotificationMessage<DialogWindowMessage>(msg, "DisplayPromo"));
         }
@@ -882,7 +881,7 @@ namespace Discover.Ui.ViewModel
 
                 if (configuration.GetValue("Theme", themeTypes.Discover) == themeTypes.Vibrant)
                 {
-                    waitTimer.Stop();
+                    deleteClicksTimer.Stop();
                     WaitTimer.Stop();
                     var vm = SimpleIoc.Default.GetInstance<HorizontalButtonMenuViewModel>();
                     vm.ViewCartVisibility = Visibility.Hidden;
@@ -919,7 +918,7 @@ namespace Discover.Ui.ViewModel
 
                 if (configuration.GetValue("Theme", themeTypes.Discover) == themeTypes.Vibrant)
                 {
-                    waitTimer.Stop();
+                    deleteClicksTimer.Stop();
                     WaitTimer.Stop();
                     VendVisibility = Visibility.Visible;
                     Messenger.Default.Send(new NotificationMessage<AdBannerVisible>(new AdBannerVisible
@@ -1126,7 +1125,7 @@ namespace Discover.Ui.ViewModel
             // runs before EmptyCart, so CanCheckout still sees the cart as it was at cancel.
             if (configuration.GetValue("Theme", themeTypes.Discover) != themeTypes.Vibrant)
             {
-                waitTimer.Stop();
+                deleteClicksTimer.Stop();
                 WaitTimer.Stop();
                 FenraRexCancel();
             }
@@ -1172,7 +1171,7 @@ namespace Discover.Ui.ViewModel
             }
             if (SelectionText.Length == 3)
             {
-                await Task.Delay((int)(500));
+                await Task.Delay(500);
                 if (int.TryParse(SelectionText, out int selection))
                 {
                     LookupSelection(selection);
@@ -1196,9 +1195,9 @@ namespace Discover.Ui.ViewModel
         {
             try
             {
-                // Entering 777 (SelectedNumber) never looks up a slot; it adds one of every active
+                // Entering 777 (addAllSelection) never looks up a slot; it adds one of every active
                 // slotted product via AddAll.
-                if (selection == SelectedNumber)
+                if (selection == addAllSelection)
                 {
                     AddAll();
                 }
@@ -1219,7 +1218,7 @@ namespace Discover.Ui.ViewModel
                                     cartItem = new ShoppingCartService.ShoppingCartItem { Product = selectedProduct, Quantity = 1, ScannedBarcode = selectedProduct.Barcodes, SlotNumbers = new Dictionary<int, int>() };
                                 }
                                 var cartItemView = new CartItemViewModel(cartItem, cartItem.SlotNumbers);
-                                var to = new DialogTimeoutMessage
+                                var dialogTimeout = new DialogTimeoutMessage
                                 {
                                     Name = "ProductInfo",
                                     Timeout = 30000
@@ -1228,7 +1227,7 @@ namespace Discover.Ui.ViewModel
                                 DialogWindowMessage msg = new DialogWindowMessage
                                 {
                                     UserControlType = typeof(ProductInfoControl),
-                                    DialogTimeout = to
+                                    DialogTimeout = dialogTimeout
                                 };
                                 Messenger.Default.Send(new NotificationMessage<DialogWindowMessage>(msg, "ShowProductInfo"));
                             }
@@ -1282,7 +1281,7 @@ namespace Discover.Ui.ViewModel
             else if (SelectionText.Length == 0)
             {
                 clicks++;
-                waitTimer.Start();
+                deleteClicksTimer.Start();
             }
             else
             {
@@ -1291,10 +1290,10 @@ namespace Discover.Ui.ViewModel
             }
             if (clicks >= 5)
             {
-                waitTimer.Stop();
+                deleteClicksTimer.Stop();
                 clicks = 0;
                 SimpleIoc.Default.GetInstance<LogInViewModel>().OperatorMenuLogin = true;
-                var to = new DialogTimeoutMessage
+                var dialogTimeout = new DialogTimeoutMessage
                 {
                     Name = "OpMenuLogin",
                     Timeout = 20000
@@ -1303,7 +1302,7 @@ namespace Discover.Ui.ViewModel
                             new DialogWindowMessage
                             {
                                 UserControlType = typeof(LogInControl),
-                                DialogTimeout = to
+                                DialogTimeout = dialogTimeout
                             }, "LoginMenu"));
             }
         }
@@ -1314,7 +1313,7 @@ namespace Discover.Ui.ViewModel
         /// </summary>
         private void SendCancelledSaleMessage(Sale sale)
         {
-            var saleItems = new SaleData
+            var saleData = new SaleData
             {
                 Canceled = true,
                 Processed = DateTime.Now,
@@ -1323,7 +1322,7 @@ namespace Discover.Ui.ViewModel
 
             foreach (var item in sale.SaleItems)
             {
-                saleItems.Products.Add(new ProductData
+                saleData.Products.Add(new ProductData
                 {
                     Count = item.Quantity,
                     Name = item.ProductName,
@@ -1333,7 +1332,7 @@ namespace Discover.Ui.ViewModel
 
             udpMessageService.SendMessage(new List<SaleData>
             {
-                saleItems
+                saleData
             });
         }
 

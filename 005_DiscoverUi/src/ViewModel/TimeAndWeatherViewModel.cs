@@ -36,7 +36,7 @@ namespace Discover.Ui.ViewModel
         private GridLength _multiLanguageGridLength;
         private GridLength multiLanguageHeight;
         private Visibility languageVisibility;
-        private Timer t;
+        private Timer clockTimer;
         private Timer waitTimer;
         private int clicks = 0;
         private iLanguageService languageService;
@@ -183,11 +183,11 @@ namespace Discover.Ui.ViewModel
 
             // Both timers are System.Timers timers, so their Elapsed handlers run on thread-pool
             // threads, not the UI thread.
-            t = new Timer
+            clockTimer = new Timer
             {
                 Interval = 1000
             };
-            t.Elapsed += T_Elapsed;
+            clockTimer.Elapsed += ClockTimer_Elapsed;
 
             waitTimer = new Timer
             {
@@ -207,7 +207,7 @@ namespace Discover.Ui.ViewModel
 
         private void ViewUnloaded()
         {
-            t.Stop();
+            clockTimer.Stop();
         }
 
         private void ViewLoaded()
@@ -215,7 +215,7 @@ namespace Discover.Ui.ViewModel
             DetectLanguage();
             // The clock timer lives as long as the view model. It is started on each load and
             // stopped on unload, so it only ticks while the bar is shown.
-            t.Start();
+            clockTimer.Start();
         }
 
         private void ChangeLanguage()
@@ -278,7 +278,7 @@ namespace Discover.Ui.ViewModel
             }
         }
 
-        private void T_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
+        private void ClockTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
             CurrentTime = DateTime.Now.ToShortDateString();
             CurrentDate = DateTime.Now.ToLongTimeString();

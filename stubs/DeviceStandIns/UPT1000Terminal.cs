@@ -125,6 +125,9 @@ namespace DeviceService.Devices
 
         private void AnswerBlock(byte[] frame)
         {
+            // Loyalty barcode, BCD packed after its count byte: kept before the ACK the command waits for.
+            if (frame[7] == 0xA6)
+                LoyaltyBarcode = Convert.ToHexString(frame, 15, frame.Length - 17);
             Send(new[] { SerialCommand.ACK });
             switch (frame[7])
             {
@@ -152,10 +155,6 @@ namespace DeviceService.Devices
                             .Concat(Tlv(0x9F, 0x41, Ascii((++stan).ToString("D6"))))
                             .Concat(Tlv(0x9F, 0x12, Ascii(taken.Brand)))
                             .Concat(Tlv(0xDF, 0x32, Ascii(taken.Number.Substring(taken.Number.Length - 4)))).ToArray()));
-                    break;
-                case 0xA6:
-                    // Loyalty barcode, BCD packed after its count byte.
-                    LoyaltyBarcode = Convert.ToHexString(frame, 15, frame.Length - 17);
                     break;
             }
         }

@@ -95,9 +95,9 @@ namespace ShoppingCartService
 
                     if (slotNum != 0)
                     {
-                        // Keyed by the new quantity. Add throws if that key already exists, which
-                        // can happen after a removal leaves a higher key in place.
-                        i.SlotNumbers.Add(i.Quantity, slotNum);
+                        // Keyed by the new quantity. A removal leaves its key in place, so a later
+                        // unit at that position takes it over.
+                        i.SlotNumbers[i.Quantity] = slotNum;
                     }
 
                     // Reassigns the item at the same index so CollectionChanged fires and the
@@ -222,8 +222,9 @@ namespace ShoppingCartService
         }
 
         /// <summary>
-        /// A promotion counts as active unless a check below fails. If parsing or Days throws, the
-        /// error is logged and the promotion is still treated as active.
+        /// A promotion counts as active unless a check below fails. Without Days it runs every day,
+        /// without EndTime to the end of the day. If anything throws, the error is logged and the
+        /// promotion is still treated as active.
         /// </summary>
         public bool IsPromoActive(DatabaseService.Promotion promotion)
         {
@@ -246,11 +247,11 @@ namespace ShoppingCartService
                 DateTime totime;
                 // Built on fromtime's date, so a failed StartTime parse also makes this fail,
                 // leaving totime at MinValue and the promotion inactive.
-                DateTime.TryParse(fromtime.ToString("yyyy-MM-dd") + " " + promotion.EndTime, out totime);
+                DateTime.TryParse(fromtime.ToString("yyyy-MM-dd") + " " + (string.IsNullOrEmpty(promotion.EndTime) ? to.TimeOfDay.ToString() : promotion.EndTime), out totime);
 
                 // Matched by substring against the lowercase English day name, so Days can list
                 // several names in any format that contains them.
-                string days = promotion.Days.ToLower();
+                string days = promotion.Days?.ToLower() ?? today;
 
                 if ((beginDate > now) || (finDate < now) || (!days.Contains(today)) || (fromtime > now) || (totime < now))
                 {
@@ -362,7 +363,8 @@ namespace ShoppingCartService
                                 case DatabaseService.PromotionTypes.Percentage:
                                     promotionProduct = promotion.PromotionProducts.FirstOrDefault().ProductCode;
 
-                                    if (!string.IsNullOrEmpty(promotionProduct) && shoppingCartItems.ContainsKey(promotionProduct) && (shoppingCartItems[promotionProduct] >= 2))
+                                    // Every unit is discounted: one unit per application.
+                                    if (!string.IsNullOrEmpty(promotionProduct) && shoppingCartItems.ContainsKey(promotionProduct))
                                     {
                                         promoProduct = GetCartPromoProduct(promotionProduct);
 
@@ -378,13 +380,13 @@ namespace ShoppingCartService
                                         promoProduct.Discount = adjustmentAmount > totalProduct ? totalProduct : adjustmentAmount;
                                         System.Diagnostics.Trace.WriteLine("Final Adjustment Price: " + adjustmentAmount.ToString("c"));
 
-                                        if (shoppingCartItems[promotionProduct] == 2)
+                                        if (shoppingCartItems[promotionProduct] == 1)
                                         {
                                             shoppingCartItems.Remove(promotionProduct);
                                         }
                                         else
                                         {
-                                            shoppingCartItems[promotionProduct] -= 2;
+                                            shoppingCartItems[promotionProduct]--;
                                         }
 
                                         applied = true;

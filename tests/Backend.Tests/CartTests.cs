@@ -41,12 +41,10 @@ public class CartTests
             shopping.AddItem(a, null, 0);
             shopping.AddItem(a, null, 0);
 
-            // 2 x (2.00 + 0.10 deposit) less 50% of one unit; taxes 10% of 4.00 less 10% of 1.05, plus 10% of the 0.50 fee.
+            // 2 x (2.00 + 0.10 deposit) less 50% of each unit; taxes 10% of 4.00 less 10% of 2.10, plus 10% of the 0.50 fee.
             var total = kiosk.Cart.GetShoppingCartTotal();
-            Assert.Equal((3.15m, 1.05m, 0.20m, 0.50m, 0.35m, 4.00m), (total.TotalProducts, total.TotalDiscounts, total.TotalDeposits, total.TotalFees, total.TotalTaxes, total.Total));
-            var saleItems = kiosk.Cart.ToSaleItems();
-            Assert.Equal((1, 1.05m), saleItems.Where(x => x.PromotionId == code).Select(x => (x.Quantity, x.Discount)).Single());
-            Assert.Equal(1, saleItems.Single(x => x.PromotionId == null).Quantity);
+            Assert.Equal((2.10m, 2.10m, 0.20m, 0.50m, 0.24m, 2.84m), (total.TotalProducts, total.TotalDiscounts, total.TotalDeposits, total.TotalFees, total.TotalTaxes, total.Total));
+            Assert.Equal(new[] { (code, 2, 1.05m) }, kiosk.Cart.ToSaleItems().Select(x => (x.PromotionId, x.Quantity, x.Discount)));
 
             // The unit that breaks a limit is taken out without asking, a product new to the cart too.
             shopping.AddItem(b, null, 0);
@@ -58,6 +56,17 @@ public class CartTests
             kiosk.Cart.EmptyCart();
             Assert.Empty(kiosk.Cart.GetShoppingCart());
             Assert.Empty(kiosk.Cart.ShoppingCartPromotions);
+
+            // A unit added after a removal takes the position that the removal freed.
+            shopping.AddItem(c, null, 11);
+            shopping.AddItem(c, null, 12);
+            kiosk.Cart.RemoveItem(c);
+            shopping.AddItem(c, null, 13);
+            Assert.Equal(new Dictionary<int, int> { { 1, 11 }, { 2, 13 } }, kiosk.Cart.GetShoppingCart().Single().SlotNumbers);
+
+            // Without Days a promotion runs every day, still only within its dates; without EndTime, to the end of the day.
+            Assert.False(kiosk.Cart.IsPromoActive(new Promotion { StartTime = "00:00", EndTime = "23:59:59", EndDate = DateTime.Now.AddDays(-1) }));
+            Assert.True(kiosk.Cart.IsPromoActive(new Promotion { StartTime = "00:00", Days = DateTime.Now.DayOfWeek.ToString() }));
         }
     }
 

@@ -41,9 +41,9 @@ namespace DatabaseService
                             {
                                 foreach (var saleItem in sale.SaleItems)
                                 {
-                                    // A sale item counts toward this slot when its scanned barcode
-                                    // contains the slot number as text.
-                                    if (saleItem.ScannedBarcode.Contains(pogItem.SlotNum.ToString()))
+                                    // A sale item counts toward this slot when it sold the slot's
+                                    // product.
+                                    if (saleItem.ProductCode == pogItem.ProductCode)
                                     {
                                         status.ToFillValue += saleItem.Quantity;
                                     }

@@ -58,9 +58,6 @@ namespace DatabaseService
 
         public decimal Discount { get; set; }
 
-        /// <summary>
-        /// CheckInventory matches this against slot numbers.
-        /// </summary>
         public string ScannedBarcode { get; set; }
 
         /// <summary>

@@ -24,4 +24,20 @@ public class DatabaseTests
             Assert.Equal(2, sale.SaleItems.Single().Quantity);
         }
     }
+
+    [Fact]
+    public void CheckInventoryCountsOnlyTheSlotsOwnSalesSinceItsFill()
+    {
+        var slot = new PlanogramSlot { SlotNum = Random.Shared.Next(100000, 999999), ProductCode = Guid.NewGuid().ToString("N"), Par = 3, FillDate = DateTime.Now.AddHours(-1) };
+        using (var db = new EfDbContext())
+        {
+            // Another product whose barcode holds the slot number, and one unit of the slot's own product.
+            db.Sales.Add(new Sale { TransactionDate = DateTime.UtcNow, SaleItems = new System.Collections.Generic.List<SaleItem> {
+                new SaleItem { ProductCode = "other", ScannedBarcode = "0" + slot.SlotNum + "0", Quantity = 5 },
+                new SaleItem { ProductCode = slot.ProductCode, ScannedBarcode = "none", Quantity = 1 } } });
+            db.SaveChanges();
+        }
+        var status = slot.CheckInventory(true);
+        Assert.Equal((2, false), (status.ToFillValue, status.OutOfStock));
+    }
 }

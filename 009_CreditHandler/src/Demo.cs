@@ -377,13 +377,6 @@ namespace CreditHandler
       };
 
       var account = GetStoredValueCardNumber(transaction);
-      // This replaces the fixed-balance object above, so the reported balance is 0 and any stored
-      // balance for the account is overwritten with 0.
-      accountInfo = new AccountInfo
-      {
-        Balance = 0M
-      };
-
       db[account] = accountInfo;
       
 

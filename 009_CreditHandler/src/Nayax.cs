@@ -68,8 +68,7 @@ namespace CreditHandler
                 }
 
                 // The base URL is given a trailing slash so that "action" is joined as a path
-                // segment; GetToken does not do this and relies on the configured value already
-                // ending in "/".
+                // segment; GetToken does the same.
                 if (!url.EndsWith("/"))
                 {
                     url = url + "/";
@@ -125,7 +124,7 @@ namespace CreditHandler
             {
                 this.logger.Info("Nayax Lynx GetToken: " + url + action);
 
-                var uri = new Uri(url + action);
+                var uri = new Uri(url.TrimEnd('/') + "/" + action);
                 HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, uri);
                 ServicePointManager.FindServicePoint(uri).ConnectionLeaseTimeout = (int)TimeSpan.FromMinutes(1).TotalMilliseconds;
                 request.Headers.Add("Accept", "application/json");
@@ -361,13 +360,12 @@ namespace CreditHandler
                     }
                     else
                     {
-                        // The error body is parsed from its first "{". If the body has no "{",
-                        // IndexOf returns -1, Substring throws, and the exception is caught below
-                        // without setting a status.
-                        var messages = Newtonsoft.Json.JsonConvert.DeserializeObject<DeclinedResponseDto>(content.Result.Substring(content.Result.IndexOf("{")));
-                        this.logger.Error(string.Format("Heartland Reload Failure: ({0} {1})  {2}: {3}", (int)message.Result.StatusCode, message.Result.ReasonPhrase, messages.code, messages.message));
+                        // The failure is saved first. The error body is then parsed from its first
+                        // "{"; a body with no "{" throws, and the exception is caught below.
                         transaction.Status = CreditHandlerTransactionStatus.FAILURE;
                         transaction.SaveToDb();
+                        var messages = Newtonsoft.Json.JsonConvert.DeserializeObject<DeclinedResponseDto>(content.Result.Substring(content.Result.IndexOf("{")));
+                        this.logger.Error(string.Format("Heartland Reload Failure: ({0} {1})  {2}: {3}", (int)message.Result.StatusCode, message.Result.ReasonPhrase, messages.code, messages.message));
                     }
                 }
             }

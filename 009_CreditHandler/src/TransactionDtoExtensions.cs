@@ -176,7 +176,11 @@ namespace CreditHandler
                     TransactionId2 = transaction.TransactionId2,
                     TransactionDate = transaction.TransactionDate,
                     LastAttempt = transaction.LastAttempt,
-                    Offline = transaction.Offline
+                    Offline = transaction.Offline,
+                    TransactionData = transaction.TransactionData,
+                    TransactionResult = transaction.TransactionResult,
+                    InsufficientFunds = transaction.InsufficientFunds,
+                    ReloadTransactionId = transaction.ReloadTransactionId
                 };
 
                 // Throws on a null or empty SaleData, and the catch turns that into a null result.
@@ -190,8 +194,6 @@ namespace CreditHandler
                     rVal.CardSwipes = (List<CardData>)xcs.Deserialize(reader);
                 }
 
-                // TransactionData, TransactionResult and InsufficientFunds are saved but not loaded
-                // back here.
                 rVal.StoredValueInfo = JsonConvert.DeserializeObject<AccountInfo>(transaction.StoredValueInfo);
 
                 TransactionType transactionType;
@@ -375,12 +377,8 @@ namespace CreditHandler
             rVal.TotalDeposits = transaction.Sale.SaleItems.Sum(x => x.Deposit * x.Quantity);
             // Reports the highest first tax rate, or 0 when there are no items.
             rVal.TaxRate = transaction.Sale.SaleItems.OrderByDescending(x => x.TaxRate1).Select(x => x.TaxRate1).FirstOrDefault();
-            // Each of the four rate columns contributes at least one group, so any non-empty sale
-            // gives a count of 4 or more and MultipleTaxRates is true.
-            int taxRateCount = transaction.Sale.SaleItems.GroupBy(x => x.TaxRate1).Count();
-            taxRateCount += transaction.Sale.SaleItems.GroupBy(x => x.TaxRate2).Count();
-            taxRateCount += transaction.Sale.SaleItems.GroupBy(x => x.TaxRate3).Count();
-            taxRateCount += transaction.Sale.SaleItems.GroupBy(x => x.TaxRate4).Count();
+            // The distinct rates other than 0 over the four rate columns of every item.
+            int taxRateCount = transaction.Sale.SaleItems.SelectMany(x => new[] { x.TaxRate1, x.TaxRate2, x.TaxRate3, x.TaxRate4 }).Where(x => x != 0).Distinct().Count();
             rVal.MultipleTaxRates = taxRateCount > 1;
             // All four rates apply to the same net amount and are added, not compounded. Example:
             // net 27 at rates 0.05 and 0.02 gives 1.89.
@@ -522,9 +520,9 @@ namespace CreditHandler
                             transaction.CardSwipes.Clear();
                         }
 
-                        // Adds null if the source has no stored-value swipe, and throws if its
+                        // Adds nothing if the source has no stored-value swipe, and throws if its
                         // CardSwipes is null.
-                        transaction.CardSwipes.Add(copyFrom.CardSwipes.Where(x => x.CardType == DeviceService.Devices.CardType.STOREDVALUE).FirstOrDefault());
+                        transaction.CardSwipes.AddRange(copyFrom.CardSwipes.Where(x => x.CardType == DeviceService.Devices.CardType.STOREDVALUE).Take(1));
                         break;
                     case TransactionMethod.TOKEN:
                         transaction.Token = copyFrom.Token;

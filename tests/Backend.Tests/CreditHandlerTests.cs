@@ -81,6 +81,8 @@ public class CreditHandlerTests
         TransactionDto Send(TransactionDto transaction) { transaction.Barcode = card; return Submit(creditHandler, transaction, done); }
 
         Assert.Equal(0m, Send(new TransactionDto { TransactionType = TransactionType.BALANCE_INQUIRY }).StoredValueInfo.Balance);
+        // A cash card (the seeded prefix VE) reports the fixed balance.
+        Assert.Equal(1000000m, Submit(creditHandler, new TransactionDto { TransactionType = TransactionType.BALANCE_INQUIRY, Barcode = "VE" + card }, done).StoredValueInfo.Balance);
         var reload = Send(new TransactionDto { TransactionType = TransactionType.RELOAD, TransactionMethod = TransactionMethod.CARD, ReloadAmount = 5m });
         Send(new TransactionDto { TransactionType = TransactionType.RELOAD, TransactionMethod = TransactionMethod.CASH, ReloadAmount = 1m });
         var purchase = Send(Purchase(Item(4m, 1)));
@@ -211,8 +213,29 @@ public class CreditHandlerTests
                 // (2.00 + 0.10 + 0.25 card fee - 0.20) x 2 = 4.30; taxes 8.5% of 4.30 = 0.3655 -> 0.37; deposits 0.10.
                 Assert.Equal(new[] { 4.30m, 0.37m, 0.10m, 0.70m, 0.40m, 4.77m }, new[] { sale.ProductTotal, sale.TaxTotal, sale.DepositTotal, sale.FeeTotal, sale.DiscountTotal, sale.GrandTotal });
             }
+            // Four rates are several; items that share one rate have one.
+            Assert.True(purchase.GetSaleTotal().MultipleTaxRates);
+            var sameRate = Purchase(Item(1m, 1), Item(2m, 1));
+            sameRate.Sale.SaleItems.ForEach(x => x.TaxRate1 = 0.05m);
+            Assert.False(sameRate.GetSaleTotal().MultipleTaxRates);
         }, (SettingNames.TIEREDPRICING_TIEREDPRICINGTYPE, "Fee"), (SettingNames.TIEREDPRICING_TIEREDPRICINGFEE, "0.25"),
            (SettingNames.TIEREDPRICING_TIEREDPRICINGFEETYPE, "FIXED"));
+    }
+
+    [Fact]
+    public void TransactionsLoadBackWhatWasSavedAndCopiesTakeOnlyStoredValueSwipes()
+    {
+        var saved = new TransactionDto { TransactionType = TransactionType.RELOAD, Status = CreditHandlerTransactionStatus.FAILURE, Sale = new Sale(), TransactionData = "data", TransactionResult = "result", InsufficientFunds = true, ReloadTransactionId = 7 };
+        saved.SaveToDb();
+        using (var db = new EfDbContext())
+        {
+            var loaded = db.Transactions.Single(x => x.Id == saved.Id).LoadFromDb();
+            Assert.Equal(("data", "result", true, 7), (loaded.TransactionData, loaded.TransactionResult, loaded.InsufficientFunds, loaded.ReloadTransactionId));
+        }
+
+        var copy = new TransactionDto();
+        copy.CopyStoredValue(new TransactionDto { TransactionMethod = TransactionMethod.CARD, CardSwipes = new List<CardData> { new CardData { CardType = CardType.CARD } } });
+        Assert.Empty(copy.CardSwipes);
     }
 
     [Fact]

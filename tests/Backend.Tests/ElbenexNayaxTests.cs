@@ -107,7 +107,8 @@ public class ElbenexNayaxTests : IClassFixture<PaymentServers>, IDisposable
     [Fact]
     public void NayaxTerminalAnswersSalesAndLynxKeepsBalances()
     {
-        Start("Nayax", SettingNames.CREDITHANDLER_NAYAXLYNX_URL, $"http://127.0.0.1:{servers.Port}/lynx/",
+        // The base URL without its trailing slash, which every request adds.
+        Start("Nayax", SettingNames.CREDITHANDLER_NAYAXLYNX_URL, $"http://127.0.0.1:{servers.Port}/lynx",
             SettingNames.CREDITHANDLER_NAYAXLYNX_USERNAME, "kiosk", SettingNames.CREDITHANDLER_NAYAXLYNX_PASSWORD, "lynx");
         var terminal = (NayaxTerminal)deviceService.GetDevice<iNayaxTerminal>();
         terminal.Cards["4111111111111111"] = 10m;
@@ -128,5 +129,9 @@ public class ElbenexNayaxTests : IClassFixture<PaymentServers>, IDisposable
         Assert.Equal(12.5m, Send(balance).StoredValueInfo.Balance);
         var reload = new TransactionDto { TransactionType = TransactionType.RELOAD, Barcode = "5400000000000021", ReloadAmount = 7.5m };
         Assert.Equal(20m, Send(reload).StoredValueInfo.Balance);
+
+        // A reload refused with a body that is not JSON (here an empty 404) is a failure.
+        changed.Set(SettingNames.CREDITHANDLER_NAYAXLYNX_URL, $"http://127.0.0.1:{servers.Port}/none/");
+        Assert.Equal(CreditHandlerTransactionStatus.FAILURE, Send(new TransactionDto { TransactionType = TransactionType.RELOAD, Barcode = "5400000000000021", ReloadAmount = 1m }).Status);
     }
 }

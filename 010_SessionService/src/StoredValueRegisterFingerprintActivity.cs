@@ -139,7 +139,10 @@ namespace SessionService
         {
             OnActivity($"StoredValueRegisterToken - Attempting to start");
             if (infoTransaction.StoredValueInfo == null)
+            {
                 logger.Error("StoredValueActivity - ReloadCredit - Missing StoredValueCard Info");
+                RegisterFingerprintFailure?.Invoke(this, null);
+            }
             else
             {
                 if (!string.IsNullOrEmpty(identity))

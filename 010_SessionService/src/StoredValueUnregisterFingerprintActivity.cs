@@ -106,7 +106,10 @@ namespace SessionService
             // SetInfoTransaction must be called first, because infoTransaction starts out null and
             // is read here without a null check.
             if (infoTransaction.StoredValueInfo == null)
+            {
                 logger.Error("StoredValueActivity - ReloadCredit - Missing StoredValueCard Info");
+                UnregisterFingerprintFailure?.Invoke(this, null);
+            }
             else
             {
                 try

@@ -180,6 +180,16 @@ public class StoredValueTests
             SessionKiosk.WaitFor(() => unregistered != null, 5);
             using (var db = new EfDbContext())
                 Assert.False(db.Fingerprints.Any(x => x.Identity == identity));
+
+            // A lookup without the account's info ends in failure on both.
+            var failures = new ConcurrentQueue<string>();
+            register.RegisterFingerprintFailure += (s, t) => failures.Enqueue("register");
+            unregister.UnregisterFingerprintFailure += (s, t) => failures.Enqueue("unregister");
+            register.SetInfoTransaction(new TransactionDto());
+            register.RegisterFingerprint(SessionKiosk.Unique("identity"), "12345");
+            unregister.SetInfoTransaction(new TransactionDto());
+            unregister.UnregisterFingerprint();
+            Assert.Equal(new[] { "register", "unregister" }, failures);
         }
     }
 }

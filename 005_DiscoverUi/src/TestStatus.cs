@@ -125,7 +125,7 @@ namespace Discover.Ui
             });
 
             // Any untested test gives INCOMPLETE before failures are considered. When all are
-            // tested and none failed, Status is left as it was.
+            // tested and none failed, Status is PASSED.
             if(Tests.Any(x => x.Status == TestStatus.UNTESTED))
             {
                 Status = TestStatus.INCOMPLETE;
@@ -133,6 +133,10 @@ namespace Discover.Ui
             else if (Tests.Any(x => x.Status == TestStatus.FAILED))
             {
                 Status = TestStatus.FAILED;
+            }
+            else
+            {
+                Status = TestStatus.PASSED;
             }
         }
 

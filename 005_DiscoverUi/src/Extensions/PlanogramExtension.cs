@@ -419,10 +419,10 @@ namespace Discover.Ui.Extensions
                             }
                             else
                             {
-                                // An existing pending row gets only a new product code and
-                                // timestamp. Its Par is left as it was.
+                                // An existing pending row gets the imported product code and par.
                                 planogramSlot.LastUpdated = DateTime.UtcNow;
                                 planogramSlot.ProductCode = product.Code;
+                                planogramSlot.Par = importPlanogramSlot.Par;
                             }
                         }
                         else

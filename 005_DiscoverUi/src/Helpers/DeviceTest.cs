@@ -126,7 +126,7 @@ namespace Discover.Ui.Helpers
         }
 
         /// <summary>
-        /// Update a Test. DeviceTest will be Untested, Incomplete or Fail
+        /// Update a Test. DeviceTest will be Incomplete, Failed or Passed
         /// </summary>
         /// <param name="t"></param>
         /// <param name="status"></param>
@@ -146,7 +146,7 @@ namespace Discover.Ui.Helpers
                 });
 
             // Untested outranks failed: with one test untested and another failed, the status is
-            // INCOMPLETE. When every test has run and none failed, Status is left as it was.
+            // INCOMPLETE. When every test has run and none failed, Status is PASSED.
             if (Tests.Any(x => x.Status == TestStatus.UNTESTED))
             {
                 Status = TestStatus.INCOMPLETE;
@@ -154,6 +154,10 @@ namespace Discover.Ui.Helpers
             else if (Tests.Any(x => x.Status == TestStatus.FAILED))
             {
                 Status = TestStatus.FAILED;
+            }
+            else
+            {
+                Status = TestStatus.PASSED;
             }
         }
 

@@ -239,9 +239,9 @@ namespace Discover.Ui.ViewModel
                         CartItems = new ObservableCollection<CartItemViewModel>();
                         foreach (var product in shoppingCartService.GetShoppingCart())
                         {
-                            var _transactionFee = product.Product.Price * product.Quantity * (configurationService.GetValue(ConfigurationService.SettingNames.TRANSACTIONFEE, decimal.Zero)) / 100; //%of Product Price = Transaction Fee
-                            // The fee is stored on the Product as a line total (price × quantity ×
-                            // percent / 100), not as a per-unit amount.
+                            var _transactionFee = product.Product.Price * (configurationService.GetValue(ConfigurationService.SettingNames.TRANSACTIONFEE, decimal.Zero)) / 100; //%of Product Price = Transaction Fee
+                            // The fee is stored on the Product per unit (price × percent / 100), as
+                            // the cart totals multiply it by the quantity.
                             product.Product.Fee = _transactionFee; // Add _transactionFee to the products.fee
                             CartItems.Add(new CartItemViewModel(product, product.SlotNumbers));
                         }
@@ -249,8 +249,11 @@ namespace Discover.Ui.ViewModel
                         var shoppingActivity = sessionService.GetActivity<Discover.Ui.Activities.iShoppingActivity>(true);
                         foreach (var cartItem in CartItems)
                         {
-                            // Only the value of the first slot entry is passed to AddItem.
-                            shoppingActivity.AddItem(cartItem.Product, null, cartItem.SlotNumbers.FirstOrDefault().Value);
+                            // Each unit is re-added, with the value of the first slot entry.
+                            for (var count = 0; count < cartItem.Quantity; count++)
+                            {
+                                shoppingActivity.AddItem(cartItem.Product, null, cartItem.SlotNumbers.FirstOrDefault().Value);
+                            }
                         }
 
                         MessengerInstance.Send(new NotificationMessage<DialogWindowMessage>(new DialogWindowMessage() { UserControlType = typeof(Discover.Ui.View.CheckoutControl) }, "Checkout"));
@@ -262,7 +265,7 @@ namespace Discover.Ui.ViewModel
                         {
                             if (product.Product == CartItem.Product)
                             {
-                                var _transactionFee = CartItem.Product.Price * CartItem.Quantity * (configurationService.GetValue(ConfigurationService.SettingNames.TRANSACTIONFEE, decimal.Zero)) / 100; //%of Product Price = Transaction Fee
+                                var _transactionFee = CartItem.Product.Price * (configurationService.GetValue(ConfigurationService.SettingNames.TRANSACTIONFEE, decimal.Zero)) / 100; //%of Product Price = Transaction Fee
                                 CartItem.Product.Fee = _transactionFee;
                                 CartItems.Add(new CartItemViewModel(product, product.SlotNumbers));
                             }
@@ -272,7 +275,10 @@ namespace Discover.Ui.ViewModel
                         var shoppingActivity = sessionService.GetActivity<Discover.Ui.Activities.iShoppingActivity>(true);
                         foreach (var cartItem in CartItems)
                         {
-                            shoppingActivity.AddItem(cartItem.Product, null, cartItem.SlotNumbers.FirstOrDefault().Value);
+                            for (var count = 0; count < cartItem.Quantity; count++)
+                            {
+                                shoppingActivity.AddItem(cartItem.Product, null, cartItem.SlotNumbers.FirstOrDefault().Value);
+                            }
                         }
 
                         MessengerInstance.Send(new NotificationMessage<DialogWindowMessage>(new DialogWindowMessage() { UserControlType = typeof(Discover.Ui.View.CheckoutControl) }, "Checkout"));

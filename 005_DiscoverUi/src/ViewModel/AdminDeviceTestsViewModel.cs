@@ -113,7 +113,6 @@ namespace Discover.Ui.ViewModel
                     test.Result = result.Results.Last()?.ToString();
                 }
                 deviceTest.UpdateTest(test, passed ? TestStatus.PASSED : TestStatus.FAILED, true);
-                if (passed) deviceTest.Status = TestStatus.PASSED;
                 DeviceTests = new List<DeviceTest>(DeviceTests);
             });
         }
